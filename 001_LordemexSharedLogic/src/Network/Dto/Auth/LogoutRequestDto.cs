@@ -1,0 +1,9 @@
+using System;
+
+namespace Lordemex.SharedLogic.Network.Dto.Auth
+{
+    [Serializable]
+    public class LogoutRequestDto
+    {
+    }
+}

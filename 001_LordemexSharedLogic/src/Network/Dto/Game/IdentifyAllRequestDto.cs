@@ -1,0 +1,6 @@
+namespace Lordemex.SharedLogic.Network.Dto.Game;
+
+/// <summary>一键鉴定</summary>
+public sealed class IdentifyAllRequestDto
+{
+}

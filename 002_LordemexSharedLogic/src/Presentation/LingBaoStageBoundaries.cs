@@ -1,0 +1,17 @@
+namespace Lordemex.SharedLogic.Presentation
+{
+    // 灵宝礼赞阶段边界描述（THCAT_03_08 表现层专供）
+    public readonly record struct LingBaoStageBoundaries(
+        int PreStartTick,        // 预备帧起始
+        int PreEndTick,          // 预备帧结束
+        int MainStartTick,       // 主赞起始
+        int MainEndTick,         // 主赞结束
+        int PostStartTick,       // 尾韵起始
+        int PostEndTick,         // 尾韵结束
+        bool IsShortAbort,       // 预备期打断短提示
+        bool ShouldTriggerMain,  // 是否应触发主赞
+        bool ShouldTriggerPost,  // 是否应触发尾韵
+        bool ShouldApplyLingYuanBadge, // 是否显示灵圆宝追加
+        int TotalDurationTicks   // 阶段总帧长
+    );
+}
