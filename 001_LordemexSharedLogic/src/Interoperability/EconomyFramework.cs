@@ -49,15 +49,7 @@ namespace Lordemex.SharedLogic.Interoperability
         FallbackToOverflowStash = 2
     }
 
-    public enum HealthDimension
-    {
-        EntryReachable = 1,
-        EncounterSkillsValid = 2,
-        ItemFieldsComplete = 3,
-        PoolBindingCompliant = 4,
-        LockoutConfigured = 5,
-        LedgerConnected = 6
-    }
+    // HealthDimension is built from ModuleHealthCardContracts.cs, next to HealthCheckIssue/HealthCheckReport.
 
     /// <summary>
     /// Error codes are plain strings that callers compare. Keep the values stable even if the

@@ -3,13 +3,8 @@ using System.Text.Json.Serialization;
 
 namespace Lordemex.SharedLogic.Interoperability;
 
-/// <summary>开关值类型.</summary>
-public enum KnobValueType
-{
-    Boolean,
-    Number,
-    Text,
-}
+// KnobValueType is built from VersionedConfigHotReloadContracts.cs (Int/Float/Percent/Boolean/String/...),
+// the set every caller uses.
 
 /// <summary>单个增益开关的只读元数据.</summary>
 /// <param name="Key">开关唯一标识(去重键).</param>

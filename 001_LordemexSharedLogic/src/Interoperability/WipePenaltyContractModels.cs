@@ -47,7 +47,7 @@ public sealed class InMemorySixthManRescueContractProvider : ISixthManRescueCont
             StatScalingRatio: ratio,
             IsPermanentCollection: isPermanentCollection,
             RemainingUsesToday: 1,
-            EquippedAtUtc: DateTimeOffset.UtcNow);
+            ActivatedAtUtc: DateTimeOffset.UtcNow);
         // A new contract replaces any earlier one for the same account.
         _activeContracts[accountId] = contract;
         return contract;
