@@ -25,12 +25,12 @@ public static class WorldBossContributionCalculator
         {
             // 已击杀，无剩余伤害可扣除
             return new CasDamageDeductionResult(
-                SnapshotRemaining: 0L,
-                RawReported: safeRaw,
-                DeductedEffectiveDamage: 0L,
-                UpdatedRemaining: 0L,
-                IsKillingBlow: false,
-                WasOverkill: true);
+                PreviousRemainingHp: 0L,
+                RawReportedDamage: safeRaw,
+                ActualDeductedDamage: 0L,
+                NewRemainingHp: 0L,
+                IsFinalBlow: false,
+                WasAlreadyDead: true);
         }
 
         // Clamp 到剩余 HP（不能超伤）
@@ -41,12 +41,12 @@ public static class WorldBossContributionCalculator
         var isKill = deducted > 0 && updated == 0;
 
         return new CasDamageDeductionResult(
-            SnapshotRemaining: safeRemaining,
-            RawReported: safeRaw,
-            DeductedEffectiveDamage: deducted,
-            UpdatedRemaining: updated,
-            IsKillingBlow: isKill,
-            WasOverkill: false);
+            PreviousRemainingHp: safeRemaining,
+            RawReportedDamage: safeRaw,
+            ActualDeductedDamage: deducted,
+            NewRemainingHp: updated,
+            IsFinalBlow: isKill,
+            WasAlreadyDead: false);
     }
 
     /// <summary>
@@ -83,12 +83,12 @@ public static class WorldBossContributionCalculator
             {
                 // Already dead
                 return new CasDamageDeductionResult(
-                    SnapshotRemaining: 0L,
-                    RawReported: safeRaw,
-                    DeductedEffectiveDamage: 0L,
-                    UpdatedRemaining: 0L,
-                    IsKillingBlow: false,
-                    WasOverkill: true);
+                    PreviousRemainingHp: 0L,
+                    RawReportedDamage: safeRaw,
+                    ActualDeductedDamage: 0L,
+                    NewRemainingHp: 0L,
+                    IsFinalBlow: false,
+                    WasAlreadyDead: true);
             }
 
             // Calculate deduction
@@ -102,12 +102,12 @@ public static class WorldBossContributionCalculator
             {
                 // Successfully claimed the damage
                 return new CasDamageDeductionResult(
-                    SnapshotRemaining: snapshot,
-                    RawReported: safeRaw,
-                    DeductedEffectiveDamage: deducted,
-                    UpdatedRemaining: desired,
-                    IsKillingBlow: deducted > 0 && desired == 0,
-                    WasOverkill: false);
+                    PreviousRemainingHp: snapshot,
+                    RawReportedDamage: safeRaw,
+                    ActualDeductedDamage: deducted,
+                    NewRemainingHp: desired,
+                    IsFinalBlow: deducted > 0 && desired == 0,
+                    WasAlreadyDead: false);
             }
 
             // Another thread modified it, retry
@@ -276,8 +276,8 @@ public static class WorldBossContributionCalculator
                     TeamAvgLevel: x.Run.TeamAvgLevel,
                     RawDamage: Math.Max(0L, x.Run.RawDamage),
                     EffectiveDamage: x.Effective,
-                    ApportionedTurns: x.Turns,
-                    TurnFairnessMultiplier: x.Fairness,
+                    ClampedTurns: x.Turns,
+                    FairnessMultiplier: x.Fairness,
                     CountedInTopN: topRunIds.Contains(x.Run.RunId),
                     RoleIdsUsed: x.Run.RoleIdsUsed ?? Array.Empty<int>()))
                 .ToList();
@@ -312,16 +312,16 @@ public static class WorldBossContributionCalculator
 
             result.Add(new WorldBossAccountContributionSummary(
                 AccountId: entry.AccountId,
-                RankOrder: rank,
+                Rank: rank,
                 TotalEffectiveDamage: entry.TotalEffective,
                 TotalRawDamage: entry.TotalRaw,
-                TotalRunsReported: entry.RunCount,
-                TotalCountedRuns: entry.CountedCount,
-                RewardTier: tier,
+                TotalRuns: entry.RunCount,
+                CountedRuns: entry.CountedCount,
+                Tier: tier,
                 TierDisplayName: tierDisplay,
                 RewardTableId: rewardTableId,
-                TitleId: badge,
-                GrantedFinalBlowTitle: isFinalBlow,
+                HonorBadge: badge,
+                HasFinalBlow: isFinalBlow,
                 Runs: entry.Runs));
         }
 

@@ -39,10 +39,10 @@ public static class SubstituteDispatchRules
         if (!isVictory || isWipe)
         {
             return new CrushBadgeEvaluationResult(
-                PassedCrushThreshold: false,
-                NormalizedTurnCount: turnCount,
-                CrushMaxTurns: limit,
-                Reason: "战斗未获胜或发生团灭，未满足三星碾压徽章条件。"
+                QualifiesForBadge: false,
+                TurnCount: turnCount,
+                MaxAllowedTurns: limit,
+                ReasonZh: "战斗未获胜或发生团灭，未满足三星碾压徽章条件。"
             );
         }
 
@@ -51,18 +51,18 @@ public static class SubstituteDispatchRules
         if (turnCount <= 0 || turnCount > limit)
         {
             return new CrushBadgeEvaluationResult(
-                PassedCrushThreshold: false,
-                NormalizedTurnCount: turnCount,
-                CrushMaxTurns: limit,
-                Reason: $"通关耗时 {turnCount} 回合，超出三星碾压徽章上限（≤{limit} 回合）。"
+                QualifiesForBadge: false,
+                TurnCount: turnCount,
+                MaxAllowedTurns: limit,
+                ReasonZh: $"通关耗时 {turnCount} 回合，超出三星碾压徽章上限（≤{limit} 回合）。"
             );
         }
 
         return new CrushBadgeEvaluationResult(
-            PassedCrushThreshold: true,
-            NormalizedTurnCount: turnCount,
-            CrushMaxTurns: limit,
-            Reason: $"已在 {turnCount} 回合内（≤{limit} 回合）完美通关，成功点亮【三星碾压徽章】！"
+            QualifiesForBadge: true,
+            TurnCount: turnCount,
+            MaxAllowedTurns: limit,
+            ReasonZh: $"已在 {turnCount} 回合内（≤{limit} 回合）完美通关，成功点亮【三星碾压徽章】！"
         );
     }
 
@@ -192,17 +192,17 @@ public static class SubstituteDispatchRules
             // A rejected plan always reports zero tokens, zero notes and an effective ratio of 0,
             // while still echoing the clamped inputs.
             return new SubstituteDispatchPlan(
-                Allowed: false, Reason: sweep.Reason,
+                Allowed: false, MessageZh: sweep.Reason,
                 GameplayId: gameplayId,
                 SubstituteRoleId: substituteRoleId ?? string.Empty,
                 RingCount: normalizedRingCount,
                 PatrolTokenTemplateId: patrolTokenTemplateId,
-                PatrolTokensConsumed: 0,
-                RequestedRewardRatio: normalizedRequestedRatio,
+                PatrolTokensRequired: 0,
+                BaseRewardRatio: normalizedRequestedRatio,
                 B11DecayMultiplier: normalizedB11,
-                EffectiveRewardRatio: 0d,
+                EffectiveRewardMultiplier: 0d,
                 DispatchNoteTemplateId: dispatchNoteTemplateId,
-                DispatchNotesProduced: 0
+                DispatchNotesGranted: 0
             );
         }
 
@@ -212,17 +212,17 @@ public static class SubstituteDispatchRules
         {
             return new SubstituteDispatchPlan(
                 Allowed: false,
-                Reason: $"尚未解锁玩法【{gameplayId}】的三星碾压徽章（需 ≤{DefaultCrushMaxTurns} 回合获胜通关一次），无法发起替补派遣。",
+                MessageZh: $"尚未解锁玩法【{gameplayId}】的三星碾压徽章（需 ≤{DefaultCrushMaxTurns} 回合获胜通关一次），无法发起替补派遣。",
                 GameplayId: gameplayId,
                 SubstituteRoleId: substituteRoleId ?? string.Empty,
                 RingCount: normalizedRingCount,
                 PatrolTokenTemplateId: patrolTokenTemplateId,
-                PatrolTokensConsumed: 0,
-                RequestedRewardRatio: normalizedRequestedRatio,
+                PatrolTokensRequired: 0,
+                BaseRewardRatio: normalizedRequestedRatio,
                 B11DecayMultiplier: normalizedB11,
-                EffectiveRewardRatio: 0d,
+                EffectiveRewardMultiplier: 0d,
                 DispatchNoteTemplateId: dispatchNoteTemplateId,
-                DispatchNotesProduced: 0
+                DispatchNotesGranted: 0
             );
         }
 
@@ -230,17 +230,17 @@ public static class SubstituteDispatchRules
         if (!partner.Allowed)
         {
             return new SubstituteDispatchPlan(
-                Allowed: false, Reason: partner.Reason,
+                Allowed: false, MessageZh: partner.Reason,
                 GameplayId: gameplayId,
                 SubstituteRoleId: substituteRoleId ?? string.Empty,
                 RingCount: normalizedRingCount,
                 PatrolTokenTemplateId: patrolTokenTemplateId,
-                PatrolTokensConsumed: 0,
-                RequestedRewardRatio: normalizedRequestedRatio,
+                PatrolTokensRequired: 0,
+                BaseRewardRatio: normalizedRequestedRatio,
                 B11DecayMultiplier: normalizedB11,
-                EffectiveRewardRatio: 0d,
+                EffectiveRewardMultiplier: 0d,
                 DispatchNoteTemplateId: dispatchNoteTemplateId,
-                DispatchNotesProduced: 0
+                DispatchNotesGranted: 0
             );
         }
 
@@ -254,17 +254,17 @@ public static class SubstituteDispatchRules
 
         return new SubstituteDispatchPlan(
             Allowed: true,
-            Reason: $"替补伙伴【{substituteId}】派遣核验通过：消耗 {tokensConsumed} 枚巡查令，按 {normalizedRequestedRatio:P0}×B11({normalizedB11:P0})={b11:P1} 结算收益并产出 {dispatchNotesProduced} 份【办差札记】。",
+            MessageZh: $"替补伙伴【{substituteId}】派遣核验通过：消耗 {tokensConsumed} 枚巡查令，按 {normalizedRequestedRatio:P0}×B11({normalizedB11:P0})={b11:P1} 结算收益并产出 {dispatchNotesProduced} 份【办差札记】。",
             GameplayId: gameplayId.Trim(),
             SubstituteRoleId: substituteId,
             RingCount: normalizedRingCount,
             PatrolTokenTemplateId: patrolTokenTemplateId,
-            PatrolTokensConsumed: tokensConsumed,
-            RequestedRewardRatio: normalizedRequestedRatio,
+            PatrolTokensRequired: tokensConsumed,
+            BaseRewardRatio: normalizedRequestedRatio,
             B11DecayMultiplier: normalizedB11,
-            EffectiveRewardRatio: b11,
+            EffectiveRewardMultiplier: b11,
             DispatchNoteTemplateId: dispatchNoteTemplateId,
-            DispatchNotesProduced: dispatchNotesProduced
+            DispatchNotesGranted: dispatchNotesProduced
         );
     }
 
@@ -316,14 +316,14 @@ public static class SubstituteDispatchRules
         return new BeastCageExpSettlement(
             PetLevel: Math.Max(0, petLevel),
             UpgradeExpRequirement: needThisLevel,
-            CageCap: cageCap,
-            PreviousCageExp: prevCage,
+            HardCap30PctExp: cageCap,
+            PreviousCageExpAtLevel: prevCage,
             RequestedExpDelta: requestDelta,
-            ActualExpApplied: actualApplied,
-            TruncatedExpOverflow: truncated,
-            CageUsedAfter: cageUsedAfter,
-            IsCageFull: isFull,
-            Reason: reason
+            GrantedExpDelta: actualApplied,
+            TruncatedExpDelta: truncated,
+            NewCageExpAtLevel: cageUsedAfter,
+            IsHardCapped: isFull,
+            SummaryZh: reason
         );
     }
 
