@@ -208,13 +208,13 @@ public static class ItemBadgeRuleFormatter
         if (isEquip)
         {
             return new FormattedBadges(
-                TopRight: null,
-                Bottom: null,
-                QualityBadge: input.IsQuestItem ? "任务" : null,
-                IsQuestItem: input.IsQuestItem,
-                RawType: null,
-                RawLevel: null,
-                RawQuality: null);
+                Stack: null,
+                BottomText: null,
+                TopRightText: input.IsQuestItem ? "任务" : null,
+                IsQuest: input.IsQuestItem,
+                NormalizedType: null,
+                NormalizedLevel: null,
+                NormalizedQuality: null);
         }
 
         string? stackText = ResolveStack(input.RawStack, input.IsStackable, input.IsStockBadge);
@@ -246,13 +246,13 @@ public static class ItemBadgeRuleFormatter
         }
 
         return new FormattedBadges(
-            TopRight: stackText,
-            Bottom: string.IsNullOrWhiteSpace(bottom) ? null : bottom,
-            QualityBadge: qualityBadge,
-            IsQuestItem: input.IsQuestItem,
-            RawType: string.IsNullOrWhiteSpace(rawType) ? null : rawType,
-            RawLevel: string.IsNullOrWhiteSpace(rawLevel) ? null : rawLevel,
-            RawQuality: string.IsNullOrWhiteSpace(rawQuality) ? null : rawQuality);
+            Stack: stackText,
+            BottomText: string.IsNullOrWhiteSpace(bottom) ? null : bottom,
+            TopRightText: qualityBadge,
+            IsQuest: input.IsQuestItem,
+            NormalizedType: string.IsNullOrWhiteSpace(rawType) ? null : rawType,
+            NormalizedLevel: string.IsNullOrWhiteSpace(rawLevel) ? null : rawLevel,
+            NormalizedQuality: string.IsNullOrWhiteSpace(rawQuality) ? null : rawQuality);
     }
 
     /// <summary>

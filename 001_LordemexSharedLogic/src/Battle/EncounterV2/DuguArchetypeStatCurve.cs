@@ -170,7 +170,7 @@ public static class DuguArchetypeStatCurve
     /// Archetype ids are matched case-insensitively. The raw table keys referenced by DuguBaseKind
     /// are not.
     /// </summary>
-    private static readonly IReadOnlyDictionary<string, DuguArchetypeDefinition> ArchetypeDefs =
+    private static readonly IReadOnlyDictionary<string, DuguArchetypeDefinition> BuiltInArchetypeDefs =
         new Dictionary<string, DuguArchetypeDefinition>(StringComparer.OrdinalIgnoreCase)
         {
             [BloodBoss] = new()
@@ -352,8 +352,11 @@ public static class DuguArchetypeStatCurve
             },
         };
 
+    /// <summary>The definitions Evaluate reads: the built-ins, overlaid by the last LoadSeedDefinitions.</summary>
+    private static IReadOnlyDictionary<string, DuguArchetypeDefinition> ArchetypeDefs = BuiltInArchetypeDefs;
+
     /// <summary>
-    /// Exposes the built-in definitions as a read-only view.
+    /// Exposes the definitions in use as a read-only view.
     /// </summary>
     public static IReadOnlyDictionary<string, DuguArchetypeDefinition> AllArchetypes => ArchetypeDefs;
 
@@ -521,9 +524,9 @@ public static class DuguArchetypeStatCurve
     }
 
     /// <summary>
-    /// Reads definitions from a JSON file holding an "archetypes" array. The result is only
-    /// returned; the built-in ArchetypeDefs used by Evaluate and GetArchetypeDefinition are not
-    /// changed.
+    /// Reads definitions from a JSON file holding an "archetypes" array. The loaded entries replace
+    /// the built-ins of the same id for Evaluate and GetArchetypeDefinition; without a usable file
+    /// the built-ins alone stay in use.
     /// </summary>
     public static IReadOnlyList<DuguArchetypeDefinition> LoadSeedDefinitions(string? relativePath = null)
     {
@@ -534,6 +537,7 @@ public static class DuguArchetypeStatCurve
         // to locate it.
         var resolved = File.Exists(path) ? path : DataPathResolver.ResolveExistingDataFile(path, null);
         // A missing file is not an error. The built-in definitions are returned instead.
+        ArchetypeDefs = BuiltInArchetypeDefs;
         if (!File.Exists(resolved))
             return ArchetypeDefs.Values.ToArray();
 
@@ -548,8 +552,8 @@ public static class DuguArchetypeStatCurve
         var list = new List<DuguArchetypeDefinition>();
         foreach (var item in arr.EnumerateArray())
         {
-            // Deserialisation uses default options, so property names in the file must match the
-            // C# property names exactly, including case.
+            // Property names in the file are the snake_case names of the JsonPropertyName
+            // attributes, matched case-sensitively.
             var def = JsonSerializer.Deserialize<DuguArchetypeDefinition>(item.GetRawText());
             // Entries that deserialise to null or lack an ArchetypeId are skipped. Duplicate ids
             // are kept as separate entries.
@@ -559,6 +563,10 @@ public static class DuguArchetypeStatCurve
 
         // If every entry was skipped, the built-in set is returned, so callers always receive at
         // least one definition.
-        return list.Count > 0 ? list : ArchetypeDefs.Values.ToArray();
+        if (list.Count == 0) return ArchetypeDefs.Values.ToArray();
+        var merged = new Dictionary<string, DuguArchetypeDefinition>(BuiltInArchetypeDefs, StringComparer.OrdinalIgnoreCase);
+        foreach (var def in list) merged[def.ArchetypeId.Trim()] = def;
+        ArchetypeDefs = merged;
+        return list;
     }
 }

@@ -583,7 +583,7 @@ public sealed class EncounterConfigDomainV2 : IVersionedConfigDomain
             {
                 foreach (GambitRule rule in profile.Rules)
                 {
-                    if (rule.Action.ActionType == GambitActionType.UseSkill && !string.IsNullOrWhiteSpace(rule.Action.SkillId))
+                    if (rule.Action.ActionType == GambitActionType.Skill && !string.IsNullOrWhiteSpace(rule.Action.SkillId))
                     {
                         if (!ValidateFormalSkillReference(rule.Action.SkillId, out string reason))
                         {

@@ -30,14 +30,14 @@ public sealed record EncounterDefV2
     public string LineupId { get; init; } = string.Empty;
 
     /// <summary>
-    /// Defaults to TeamAvg when the JSON omits scaling_mode, so FixedLevel is ignored unless Fixed
+    /// Defaults to TeamAvg when the JSON omits scaling_mode, so FixedLevel is ignored unless FixedMap
     /// is given explicitly.
     /// </summary>
     [JsonPropertyName("scaling_mode")]
     public EncounterLevelScalingMode ScalingMode { get; init; } =
         EncounterLevelScalingMode.TeamAvg;
 
-    /// <summary>ScalingMode=Fixed 时使用。</summary>
+    /// <summary>ScalingMode=FixedMap 时使用。</summary>
     [JsonPropertyName("fixed_level")]
     public int FixedLevel { get; init; } = 69;
 

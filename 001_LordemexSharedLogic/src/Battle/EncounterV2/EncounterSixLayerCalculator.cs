@@ -197,8 +197,8 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
             double atbAnchor = BattleAtbConfigLoader.ComputeSpeedAnchor(level);
             // This is the rate of a unit exactly at the level's speed anchor, used as the 100%
             // reference.
-            double atbEffectiveRate = Math.Round(BattleAtbConfigLoader.ComputeEffectiveRate(atbAnchor, atbAnchor, config: null), 1);
-            double atbRelativeRealSpeed = Math.Round(BattleAtbConfigLoader.ComputeEffectiveRate(finalSpeed, atbAnchor, config: null), 1);
+            double atbEffectiveRate = Math.Round(BattleAtbConfigLoader.ComputeEffectiveRate(atbAnchor, atbAnchor, cfg: null), 1);
+            double atbRelativeRealSpeed = Math.Round(BattleAtbConfigLoader.ComputeEffectiveRate(finalSpeed, atbAnchor, cfg: null), 1);
             // Example: a real rate of 12.0 against a mid rate of 10.0 gives 120.0%. A zero
             // reference falls back to 100.
             double atbRelativePct = atbEffectiveRate > 0.0 ? Math.Round((atbRelativeRealSpeed / atbEffectiveRate) * 100.0, 1) : 100.0;
@@ -318,7 +318,7 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
                 double anchor = BattleAtbConfigLoader.ComputeSpeedAnchor(lvl);
                 // The mid rate here matches the reference used inside ComputeSingleSlot, keeping
                 // the fastest/slowest figures comparable with AtbRelativePct.
-                double midRate = Math.Round(BattleAtbConfigLoader.ComputeEffectiveRate(anchor, anchor, config: null), 1);
+                double midRate = Math.Round(BattleAtbConfigLoader.ComputeEffectiveRate(anchor, anchor, cfg: null), 1);
 
                 // 计算本阵容内的最快和最慢实际速度行动轴
                 double fastest = snaps.Count > 0 ? snaps.Max(x => x.AtbEffectiveRate) : midRate;

@@ -88,7 +88,7 @@ public sealed class UnitEncounterV2Metadata
 }
 
 /// <summary>
-/// 房间级 V2 战斗状态，存放在 <see cref="BattleProcess.Entities.BattleRoom.EncounterBattleState"/> 上。
+/// 房间级 V2 战斗状态，按房间存放在 <see cref="GambitRuleEvaluator.GetOrCreateRoomState"/> 的弱表中。
 /// </summary>
 public sealed class RoomEncounterV2State
 {

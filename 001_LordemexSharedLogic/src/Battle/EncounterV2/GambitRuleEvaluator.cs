@@ -683,7 +683,7 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
             if (unit.ExtraData.TryGetValue(ExtraKeyRole, out var roleVal) && Enum.IsDefined(typeof(SlotRole), roleVal))
                 return (SlotRole)roleVal;
 
-            return unit.IsEliteBoss ? SlotRole.Boss : SlotRole.Guard;
+            return unit.IsEliteBoss ? SlotRole.Boss : SlotRole.Normal;
         }
 
         /// <summary>
@@ -779,10 +779,10 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
             if (protectedUnits.Count == 0)
             {
                 return new NeutralProtectedCheckResult(
-                    HasNeutralProtectedUnits: false,
-                    IsProtectedSurvived: false,
+                    HasProtectedUnits: false,
+                    ShouldTriggerImmediateAllyWin: false,
                     SurvivedProtectedUnitCount: 0,
-                    SurvivedGuardUnitCount: allAllies.Count(u => u.IsAlive && !u.IsRemoved),
+                    AliveHostileEnemyCount: allAllies.Count(u => u.IsAlive && !u.IsRemoved),
                     BonusTags: Array.Empty<string>());
             }
 
@@ -799,10 +799,10 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
                 : Array.Empty<string>();
 
             return new NeutralProtectedCheckResult(
-                HasNeutralProtectedUnits: true,
-                IsProtectedSurvived: isProtectedSurvived,
+                HasProtectedUnits: true,
+                ShouldTriggerImmediateAllyWin: isProtectedSurvived,
                 SurvivedProtectedUnitCount: survivedProtected,
-                SurvivedGuardUnitCount: survivedGuard,
+                AliveHostileEnemyCount: survivedGuard,
                 BonusTags: bonusTags);
         }
 
@@ -941,17 +941,17 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
                 BattleId: string.IsNullOrWhiteSpace(battleId) ? room.RoomId : battleId,
                 AccountId: accountId,
                 EncounterId: encounterId,
-                IsAllyWin: isAllyWin,
-                IsRoomWipe: isRoomWipe,
-                BattleRound: state.GetTotalCumulativeRound(room),
-                DefeatedArchetypes: defeatedArchetypes,
+                IsVictory: isAllyWin,
+                IsWipe: isRoomWipe,
+                TurnCount: state.GetTotalCumulativeRound(room),
+                KilledArchetypeIds: defeatedArchetypes,
                 SurvivedProtectedUnitCount: neutralResult.SurvivedProtectedUnitCount,
-                GodBeastRebirthTier: rebirthTier,
+                ActiveGodBeastRebirthTier: rebirthTier,
                 SourceTag: string.IsNullOrWhiteSpace(state.SourceTag) ? null : state.SourceTag,
                 BonusTags: bonusTags,
                 CapturedPetTemplateIds: capturedIds,
                 SpawnGroupId: spawnGroupId,
-                DefeatedTemplateIds: defeatedTemplateIds,
+                KilledUnitTemplateIds: defeatedTemplateIds,
                 ParticipantAccountIds: participantIds,
                 IsEscaped: isEscaped,
                 ParticipantMetrics: metricsMap);
@@ -1026,7 +1026,7 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
                     // This key must match the key that EvaluateCondition builds for
                     // MaxCastsPerBattle. Otherwise the per-battle cast limit never sees these
                     // increments.
-                    var ruleKey = string.IsNullOrWhiteSpace(chosen.Rule.RuleId) ? $"{chosen.Rule.Priority}:{chosen.ResolvedSkillName}" : chosen.Rule.RuleId!;
+                    var ruleKey = string.IsNullOrWhiteSpace(chosen.Rule.RuleId) ? $"{chosen.Rule.Priority}:{chosen.Rule.Action.SkillId}" : chosen.Rule.RuleId!;
                     meta.RuleCastCounts[ruleKey] = meta.RuleCastCounts.GetValueOrDefault(ruleKey, 0) + 1;
 
                     action = BuildBattleAction(actor, chosen.Rule.Action, chosen.ResolvedSkillName, chosen.Target);

@@ -355,17 +355,17 @@ public static class GuixuAndDestinyAffixEvaluator
     new List<DestinyOpeningBuffAffix>
     {
         new DestinyOpeningBuffAffix("destiny_tiger_might", "天命·虎力破军", "全队物理伤害结果提升 18%，物理暴击率提升 8%。",
-            PhysDamageBoost: 0.18, SkillDamageBoost: 0.0, DamageTakenReduction: 0.0, SpeedBoost: 0, CritRateBoost: 0.08),
+            PhysDamageBonusPct: 0.18, MagDamageBonusPct: 0.0, DamageReductionPct: 0.0, SpeedBonusFlat: 0, CritRateBonusPct: 0.08),
         new DestinyOpeningBuffAffix("destiny_deer_spirit", "天命·鹿力灵泉", "全队法术伤害结果提升 18%，法术暴击率提升 8%。",
-            PhysDamageBoost: 0.0, SkillDamageBoost: 0.18, DamageTakenReduction: 0.0, SpeedBoost: 0, CritRateBoost: 0.08),
+            PhysDamageBonusPct: 0.0, MagDamageBonusPct: 0.18, DamageReductionPct: 0.0, SpeedBonusFlat: 0, CritRateBonusPct: 0.08),
         new DestinyOpeningBuffAffix("destiny_ram_shield", "天命·羊力金刚", "全队受到物理与法术伤害降低 15%，速度提升 30 点。",
-            PhysDamageBoost: 0.0, SkillDamageBoost: 0.0, DamageTakenReduction: 0.15, SpeedBoost: 30, CritRateBoost: 0.0),
+            PhysDamageBonusPct: 0.0, MagDamageBonusPct: 0.0, DamageReductionPct: 0.15, SpeedBonusFlat: 30, CritRateBonusPct: 0.0),
         new DestinyOpeningBuffAffix("destiny_thunder_echo", "天命·五雷轰顶", "全队物理与法术伤害结果双双提升 12%，暴击率提升 6%。",
-            PhysDamageBoost: 0.12, SkillDamageBoost: 0.12, DamageTakenReduction: 0.05, SpeedBoost: 15, CritRateBoost: 0.06),
+            PhysDamageBonusPct: 0.12, MagDamageBonusPct: 0.12, DamageReductionPct: 0.05, SpeedBonusFlat: 15, CritRateBonusPct: 0.06),
         new DestinyOpeningBuffAffix("destiny_immortal_wind", "天命·仙风道骨", "全队速度提升 60 点，受到伤害降低 10%。",
-            PhysDamageBoost: 0.06, SkillDamageBoost: 0.06, DamageTakenReduction: 0.10, SpeedBoost: 60, CritRateBoost: 0.04),
+            PhysDamageBonusPct: 0.06, MagDamageBonusPct: 0.06, DamageReductionPct: 0.10, SpeedBonusFlat: 60, CritRateBonusPct: 0.04),
         new DestinyOpeningBuffAffix("destiny_fortune_wheel", "天命·鸿运齐天", "全队暴击率提升 15%，全伤害提升 10%。",
-            PhysDamageBoost: 0.10, SkillDamageBoost: 0.10, DamageTakenReduction: 0.08, SpeedBoost: 20, CritRateBoost: 0.15)
+            PhysDamageBonusPct: 0.10, MagDamageBonusPct: 0.10, DamageReductionPct: 0.08, SpeedBonusFlat: 20, CritRateBonusPct: 0.15)
     };
 
     /// <summary>
