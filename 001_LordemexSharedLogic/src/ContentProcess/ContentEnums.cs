@@ -30,5 +30,15 @@ public enum PredResult
     True,
     False,
     Unknown,
-    Invalid
+    Invalid,
+    // Names the readers use. The evaluator yields only the four above; each reader's name stands for one
+    // of them, so a missing fact or a broken predicate is never read as True or as False.
+    Undefined = Unknown,
+    BlockedPrivacy = Unknown,
+    Error = Invalid,
+    BudgetExceeded = Invalid,
+    Unsupported = Invalid,
+    NotFound = Invalid,
+    Conflict = Invalid,
+    BlockedCandidateTooMany = Invalid
 }

@@ -539,7 +539,7 @@ public static class EventPageSelector
                 selection.Reason = "页面" + page.Id + ": " + outcome.Reason;
                 break;
             }
-            // Only an explicit False skips a page. Any other result selects it.
+            // Only an explicit False skips a page; True selects it (Unknown and Invalid ended above).
             if (outcome.Result == PredResult.False) continue;
             selection.Status = "selected";
             selection.Page = page;

@@ -3,6 +3,11 @@ namespace Lordemex.SharedLogic.ContentProcess;
 /// <summary>FlowCore：流程的纯核心。无副作用，可重复，可恢复。</summary>
 public static class FlowCore
 {
+    /// <summary>Defaults of <see cref="FlowExecutionPolicy"/>.</summary>
+    public const string ExecutionPolicyVersion = "2";
+    public const int MaximumSynchronousSteps = 1000;
+    public const int MaximumCallDepth = 8;
+
     public static Transition Advance(FlowDefinition plan, RunSnapshot snap, InputEnvelope input, IFactProvider facts)
     {
         // Mutates snap in place and returns it in the Transition, so the caller sees status,
@@ -137,8 +142,8 @@ public static class FlowCore
         for (int hops = 1; ; hops++)
         {
             // Read every hop because entering a subflow may change the active program; with no
-            // program the cap is 1000 hops.
-            var maxSteps = snap.Program?.Policy.MaxSynchronousSteps ?? 1000;
+            // program the cap is MaximumSynchronousSteps hops.
+            var maxSteps = snap.Program?.Policy.MaxSynchronousSteps ?? MaximumSynchronousSteps;
             if (hops > maxSteps)
                 { snap.Status = "blocked"; snap.BlockReason = $"同步流程链超过 {maxSteps} 跳"; return; }
             // Re-resolved each hop because subflow enter and return change the active frame.

@@ -34,7 +34,7 @@ public sealed class RewardDomainHandler : IDomainIntentHandler, ICommittedDomain
                 {
                     RewardValues.Bind(doc, grants, ctx);
                     PrepareEquipment(grants, ctx);
-                }, false).Result;
+                }, false).Status;
         }
         return "rejected";
     }

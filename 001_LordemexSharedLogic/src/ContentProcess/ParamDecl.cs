@@ -11,7 +11,7 @@ namespace Lordemex.SharedLogic.ContentProcess;
 /// enum（值域：Values）/
 /// ref（ID 字符串；可进一步限定引用类型 ID 前缀 RefKind）/
 /// source_variables / coordinate / item_submit_schema /
-/// value_expr / pred。
+/// motion_target / motion_route / value_expr / pred。
 /// Zh 给界面标签/提示，不参与校验。
 /// </summary>
 public sealed class ParamDecl
@@ -91,6 +91,23 @@ public sealed class ParamDecl
                 break;
             case "item_submit_schema":
                 if (!ContentItemSubmissionSchema.TryRead(v, out _, out err)) return "参数 " + name + ": " + err;
+                break;
+            case "motion_target":
+                // A staged npc/spawn is named by a string; a controlled actor by a selector object.
+                if (v.ValueKind == JsonValueKind.String)
+                {
+                    if (!v.GetString()!.StartsWith("npc:", System.StringComparison.Ordinal) && !v.GetString()!.StartsWith("spawn:", System.StringComparison.Ordinal))
+                        return "参数 " + name + " 须为npc:/spawn:目标或选择器";
+                    break;
+                }
+                var targetIssues = new List<ValidationIssue>();
+                EventMotionValidation.ValidateTarget(v, name, targetIssues);
+                if (targetIssues.Count > 0) return "参数 " + name + ": " + targetIssues[0];
+                break;
+            case "motion_route":
+                var routeIssues = new List<ValidationIssue>();
+                EventMotionValidation.ValidateRoute(v, name, routeIssues);
+                if (routeIssues.Count > 0) return "参数 " + name + ": " + routeIssues[0];
                 break;
             case "object":
                 if (v.ValueKind != JsonValueKind.Object) return "参数 " + name + " 须为声明对象";

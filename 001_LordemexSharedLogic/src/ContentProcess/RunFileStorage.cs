@@ -4,7 +4,7 @@ using System.Text.Json.Serialization.Metadata;
 namespace Lordemex.SharedLogic.ContentProcess;
 
 /// <summary>支持并发运行的进程外每运行独立快照存储；归档与活动目录由状态权威区分。</summary>
-public sealed class RunFileStorage
+public sealed class RunFileStorage : IRunStore
 {
     /// <summary>维护程序目录得以不扫出流程快照兄弟文件。</summary>
     private readonly string _directory;
@@ -27,9 +27,9 @@ public sealed class RunFileStorage
     }
 
     /// <summary>载入置限运行的快照；程序由编译果实通过ProgramRef门控解析。</summary>
-    public bool TryLoad(string runId, out RunSnapshot? snapshot)
+    public bool TryLoad(string runId, out RunSnapshot snapshot)
     {
-        snapshot = null;
+        snapshot = null!;
         var path = PathOf(_directory, runId);
         if (!File.Exists(path)) path = PathOf(_archive, runId);
         if (!File.Exists(path)) return false;
@@ -109,6 +109,9 @@ public sealed class RunFileStorage
     /// </summary>
     public IReadOnlyCollection<string> ListRuns() => RunSnapshotFiles.ListIds(_directory)
         .Concat(RunSnapshotFiles.ListIds(_archive)).ToArray();
+
+    /// <summary>Runs in the active folder whose status is still active.</summary>
+    public IReadOnlyCollection<string> ListActiveRuns() => RunSnapshotFiles.ListActiveIds(_directory);
 
     /// <summary>运行标识直用于文件名，字母数字及-_以外的字符替换为下划线。</summary>
     private static string PathOf(string directory, string id) =>
