@@ -21,6 +21,8 @@ public static class WarScriptDslParser
             ["TURN"] = WarScriptCommandKind.Turn,
             ["ATTACK"] = WarScriptCommandKind.Attack,
             ["MAGIC"] = WarScriptCommandKind.Magic,
+            ["MAGIC_ATTACT"] = WarScriptCommandKind.Magic,
+            ["MAGIC_ATTACK"] = WarScriptCommandKind.Magic,
             ["CHAT"] = WarScriptCommandKind.Chat,
             ["WAIT"] = WarScriptCommandKind.Wait,
             ["ESCAPE"] = WarScriptCommandKind.Escape,
@@ -36,10 +38,11 @@ public static class WarScriptDslParser
         };
 
     /// <summary>
-    /// Each kind has one name, so reversing the map gives the canonical upper-case token.
+    /// The first name listed for a kind is its canonical upper-case token; MAGIC_ATTACT and
+    /// MAGIC_ATTACK (the v2/v1 historical spellings) read as MAGIC.
     /// </summary>
     private static readonly Dictionary<WarScriptCommandKind, string> KindToCommandName =
-        CommandNameToKind.ToDictionary(kv => kv.Value, kv => kv.Key);
+        CommandNameToKind.GroupBy(kv => kv.Value).ToDictionary(g => g.Key, g => g.First().Key);
 
     public static readonly IReadOnlyList<string> Official20261027Commands =
         new[]
@@ -464,7 +467,8 @@ public static class WarScriptDslParser
                         sb.Append('"');
                         // Backslashes are doubled before quotes are escaped, so the escapes added
                         // for quotes are not doubled again.
-                        sb.Append(val.Replace("\\", "\\\\").Replace("\"", "\\\""));
+                        sb.Append(val.Replace("\\", "\\\\").Replace("\"", "\\\"")
+                            .Replace("\n", "\\n").Replace("\r", "\\r"));
                         sb.Append('"');
                     }
                     else

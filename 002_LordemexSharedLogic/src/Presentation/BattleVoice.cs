@@ -25,10 +25,10 @@ public readonly record struct BattleVoiceEnqueueResult(
     bool Accepted,
     bool Cleared,
     int ClearedPendingCount,
-    BattleVoiceEntry? StoppedVoice,
-    BattleVoiceEntry? StartedVoice,
-    BattleVoiceEntry? QueuedVoice,
-    BattleVoiceEntry? DroppedVoice);
+    BattleVoiceEntry? StoppedVoice = null,
+    BattleVoiceEntry? StartedVoice = null,
+    BattleVoiceEntry? QueuedVoice = null,
+    BattleVoiceEntry? DroppedVoice = null);
 
 public readonly record struct BattleVoiceAdvanceResult(
     bool Changed,

@@ -110,9 +110,9 @@ public sealed class BattleVoiceQueueState
             {
                 return new BattleVoiceEnqueueResult(
                     Accepted: true,
-                    WasClear: true,
-                    ClearedPending: clearedPending,
-                    ClearedActive: clearedVoice);
+                    Cleared: true,
+                    ClearedPendingCount: clearedPending,
+                    StoppedVoice: clearedVoice);
             }
         }
 
@@ -141,15 +141,15 @@ public sealed class BattleVoiceQueueState
             Scene: scene,
             Volume: volume,
             DurationMs: durationMs,
-            DurationProvided: durationProvided,
+            HasExplicitDuration: durationProvided,
             PreemptLower: payload.PreemptLower,
             MuteActions: payload.MuteActions);
 
         if (_activeVoice is null)
         {
             StartInternal(entry);
-            // ClearedActive reports the voice the clear stopped, if there was one.
-            return new BattleVoiceEnqueueResult(true, isClear, clearedPending, clearedVoice, Started: entry);
+            // StoppedVoice reports the voice the clear stopped, if there was one.
+            return new BattleVoiceEnqueueResult(true, isClear, clearedPending, clearedVoice, StartedVoice: entry);
         }
 
         // Preemption needs a strictly higher tier (a lower number); an equal-tier cue with
@@ -160,14 +160,14 @@ public sealed class BattleVoiceQueueState
             var preemptedVoice = _activeVoice;
             TotalPreemptedCount += 1;
             StartInternal(entry);
-            // ClearedActive carries the preempted voice here, so the caller can stop its playback.
-            return new BattleVoiceEnqueueResult(true, isClear, clearedPending, preemptedVoice, Started: entry);
+            // StoppedVoice carries the preempted voice here, so the caller can stop its playback.
+            return new BattleVoiceEnqueueResult(true, isClear, clearedPending, preemptedVoice, StartedVoice: entry);
         }
 
         InsertOrdered(entry);
         BattleVoiceEntry? dropped = null;
         // Overflow drops the last entry, which is the newest cue of the lowest tier present. That
-        // can be the entry just queued, so callers should check Dropped against Queued.
+        // can be the entry just queued, so callers should check DroppedVoice against QueuedVoice.
         if (_pending.Count > _maxPendingCapacity)
         {
             var dropIndex = _pending.Count - 1;
@@ -177,11 +177,11 @@ public sealed class BattleVoiceQueueState
 
         return new BattleVoiceEnqueueResult(
             Accepted: true,
-            WasClear: isClear,
-            ClearedPending: clearedPending,
-            ClearedActive: clearedVoice,
-            Queued: entry,
-            Dropped: dropped);
+            Cleared: isClear,
+            ClearedPendingCount: clearedPending,
+            StoppedVoice: clearedVoice,
+            QueuedVoice: entry,
+            DroppedVoice: dropped);
     }
 
     public BattleVoiceAdvanceResult Advance(double deltaMs)

@@ -8,10 +8,10 @@ namespace Lordemex.SharedLogic.Presentation
         int MainEndTick,         // 主赞结束
         int PostStartTick,       // 尾韵起始
         int PostEndTick,         // 尾韵结束
-        bool IsShortAbort,       // 预备期打断短提示
-        bool ShouldTriggerMain,  // 是否应触发主赞
-        bool ShouldTriggerPost,  // 是否应触发尾韵
-        bool ShouldApplyLingYuanBadge, // 是否显示灵圆宝追加
+        bool ShortAborted,       // 预备期打断短提示
+        bool ShowPre,            // 是否呈现预备段
+        bool ShowMain,           // 是否应触发主赞
+        bool ShowPost,           // 是否应触发尾韵
         int TotalDurationTicks   // 阶段总帧长
     );
 }

@@ -10,6 +10,8 @@ namespace Lordemex.SharedLogic.Presentation
         string? AssetId = null,           // 所属图标ID（可选）
         string? TipText = null,           // 定向提示文案（可选）
         int? LingYuanDelta = null,        // 追加灵圆宝变化量（可选）
-        Pan04Point? TargetPos = null      // 定向提示目标点（可选）
+        Pan04Point? TargetPos = null,     // 定向提示目标点（可选）
+        Pan04Point? ReturnPos = null,     // 回程目标点（可选）
+        string? AfterimageAssetId = null  // 闪现残影资源ID（可选）
     );
 }

@@ -31,4 +31,19 @@ public enum Pan04BoundaryEventKind
     /// </summary>
     ActionFailShowTip = 40,
     ActionFailEnd = 41,
+
+    /// <summary>
+    /// The names the track arbitrator schedules. Each stands for the declared kind of the same
+    /// moment, so code that tests the declared name also matches these.
+    /// </summary>
+    LingBaoStart = LingBaoPreStart,
+    LingBaoAborted = LingBaoPreShortAbortEnd,
+    LingBaoClosed = LingBaoEnd,
+    JumpAttackStrike = JumpAttackImpact,
+    JumpAttackBackStart = JumpAttackReturnStart,
+    FlashAfterimage = FlashMoveTeleportToTarget,
+    FlashBackStart = FlashMoveStrikeEnd,
+    FlashEnd = FlashMoveReturnEnd,
+    ForceMoveStrike = ForceMoveArrived,
+    ForceMoveReturnStart = ForceMoveReturnedHome,
 }

@@ -419,15 +419,15 @@ namespace Lordemex.SharedLogic.Presentation
             if (IsLingBaoShortAbortOutcome(outcome))
             {
                 return new LingBaoStageBoundaries(startTick, preEnd, preEnd, preEnd, preEnd, preEnd,
-                    shortAborted: true, showPre: false, showMain: false, showPost: false,
-                    totalDurationTicks: pre);
+                    ShortAborted: true, ShowPre: false, ShowMain: false, ShowPost: false,
+                    TotalDurationTicks: pre);
             }
 
             int mainEnd = preEnd + main;
             int totalEnd = mainEnd + post;
             return new LingBaoStageBoundaries(startTick, preEnd, preEnd, mainEnd, mainEnd, totalEnd,
-                shortAborted: false, showPre: true, showMain: true, showPost: true,
-                totalDurationTicks: pre + main + post);
+                ShortAborted: false, ShowPre: true, ShowMain: true, ShowPost: true,
+                TotalDurationTicks: pre + main + post);
         }
 
         public static double SampleJumpHeight(double progress01, double curveHeight)

@@ -8,11 +8,11 @@ namespace Lordemex.SharedLogic.Presentation;
 /// <list type="bullet">
 ///   <item>入口单位留有本垛绝对基垛锚（<see cref="HomePos"/>）。</item>
 ///   <item>优先用本地位实际平台立足（<see cref="EffectiveStandingPos"/>）。</item>
-///   <item>执剑取程处于骑墙（<see cref="ActivePlanarTrack"/> == WallSkim）时，体态视觉由
+///   <item>执剑取程处于骑墙（<see cref="PlanarKind"/> == WallSkim）时，体态视觉由
 ///     <see cref="HeightOffset"/> / <see cref="Phase"/> = Skim 纯视图表达。</item>
 ///   <item>灵宝飞遁的虚无态由 <see cref="OpacityMultiplier"/>
-///     与 <see cref="HasActiveLingBao"/> 暴露，视图层据此降低透明度。</item>
-///   <item>灵宝短遁中断时 <see cref="IsLingBaoShortAborted"/> = true，
+///     与 <see cref="IsLingBaoActive"/> 暴露，视图层据此降低透明度。</item>
+///   <item>灵宝短遁中断时 <see cref="LingBaoAborted"/> = true，
 ///     视图层可呈现"短遁中断"醒目视觉。</item>
 ///   <item>徒步跨界隐身由 <see cref="IsHidden"/> 指示。</item>
 /// </list>
@@ -23,16 +23,16 @@ public readonly record struct Pan04UnitRenderState(
     int Unit,
     Pan04Point HomePos,
     Pan04Point EffectiveStandingPos,
-    Pan04Point GroundPos,
+    Pan04Point CurrentGroundPos,
     double HeightOffset,
     float OpacityMultiplier,
     bool IsHidden,
     double HorizontalOffsetX,
-    Pan04PlanarTrackKind ActivePlanarTrack,
+    Pan04PlanarTrackKind PlanarKind,
     Pan04MotionPhase Phase,
-    long ActiveTrackId,
-    bool HasActiveLingBao,
-    string? ActiveLingBaoStage,
-    bool IsLingBaoShortAborted,
-    bool HasAnyActiveState
+    long PlanarTrackId,
+    bool IsLingBaoActive,
+    string? LingBaoStage,
+    bool LingBaoAborted,
+    bool HasAnyVisualOverride
 );

@@ -14,8 +14,8 @@ public sealed record Pan09SnapshotApplyResult(
     string Diagnostic,
     bool SuppressTransientReplay,
     bool ShouldClearMissingGroups,
-    string BattleId,
+    string? BattleId,
     long? AuthoritativeActionSeq,
-    string SnapshotTiming,
-    Pan09ReconcileDiff Diff,
+    string? SnapshotTiming,
+    Pan09ReconcileDiff? Diff,
     IReadOnlyList<BattleBossPhaseSnapshotDto> LegacyBossPhases);

@@ -170,8 +170,8 @@ public sealed class Pan09SnapshotReconciler
     /// 1. 非 full：legacy partial，仅回报 boss_phases 中 <c>UnitNumber != 0</c> 的条目供调用方覆盖。
     /// 2. full 路径：在临时副本上完成全量替换与 seq 校验通过后，**才**整体提交状态，杜绝半截覆写；
     ///    任一步骤失败都不会污染 L1 状态机与 L0 合同（QC: 原子性）。
-    /// 返回值 <see cref="Pan09SnapshotApplyResult.AppliedAtomically"/> 恒等于
-    /// <c>mode == Pan09SnapshotApplyMode.Full &amp;&amp; accepted</c>；<c>legacy</c>/<c>rejected</c> 均为 <c>false</c>。
+    /// 返回值 <see cref="Pan09SnapshotApplyResult.ShouldClearMissingGroups"/> 恒等于
+    /// <c>mode == Pan09SnapshotApplyMode.FullAtomic &amp;&amp; accepted</c>；<c>legacy</c>/<c>rejected</c> 均为 <c>false</c>。
     /// </summary>
     public Pan09SnapshotApplyResult Reconcile(BattleVisualSnapshotDto? snapshot)
     {
@@ -191,7 +191,7 @@ public sealed class Pan09SnapshotReconciler
             && !string.Equals(_currentBattleId, incomingBattleId, StringComparison.Ordinal))
         {
             return Reject(
-                Pan09SnapshotRejectReason.CrossBattle,
+                Pan09SnapshotRejectReason.CrossBattleMismatch,
                 $"cross-battle snapshot rejected: current='{_currentBattleId}' incoming='{incomingBattleId}'",
                 incomingBattleId,
                 snapshot.AuthoritativeActionSeq,
@@ -220,20 +220,20 @@ public sealed class Pan09SnapshotReconciler
                 Mode: Pan09SnapshotApplyMode.LegacyPartial,
                 RejectReason: Pan09SnapshotRejectReason.None,
                 Diagnostic: $"legacy_partial boss_phases={bossLegacy.Length}",
-                UsedLegacyBossOnly: true,
-                AppliedAtomically: false,
+                SuppressTransientReplay: true,
+                ShouldClearMissingGroups: false,
                 BattleId: incomingBattleId ?? _currentBattleId,
-                ActionSeq: snapshot.AuthoritativeActionSeq,
+                AuthoritativeActionSeq: snapshot.AuthoritativeActionSeq,
                 SnapshotTiming: incomingTiming,
                 Diff: null,
-                AppliedBossPhasesForLegacy: bossLegacy);
+                LegacyBossPhases: bossLegacy);
         }
 
         // 2) full 快照字段完整性
         if (!IsValidFullSnapshot(snapshot, out var validation))
         {
             // The battle-id check has already run, so a cross-battle snapshot is reported as
-            // CrossBattle even if it is also incomplete.
+            // CrossBattleMismatch even if it is also incomplete.
             return Reject(validation, $"full snapshot rejected: {validation}", incomingBattleId, snapshot.AuthoritativeActionSeq, incomingTiming);
         }
 
@@ -246,7 +246,7 @@ public sealed class Pan09SnapshotReconciler
             if (incomingSeq < 0)
             {
                 return Reject(
-                    Pan09SnapshotRejectReason.NegativeActionSeq,
+                    Pan09SnapshotRejectReason.InvalidSequence,
                     $"negative authoritative_action_seq={incomingSeq}",
                     incomingBattleId,
                     incomingSeq,
@@ -259,7 +259,7 @@ public sealed class Pan09SnapshotReconciler
                 if (incomingSeq < lastSeq)
                 {
                     return Reject(
-                        Pan09SnapshotRejectReason.StaleActionSeq,
+                        Pan09SnapshotRejectReason.StaleSequence,
                         $"stale authoritative_action_seq={incomingSeq} < last={lastSeq}",
                         incomingBattleId,
                         incomingSeq,
@@ -276,7 +276,7 @@ public sealed class Pan09SnapshotReconciler
                     if (incomingRank < lastRank)
                     {
                         return Reject(
-                            Pan09SnapshotRejectReason.StaleActionSeq,
+                            Pan09SnapshotRejectReason.StaleSequence,
                             $"stale snapshot_timing='{incomingTiming}' (rank {incomingRank}) < last='{_lastAppliedTiming}' (rank {lastRank}) at seq={incomingSeq}",
                             incomingBattleId,
                             incomingSeq,
@@ -290,7 +290,7 @@ public sealed class Pan09SnapshotReconciler
                         // 重复应用：seq+timing 完全相同且数据相同由调用方视为幂等 noop；
                         // 这里给出 dedupe reason 让观战层记日志。
                         return Reject(
-                            Pan09SnapshotRejectReason.DuplicateSnapshot,
+                            Pan09SnapshotRejectReason.DuplicateSequence,
                             $"duplicate snapshot at battle='{incomingBattleId ?? _currentBattleId}' seq={incomingSeq} timing='{incomingTiming}'",
                             incomingBattleId,
                             incomingSeq,
@@ -384,16 +384,16 @@ public sealed class Pan09SnapshotReconciler
 
         return new Pan09SnapshotApplyResult(
             Accepted: true,
-            Mode: Pan09SnapshotApplyMode.Full,
+            Mode: Pan09SnapshotApplyMode.FullAtomic,
             RejectReason: Pan09SnapshotRejectReason.None,
             Diagnostic: $"full_atomic battle='{_currentBattleId}' seq={_lastAppliedActionSeq} timing='{_lastAppliedTiming}'",
-            UsedLegacyBossOnly: true,
-            AppliedAtomically: true,
+            SuppressTransientReplay: true,
+            ShouldClearMissingGroups: true,
             BattleId: _currentBattleId,
-            ActionSeq: _lastAppliedActionSeq,
+            AuthoritativeActionSeq: _lastAppliedActionSeq,
             SnapshotTiming: _lastAppliedTiming,
             Diff: diff,
-            AppliedBossPhasesForLegacy: Array.Empty<BattleBossPhaseSnapshotDto>());
+            LegacyBossPhases: Array.Empty<BattleBossPhaseSnapshotDto>());
     }
 
     private Pan09SnapshotApplyResult Reject(Pan09SnapshotRejectReason reason, string diagnostic, string? battleId, long? seq, string? timing)
@@ -406,13 +406,13 @@ public sealed class Pan09SnapshotReconciler
             Mode: Pan09SnapshotApplyMode.Rejected,
             RejectReason: reason,
             Diagnostic: diagnostic,
-            UsedLegacyBossOnly: true,
-            AppliedAtomically: false,
+            SuppressTransientReplay: true,
+            ShouldClearMissingGroups: false,
             BattleId: battleId,
-            ActionSeq: seq,
+            AuthoritativeActionSeq: seq,
             SnapshotTiming: timing,
             Diff: null,
-            AppliedBossPhasesForLegacy: Array.Empty<BattleBossPhaseSnapshotDto>());
+            LegacyBossPhases: Array.Empty<BattleBossPhaseSnapshotDto>());
     }
 
     private void ClearTrackedCollections()

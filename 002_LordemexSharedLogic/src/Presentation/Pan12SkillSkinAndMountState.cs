@@ -437,7 +437,7 @@ public sealed class Pan12SkillSkinAndMountState
 
     /// <summary>登记/更新单位的坐骑状态（装上或卸下）。
     /// <para><paramref name="candidateAssetAvailable"/> 由调用方在 ApplyWarRideOp 前用坐骑 sha256 查询资源索引得出：
-    /// false → 仅记忆 entry (IsMounted=false, IsFallback=true, FallbackReason="missing_mount_wdf")，
+    /// false → 仅记忆 entry (IsMounted=false, IsDegradedFallback=true, FallbackReason="missing_mount_wdf")，
     /// 不持续驱动坐骑渲染（避免每帧 fallback）。
     /// true (默认) → 正常装上。</para></summary>
     public Pan12WarRideUpdateResult ApplyWarRideOp(WarRideOpPayload payload, bool candidateAssetAvailable = true)
@@ -453,10 +453,10 @@ public sealed class Pan12SkillSkinAndMountState
 
         if (payload.Clear || action is "dismount" or "clear" or "off")
         {
-            // Dismount is reported as applied even when the unit had no ride; Removed tells the
+            // Dismount is reported as applied even when the unit had no ride; Changed tells the
             // two cases apart.
             var removed = _rides.Remove(payload.Unit);
-            return new Pan12WarRideUpdateResult(true, Removed: removed, Skipped: true, IsFallback: false, Entry: null);
+            return new Pan12WarRideUpdateResult(true, Changed: removed, RestoredToFoot: true, DegradedFallback: false, Entry: null);
         }
 
         var mountKey = (payload.MountKey ?? string.Empty).Trim();
@@ -472,11 +472,11 @@ public sealed class Pan12SkillSkinAndMountState
             var fb = new Pan12WarRideEntry(
                 payload.Unit,
                 IsMounted: false,
-                IsFallback: true,
-                FallbackToBase: true,
+                MountRequested: true,
+                IsDegradedFallback: true,
                 MountKey: mountKey,
                 RideId: payload.RideId,
-                RideDescriptor: payload.RideDesc,
+                RideDesc: payload.RideDesc,
                 OffsetY: 0f,
                 AssetId: assetId,
                 Reversible: payload.Reversible,
@@ -484,24 +484,24 @@ public sealed class Pan12SkillSkinAndMountState
             // The fallback replaces any previous ride for the unit, so a prior real mount stops
             // rendering.
             _rides[payload.Unit] = fb;
-            return new Pan12WarRideUpdateResult(true, Removed: true, Skipped: true, IsFallback: true, Entry: fb);
+            return new Pan12WarRideUpdateResult(true, Changed: true, RestoredToFoot: true, DegradedFallback: true, Entry: fb);
         }
 
         var entry = new Pan12WarRideEntry(
             payload.Unit,
             IsMounted: true,
-            IsFallback: true,
-            FallbackToBase: false,
+            MountRequested: true,
+            IsDegradedFallback: false,
             MountKey: mountKey,
             RideId: payload.RideId,
-            RideDescriptor: payload.RideDesc,
+            RideDesc: payload.RideDesc,
             OffsetY: offsetY,
             AssetId: assetId,
             Reversible: payload.Reversible,
             FallbackReason: string.Empty);
 
         _rides[payload.Unit] = entry;
-        return new Pan12WarRideUpdateResult(true, Removed: true, Skipped: false, IsFallback: false, Entry: entry);
+        return new Pan12WarRideUpdateResult(true, Changed: true, RestoredToFoot: false, DegradedFallback: false, Entry: entry);
     }
 
     /// <summary>查询单位当前是否在骑乘。</summary>
@@ -524,7 +524,7 @@ public sealed class Pan12SkillSkinAndMountState
 
     /// <summary>登记/移除头顶换肤特效。loop=false 且 durationTicks>0 时按时间推进自动过期。
     /// <para><paramref name="candidateAssetAvailable"/> 由调用方在 ApplyWarAvatarEffectOp 前用 sha256 查询
-    /// 资源索引得出：false → 移除该装备位已有的 entry 并返回 IsFallback=true。</para></summary>
+    /// 资源索引得出：false → 移除该装备位已有的 entry 并返回 DegradedAndCompleted=true。</para></summary>
     public Pan12AvatarEffectUpdateResult ApplyWarAvatarEffectOp(WarAvatarEffectOpPayload payload, bool candidateAssetAvailable = true)
     {
         if (payload == null || payload.Unit == 0)
@@ -555,7 +555,7 @@ public sealed class Pan12SkillSkinAndMountState
                 var key = new AvatarEffectKey(payload.Unit, identity);
                 if (_avatarEffects.Remove(key, out var ent)) removed.Add(ent);
             }
-            return new Pan12AvatarEffectUpdateResult(true, Removed: removed.Count > 0, Skipped: false, IsFallback: false, Entry: null,
+            return new Pan12AvatarEffectUpdateResult(true, Cleared: removed.Count > 0, ShouldMountVisual: false, DegradedAndCompleted: false, Entry: null,
                 RemovedEntries: removed.ToArray());
         }
 
@@ -567,9 +567,9 @@ public sealed class Pan12SkillSkinAndMountState
         var k2 = new AvatarEffectKey(payload.Unit, identity);
         if (!candidateAssetAvailable)
         {
-            // 候选不存在：移除已有 entry 并返回 IsFallback=true，调用方通常直接跳过渲染
+            // 候选不存在：移除已有 entry 并返回 DegradedAndCompleted=true，调用方通常直接跳过渲染
             var prior = _avatarEffects.Remove(k2, out var priorEntry) ? new[] { priorEntry } : Array.Empty<Pan12AvatarEffectEntry>();
-            return new Pan12AvatarEffectUpdateResult(true, Removed: prior.Length > 0, Skipped: false, IsFallback: true, Entry: null,
+            return new Pan12AvatarEffectUpdateResult(true, Cleared: prior.Length > 0, ShouldMountVisual: false, DegradedAndCompleted: true, Entry: null,
                 RemovedEntries: prior);
         }
 
@@ -580,7 +580,7 @@ public sealed class Pan12SkillSkinAndMountState
             : (payload.Loop ? 0 : DefaultAvatarEffectDurationSeconds);
 
         var entry = new Pan12AvatarEffectEntry(
-            RegistrationOrder: ++_avatarSeq,
+            Sequence: ++_avatarSeq,
             Unit: payload.Unit,
             EffectId: identity,
             EffectKey: string.IsNullOrEmpty(effectKey) ? identity : effectKey,
@@ -593,7 +593,7 @@ public sealed class Pan12SkillSkinAndMountState
         // Re-registering the same identity replaces the entry, resets elapsed time and takes a new
         // registration order.
         _avatarEffects[k2] = entry;
-        return new Pan12AvatarEffectUpdateResult(true, Removed: false, Skipped: true, IsFallback: false, Entry: entry,
+        return new Pan12AvatarEffectUpdateResult(true, Cleared: false, ShouldMountVisual: true, DegradedAndCompleted: false, Entry: entry,
             RemovedEntries: Array.Empty<Pan12AvatarEffectEntry>());
     }
 
@@ -675,7 +675,7 @@ public sealed class Pan12SkillSkinAndMountState
                 {
                     var duration = rem > 0 ? rem : (avLoop ? 0 : DefaultAvatarEffectDurationSeconds);
                     _avatarEffects[new AvatarEffectKey(s.UnitNumber, avId)] = new Pan12AvatarEffectEntry(
-                        RegistrationOrder: ++_avatarSeq,
+                        Sequence: ++_avatarSeq,
                         Unit: s.UnitNumber,
                         EffectId: avId,
                         EffectKey: avKey,
@@ -760,15 +760,15 @@ public sealed class Pan12SkillSkinAndMountState
         return new Pan12SkinResolutionDecision(
             Unit: unit,
             BaseMid: baseMid,
-            SetId: setId,
+            RequestedSetId: setId,
             UseSkin: false,
             FallbackReason: reason,
             BaseAssetId: baseAssetId,
-            SkinAssetId: baseAssetId,
-            RecipeId: string.Empty,
-            SoundKey: string.Empty,
+            EffectiveAssetId: baseAssetId,
+            SelectedRecipeId: string.Empty,
+            SelectedSoundKey: string.Empty,
             SelectedLayers: Array.Empty<Pan12SkillSkinLayer>(),
-            FallbackToBase: true,
+            PreserveOriginalTickTiming: true,
             Diagnostic: diagnostic);
     }
 

@@ -26,4 +26,4 @@ public readonly record struct Pan12WarRideUpdateResult(
     bool Changed,
     bool RestoredToFoot,
     bool DegradedFallback,
-    Pan12WarRideEntry Entry);
+    Pan12WarRideEntry? Entry);
