@@ -111,6 +111,20 @@ public static class MessageType
     /// <summary>开宝箱请求（点击 / F 附近最近）。</summary>
     public const string OpenChestRequest = "open_chest_request";
     public const string OpenChestResponse = "open_chest_response";
+
+    // ─── 房屋系统 ───
+    public const string EnterHouseRequest = "enter_house_request";
+    public const string EnterHouseResponse = "enter_house_response";
+    public const string LeaveHouseRequest = "leave_house_request";
+    public const string LeaveHouseResponse = "leave_house_response";
+    /// <summary>
+    /// Place, move and remove all answer with the single FurnitureOpResponse. A client telling the
+    /// replies apart has to use the payload, not the message type.
+    /// </summary>
+    public const string PlaceFurnitureRequest = "place_furniture_request";
+    public const string MoveFurnitureRequest = "move_furniture_request";
+    public const string RemoveFurnitureRequest = "remove_furniture_request";
+    public const string FurnitureOpResponse = "furniture_op_response";
     /// <summary>Admin: ResetCharacterCommand.</summary>
     public const string ResetCharacterRequest = "reset_character_request";
     public const string ResetCharacterResponse = "reset_character_response";
@@ -120,6 +134,10 @@ public static class MessageType
     /// <summary>Admin: JoinGuildCommand.</summary>
     public const string JoinGuildRequest = "join_guild_request";
     public const string JoinGuildResponse = "join_guild_response";
+    public const string LearnGuildSkillRequest = "learn_guild_skill_request";
+    public const string LearnGuildSkillResponse = "learn_guild_skill_response";
+    public const string GuildSkillSyncRequest = "guild_skill_sync_request";
+    public const string GuildSkillSyncResponse = "guild_skill_sync_response";
     /// <summary>Admin: GrantPopularityCommand.</summary>
     public const string GrantPopularityRequest = "grant_popularity_request";
     public const string GrantPopularityResponse = "grant_popularity_response";

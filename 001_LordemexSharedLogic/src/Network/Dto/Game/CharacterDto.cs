@@ -119,12 +119,6 @@ public class SwitchLeaderRequestDto
     [JsonPropertyName("character_id")] public long CharacterId { get; set; }
 }
 
-public class SwapPartyMembersRequestDto
-{
-    [JsonPropertyName("character_id_a")] public long CharacterIdA { get; set; }
-    [JsonPropertyName("character_id_b")] public long CharacterIdB { get; set; }
-}
-
 public class GetCharacterFullRequestDto
 {
     [JsonPropertyName("character_id")] public long CharacterId { get; set; }

@@ -99,7 +99,7 @@ public sealed class AchievementDebugResponseDto
 /// Pre: request body 只发 <c>{ "ids": [] }</c> (空数组 = 全收) 或 <c>{ "ids": ["001_B0", ...] }</c> (客户端预过滤过的子集)。
 /// </summary>
 [Serializable]
-public sealed class AchievementClaimAllRequestDto
+public sealed partial class AchievementClaimAllRequestDto
 {
     /// <summary>
     /// 空数组 = 收所有已完成未领取; 非空 = 只收这些 id (客户端预过滤后的子集)。

@@ -200,8 +200,7 @@ public sealed class AchievementClaimMilestoneRequestDto
 }
 
 /// <summary>ACHIEVEMENT_CLAIM_ALL。</summary>
-[Serializable]
-public sealed class AchievementClaimAllRequestDto
+public sealed partial class AchievementClaimAllRequestDto
 {
     [JsonPropertyName("character_id")]
     public int CharacterId { get; set; }

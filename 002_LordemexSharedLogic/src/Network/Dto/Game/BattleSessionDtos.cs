@@ -6,7 +6,6 @@ using Lordemex.SharedLogic.BattleProcess.Status;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Lordemex.SharedLogic.BattleProcess.Script;
-using Lordemex.SharedLogic.BattleProcess.Timing;
 
 namespace Lordemex.SharedLogic.Network.Dto.Game
 {

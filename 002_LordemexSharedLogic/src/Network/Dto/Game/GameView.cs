@@ -1,5 +1,3 @@
-using Lordemex.SharedLogic.Authority.Gameplay.Interfaces;
-using Lordemex.SharedLogic.Authority.Gameplay.Models;
 
 namespace Lordemex.SharedLogic.Network.Dto.Game;
 

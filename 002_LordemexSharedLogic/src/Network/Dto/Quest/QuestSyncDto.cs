@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
-using Lordemex.SharedLogic.Network.Views.Quest;
 
 namespace Lordemex.SharedLogic.Network.Dto.Quest;
 
