@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
+using Lordemex.SharedLogic.JsonProcess;
 
 namespace Lordemex.SharedLogic.EconomyProcess;
 

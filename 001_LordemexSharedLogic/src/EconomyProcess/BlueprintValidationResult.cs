@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using Lordemex.SharedLogic.JsonProcess;
 
 namespace Lordemex.SharedLogic.EconomyProcess;
 

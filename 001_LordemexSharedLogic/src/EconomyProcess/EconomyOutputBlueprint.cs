@@ -110,18 +110,18 @@ public static class EconomyBlueprintValidator
                 "经济产出蓝图文档不能为空。",
                 "document"));
             return new BlueprintValidationReport(
-                Passed: false,
-                MaxErrPct: 0.0,
-                GpCount: 0,
-                CombatCount: 0,
-                GatesCount: 0,
-                WheelCount: 0,
-                UniversalWheelProbSum: 0.0,
+                IsHealthy: false,
+                MaxErrorPct: 0.0,
+                GameplayCount: 0,
+                CombatGameplayCount: 0,
+                GateCount: 0,
+                UniversalWheelCount: 0,
+                UniversalWheelProbSumPct: 0.0,
                 UniversalWheelValueSum: 0.0,
-                MapCount: 0,
-                LowDiffExclusiveCount: 0,
+                MapChainCount: 0,
+                LowDifficultyExclusiveCount: 0,
                 Errors: errors,
-                ValidatedAtUtc: DateTimeOffset.UtcNow);
+                CheckedAtUtc: DateTimeOffset.UtcNow);
         }
 
         // Missing collections count as empty, so each later count check reports the gap instead of
@@ -155,18 +155,18 @@ public static class EconomyBlueprintValidator
         // Rounding to 6 places affects only the reported figures. All pass or fail decisions used
         // the unrounded values.
         return new BlueprintValidationReport(
-            Passed: passed,
-            MaxErrPct: Math.Round(maxErrPct, 6),
-            GpCount: gps.Count,
-            CombatCount: combatCount,
-            GatesCount: gates.Count,
-            WheelCount: universalWheel.Count,
-            UniversalWheelProbSum: Math.Round(universalWheelStats.ProbSum, 6),
+            IsHealthy: passed,
+            MaxErrorPct: Math.Round(maxErrPct, 6),
+            GameplayCount: gps.Count,
+            CombatGameplayCount: combatCount,
+            GateCount: gates.Count,
+            UniversalWheelCount: universalWheel.Count,
+            UniversalWheelProbSumPct: Math.Round(universalWheelStats.ProbSum, 6),
             UniversalWheelValueSum: Math.Round(universalWheelStats.ValueSum, 6),
-            MapCount: mapChain.Count,
-            LowDiffExclusiveCount: lowDiffExclusiveCount,
+            MapChainCount: mapChain.Count,
+            LowDifficultyExclusiveCount: lowDiffExclusiveCount,
             Errors: errors,
-            ValidatedAtUtc: DateTimeOffset.UtcNow);
+            CheckedAtUtc: DateTimeOffset.UtcNow);
     }
 
     private static void ValidateGameplays(

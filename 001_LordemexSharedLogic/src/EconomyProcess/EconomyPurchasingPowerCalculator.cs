@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Lordemex.SharedLogic.ConfigRelease;
+using Lordemex.SharedLogic.MarketSinkProcess;
 
 namespace Lordemex.SharedLogic.EconomyProcess;
 
@@ -144,18 +145,16 @@ public static class EconomyPurchasingPowerCalculator
             if (string.IsNullOrEmpty(p) || !File.Exists(p))
                 return DefaultAvgLv1GemPriceSilver;
 
-            using var doc = JsonDocument.Parse(File.ReadAllText(p));
-            if (!doc.RootElement.TryGetProperty("gems", out var g) || g.ValueKind != JsonValueKind.Array)
-                return DefaultAvgLv1GemPriceSilver;
-
+            // The file is the market_sinks gem document; its level-1 gem prices are the dynamic
+            // ceiling shop goods.
+            var doc = JsonSerializer.Deserialize<GemAndCeilingShopDocument>(File.ReadAllText(p), GemDocJsonOpts);
             var xs = new List<double>();
-            foreach (var gem in g.EnumerateArray())
+            foreach (var good in doc?.DynamicCeilingShop?.Goods ?? [])
             {
-                // Entries without a positive numeric floorPrice are skipped and do not lower the
-                // average.
-                if (gem.TryGetProperty("floorPrice", out var fp) && fp.ValueKind == JsonValueKind.Number
-                    && fp.TryGetDouble(out var d) && d > 0)
-                    xs.Add(d);
+                // Non-gem goods, other gem levels and entries without a positive FloorPrice are
+                // skipped and do not lower the average.
+                if (good != null && good.IsGem && good.GemLevel == 1 && good.FloorPrice > 0)
+                    xs.Add(good.FloorPrice);
             }
 
             return xs.Count > 0 ? xs.Average() : DefaultAvgLv1GemPriceSilver;
@@ -168,7 +167,9 @@ public static class EconomyPurchasingPowerCalculator
         }
     }
 
-    // 坊市宝石表中各宝石 floorPrice 的均值，读取失败则 DefaultAvgLv1GemPriceSilver
+    private static readonly JsonSerializerOptions GemDocJsonOpts = new() { PropertyNameCaseInsensitive = true };
+
+    // 坊市宝石表中各 1 级宝石 FloorPrice 的均值，读取失败则 DefaultAvgLv1GemPriceSilver
     private static readonly Lazy<double> CachedAvgLv1GemPrice = new(LoadAvgLv1GemPriceFromDiskOrDefault, true);
 
     private static string BuildMultilineSummaryZh(

@@ -284,18 +284,18 @@ public static class EconomySankeyAggregator
             UnitZh: descriptor.UnitZh,
             DataSourceMode: dataSourceMode,
             MatchedRecordCount: matchedCount,
-            TotalFaucetAmount: totalFaucet,
-            TotalSinkAmount: totalSink,
-            PoolNetDelta: poolDelta,
-            SinkRetentionRatioPct: retentionPct,
-            SinkRatioOk: sinkRatioOk,
-            AlertThresholdPct: threshold,
+            TotalFaucetInflow: totalFaucet,
+            TotalSinkOutflow: totalSink,
+            NetRetention: poolDelta,
+            DrainRatePct: retentionPct,
+            IsLedgerBalancedPennyExact: sinkRatioOk,
+            DeviationAlertThresholdPct: threshold,
             AlertCount: alertCount,
             FaucetNodes: faucetNodes,
             SinkNodes: sinkNodes,
             Links: links,
-            RadarItems: radarItems,
-            CreatedAtUtc: DateTimeOffset.UtcNow);
+            DeviationRadar: radarItems,
+            GeneratedAtUtc: DateTimeOffset.UtcNow);
 
         return report;
     }
@@ -442,13 +442,16 @@ public static class EconomySankeyAggregator
             // without this a small flow would vanish from the report under the casual profile.
             if (scaled == 0) scaled = delta > 0 ? 1 : -1;
 
+            // 虚拟池账户按资源累计余额
+            var balanceAfter = ctx.Balances.GetValueOrDefault(resKey) + scaled;
+            ctx.Balances[resKey] = balanceAfter;
             ctx.Records.Add(new EconomyLedgerRecordInput(
-                TransactionId: $"sim500h_{ctx.Seq++:D4}",
-                PlayerId: 10001, // 500h 沙盘使用虚拟池账户（实际聚合走全服视角）
+                LedgerEntryId: $"sim500h_{ctx.Seq++:D4}",
+                AccountId: 10001, // 500h 沙盘使用虚拟池账户（实际聚合走全服视角）
                 ResourceKey: resKey,
                 DeltaAmount: scaled,
-                TaxAmount: Math.Max(0, scaled), // 税额 = 正向产出额
-                Tier: EconomyPoolTier.Pool1_CoreGrowthBound,
+                BalanceAfter: balanceAfter,
+                PoolTier: EconomyPoolTier.Pool1_CoreGrowthBound,
                 SystemDomain: domain,
                 SourceId: sourceId,
                 StageId: stageId,
@@ -850,5 +853,6 @@ public static class EconomySankeyAggregator
         /// Starts at 1, so the first simulated transaction is sim500h_0001.
         /// </summary>
         public int Seq { get; set; } = 1;
+        public Dictionary<string, long> Balances { get; } = new(StringComparer.Ordinal);
     }
 }

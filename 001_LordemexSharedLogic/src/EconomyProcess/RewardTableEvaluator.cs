@@ -196,8 +196,7 @@ public static class RewardTableEvaluator
         var finalDelta = new EconomyResourceDelta(
             currencyDeltas.Count > 0 ? currencyDeltas : null,
             itemDeltas.Count > 0 ? itemDeltas : null,
-            petDeltas.Count > 0 ? petDeltas : null,
-            fuelDeltas: null);
+            petDeltas.Count > 0 ? petDeltas : null);
 
         return new RewardEvaluationResult(
             table.TableId,
@@ -294,8 +293,7 @@ public static class RewardTableEvaluator
         var delta = new EconomyResourceDelta(
             resourceDeltas.Count > 0 ? resourceDeltas : null,
             itemDeltas.Count > 0 ? itemDeltas : null,
-            petDeltas.Count > 0 ? petDeltas : null,
-            fuelDeltas: null);
+            petDeltas.Count > 0 ? petDeltas : null);
 
         return new Wheel16DrawOutcome(wheel.WheelId, winningSlot.SlotIndex, winningSlot, delta);
     }
@@ -389,31 +387,35 @@ public static class RewardTableEvaluator
                 extraMeta = new Dictionary<string, string>(spec.ExtraMeta, StringComparer.Ordinal);
             }
 
+            // The item delta has no quality field, so an identified quality travels in the
+            // instance meta under MetaEquipmentQuality.
+            if (resolvedEquipQuality != null)
+            {
+                extraMeta ??= new Dictionary<string, string>(StringComparer.Ordinal);
+                extraMeta[MetaEquipmentQuality] = resolvedEquipQuality;
+            }
+
             // Amounts below 1 become 1 and a missing template becomes 0; the int cast assumes
             // amounts fit in an int.
             itemDeltas.Add(new EconomyItemDelta(
-                TemplateId: itemTemplateId ?? 0,
-                Amount: (int)Math.Max(1, amount),
-                Tier: poolTier,
+                ItemTemplateId: itemTemplateId ?? 0,
+                DeltaCount: (int)Math.Max(1, amount),
+                PoolTier: poolTier,
                 IsBound: isBound,
-                ItemNameOverride: null,
                 UnidentifiedLuckTier: spec?.UnidentifiedLuckTier,
                 GemLevel: resolvedGemLevel,
-                EquipmentQuality: resolvedEquipQuality,
-                ExtraMeta: extraMeta));
+                InstanceMeta: extraMeta));
         }
         else if (string.Equals(resourceKey, "pet", StringComparison.OrdinalIgnoreCase))
         {
             petDeltas.Add(new EconomyPetDelta(
                 PetTemplateId: spec?.PetTemplateId ?? itemTemplateId ?? 1,
-                Amount: (int)Math.Max(1, amount),
-                Faith: 0,
-                IsMutant: string.Equals(spec?.PetKind, "变异", StringComparison.Ordinal),
+                DeltaCount: (int)Math.Max(1, amount),
+                InitialLevel: 0,
+                IsVariant: string.Equals(spec?.PetKind, "变异", StringComparison.Ordinal),
                 IsBaby: spec?.PetIsBaby ?? true,
-                Tier: poolTier,
-                IsBound: isBound,
-                SpeciesOverride: spec?.PetModel,
-                GeneticTraits: null));
+                PoolTier: poolTier,
+                IsBound: isBound));
         }
         else
         {

@@ -123,19 +123,19 @@ public static class CookingAndRepairRules
         }
 
         return new CookingBatchEvaluationResult(
-            NormalizedActionCount: normalizedActions,
-            TotalDrawCount: totalDraws,
-            VitalityConsumed: vitalityConsumed,
+            ActionCount: normalizedActions,
+            TotalDraws: totalDraws,
+            TotalVitalityCost: vitalityConsumed,
             ReserveSoupHitCount: hpCount,
             GlobalBuffHitCount: buffCount,
             ScrapDishHitCount: scrapCount,
-            TotalHpBonusGranted: totalHp,
-            TotalMpBonusGranted: totalMp,
-            ScrapDishItemGranted: scrapCount,
+            TotalReserveHpAdded: totalHp,
+            TotalReserveMpAdded: totalMp,
+            TotalScrapDishItemsGranted: scrapCount,
             ScrapDishItemTemplateId: cfg.ScrapDishItemTemplateId,
-            BuffIdGranted: expectedBuffId,
-            BuffNameGranted: expectedBuffName,
-            DrawOutcomes: outcomes);
+            LatestBuffId: expectedBuffId,
+            LatestBuffNameZh: expectedBuffName,
+            Draws: outcomes);
     }
 
     // -------------------------------------------------------------------------
@@ -194,18 +194,18 @@ public static class CookingAndRepairRules
         if (durabilityMax <= 0)
         {
             return new EquipmentRepairOutcome(
-                WasAttempted: false,
-                IsSuccess: false,
+                IsAllowed: false,
+                RepairSucceeded: false,
                 Tier: tier,
-                OriginalDurability: currentDurability,
+                PreviousDurability: currentDurability,
                 NewDurability: currentDurability,
-                NewMaxDurability: durabilityMax,
-                OriginalFailCount: currentFailCount,
+                DurabilityMax: durabilityMax,
+                PreviousFailCount: currentFailCount,
                 NewFailCount: currentFailCount,
-                IsNormalRepairLocked: IsNormalRepairLocked(currentFailCount, maxFailures),
-                SilverSunk: 0,
-                XianyuSunk: 0,
-                PearlSunk: 0,
+                IsNormalRepairLockedAfter: IsNormalRepairLocked(currentFailCount, maxFailures),
+                SilverCost: 0,
+                XianyuCost: 0,
+                ConsumedPearlCount: 0,
                 PearlTemplateId: null,
                 ErrorCode: "MK_REPAIR_INVALID_EQUIP",
                 ErrorMessage: "目标物品无有效耐久度上限，无法修理。");
@@ -215,18 +215,18 @@ public static class CookingAndRepairRules
         if (isAlreadyFull)
         {
             return new EquipmentRepairOutcome(
-                WasAttempted: false,
-                IsSuccess: false,
+                IsAllowed: false,
+                RepairSucceeded: false,
                 Tier: tier,
-                OriginalDurability: currentDurability,
+                PreviousDurability: currentDurability,
                 NewDurability: currentDurability,
-                NewMaxDurability: durabilityMax,
-                OriginalFailCount: currentFailCount,
+                DurabilityMax: durabilityMax,
+                PreviousFailCount: currentFailCount,
                 NewFailCount: currentFailCount,
-                IsNormalRepairLocked: IsNormalRepairLocked(currentFailCount, maxFailures),
-                SilverSunk: 0,
-                XianyuSunk: 0,
-                PearlSunk: 0,
+                IsNormalRepairLockedAfter: IsNormalRepairLocked(currentFailCount, maxFailures),
+                SilverCost: 0,
+                XianyuCost: 0,
+                ConsumedPearlCount: 0,
                 PearlTemplateId: null,
                 ErrorCode: "MK_REPAIR_ALREADY_FULL",
                 ErrorMessage: "装备耐久度已满，无需修理。");
@@ -239,18 +239,18 @@ public static class CookingAndRepairRules
                 if (IsNormalRepairLocked(currentFailCount, maxFailures))
                 {
                     return new EquipmentRepairOutcome(
-                        WasAttempted: false,
-                        IsSuccess: false,
+                        IsAllowed: false,
+                        RepairSucceeded: false,
                         Tier: tier,
-                        OriginalDurability: currentDurability,
+                        PreviousDurability: currentDurability,
                         NewDurability: currentDurability,
-                        NewMaxDurability: durabilityMax,
-                        OriginalFailCount: currentFailCount,
+                        DurabilityMax: durabilityMax,
+                        PreviousFailCount: currentFailCount,
                         NewFailCount: currentFailCount,
-                        IsNormalRepairLocked: true,
-                        SilverSunk: 0,
-                        XianyuSunk: 0,
-                        PearlSunk: 0,
+                        IsNormalRepairLockedAfter: true,
+                        SilverCost: 0,
+                        XianyuCost: 0,
+                        ConsumedPearlCount: 0,
                         PearlTemplateId: null,
                         ErrorCode: "MK_REPAIR_NORMAL_LOCKED",
                         ErrorMessage: $"该装备普通修理已累计失败 {currentFailCount} 次（达上限 {maxFailures} 次），普通修理已永久锁定，请使用珍珠无损特修或仙玉快捷修理！");
@@ -274,18 +274,18 @@ public static class CookingAndRepairRules
                 var willLock = IsNormalRepairLocked(newFailCount, maxFailures);
 
                 return new EquipmentRepairOutcome(
-                    WasAttempted: true,
-                    IsSuccess: success,
+                    IsAllowed: true,
+                    RepairSucceeded: success,
                     Tier: tier,
-                    OriginalDurability: currentDurability,
+                    PreviousDurability: currentDurability,
                     NewDurability: newDurability,
-                    NewMaxDurability: durabilityMax,
-                    OriginalFailCount: currentFailCount,
+                    DurabilityMax: durabilityMax,
+                    PreviousFailCount: currentFailCount,
                     NewFailCount: newFailCount,
-                    IsNormalRepairLocked: willLock,
-                    SilverSunk: cost,
-                    XianyuSunk: 0,
-                    PearlSunk: 0,
+                    IsNormalRepairLockedAfter: willLock,
+                    SilverCost: cost,
+                    XianyuCost: 0,
+                    ConsumedPearlCount: 0,
                     PearlTemplateId: null);
 
             case EquipmentRepairTier.PearlSpecial:
@@ -294,18 +294,18 @@ public static class CookingAndRepairRules
                 if (providedPearlLevel is null || providedPearlLevel.Value < equipLevel)
                 {
                     return new EquipmentRepairOutcome(
-                        WasAttempted: false,
-                        IsSuccess: false,
+                        IsAllowed: false,
+                        RepairSucceeded: false,
                         Tier: tier,
-                        OriginalDurability: currentDurability,
+                        PreviousDurability: currentDurability,
                         NewDurability: currentDurability,
-                        NewMaxDurability: durabilityMax,
-                        OriginalFailCount: currentFailCount,
+                        DurabilityMax: durabilityMax,
+                        PreviousFailCount: currentFailCount,
                         NewFailCount: currentFailCount,
-                        IsNormalRepairLocked: IsNormalRepairLocked(currentFailCount, maxFailures),
-                        SilverSunk: 0,
-                        XianyuSunk: 0,
-                        PearlSunk: 0,
+                        IsNormalRepairLockedAfter: IsNormalRepairLocked(currentFailCount, maxFailures),
+                        SilverCost: 0,
+                        XianyuCost: 0,
+                        ConsumedPearlCount: 0,
                         PearlTemplateId: cfg.PearlItemTemplateId,
                         ErrorCode: "MK_REPAIR_PEARL_LEVEL_TOO_LOW",
                         ErrorMessage: $"珍珠等级不足（装备等级 {equipLevel}，提供的珍珠等级 {providedPearlLevel?.ToString() ?? "无"}），拒绝特修且不消耗珍珠。");
@@ -313,18 +313,18 @@ public static class CookingAndRepairRules
 
                 // Pearl repair always succeeds and leaves the normal-repair fail count untouched.
                 return new EquipmentRepairOutcome(
-                    WasAttempted: true,
-                    IsSuccess: true,
+                    IsAllowed: true,
+                    RepairSucceeded: true,
                     Tier: tier,
-                    OriginalDurability: currentDurability,
+                    PreviousDurability: currentDurability,
                     NewDurability: durabilityMax,
-                    NewMaxDurability: durabilityMax,
-                    OriginalFailCount: currentFailCount,
+                    DurabilityMax: durabilityMax,
+                    PreviousFailCount: currentFailCount,
                     NewFailCount: currentFailCount,
-                    IsNormalRepairLocked: IsNormalRepairLocked(currentFailCount, maxFailures),
-                    SilverSunk: 0,
-                    XianyuSunk: 0,
-                    PearlSunk: 1,
+                    IsNormalRepairLockedAfter: IsNormalRepairLocked(currentFailCount, maxFailures),
+                    SilverCost: 0,
+                    XianyuCost: 0,
+                    ConsumedPearlCount: 1,
                     PearlTemplateId: cfg.PearlItemTemplateId);
 
             case EquipmentRepairTier.XianyuExpress:
@@ -332,18 +332,18 @@ public static class CookingAndRepairRules
                 // Express repair always succeeds regardless of the lock, which it neither clears
                 // nor changes.
                 return new EquipmentRepairOutcome(
-                    WasAttempted: true,
-                    IsSuccess: true,
+                    IsAllowed: true,
+                    RepairSucceeded: true,
                     Tier: tier,
-                    OriginalDurability: currentDurability,
+                    PreviousDurability: currentDurability,
                     NewDurability: durabilityMax,
-                    NewMaxDurability: durabilityMax,
-                    OriginalFailCount: currentFailCount,
+                    DurabilityMax: durabilityMax,
+                    PreviousFailCount: currentFailCount,
                     NewFailCount: currentFailCount,
-                    IsNormalRepairLocked: IsNormalRepairLocked(currentFailCount, maxFailures),
-                    SilverSunk: 0,
-                    XianyuSunk: xyCost,
-                    PearlSunk: 0,
+                    IsNormalRepairLockedAfter: IsNormalRepairLocked(currentFailCount, maxFailures),
+                    SilverCost: 0,
+                    XianyuCost: xyCost,
+                    ConsumedPearlCount: 0,
                     PearlTemplateId: null);
 
             default:

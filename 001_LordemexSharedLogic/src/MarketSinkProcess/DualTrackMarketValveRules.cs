@@ -39,19 +39,19 @@ public static class DualTrackMarketValveRules
             // The currency, baseline and corridor are resolved before any check, so every result,
             // even a rejection, carries them for display and logging.
             return new MarketListingAdmissionResult(
-                Accepted: false,
+                IsAllowed: false,
                 PoolTier: input.PoolTier,
                 ServerLockedCurrency: serverLockedCurrency,
                 UnitPrice: input.UnitPrice,
                 Quantity: input.Quantity,
-                ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                CorridorMinPrice: corridor.Item1,
-                CorridorMaxPrice: corridor.Item2,
-                UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota,
-                RejectCode: "MK_VALVE_INVALID_QUANTITY_OR_PRICE",
-                RejectionReason: "上架商品数量与单价必须大于 0。");
+                ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                CorridorMinUnitPrice: corridor.Item1,
+                CorridorMaxUnitPrice: corridor.Item2,
+                SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                WeeklyQuotaCap: v2.WeeklyConsumableListingQuota,
+                ErrorCode: "MK_VALVE_INVALID_QUANTITY_OR_PRICE",
+                ErrorMessage: "上架商品数量与单价必须大于 0。");
         }
 
         // 1. 池1/池2 绑定拦截（第 19 链 · 阀门1）
@@ -63,19 +63,19 @@ public static class DualTrackMarketValveRules
             // Pool1 and Pool2 are blocked by tier alone, before the per-item flags, and only while
             // the config switch is on.
             return new MarketListingAdmissionResult(
-                Accepted: false,
+                IsAllowed: false,
                 PoolTier: input.PoolTier,
                 ServerLockedCurrency: serverLockedCurrency,
                 UnitPrice: input.UnitPrice,
                 Quantity: input.Quantity,
-                ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                CorridorMinPrice: corridor.Item1,
-                CorridorMaxPrice: corridor.Item2,
-                UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota,
-                RejectCode: "MK_VALVE1_POOL1_OR_POOL2_FORBIDDEN",
-                RejectionReason: $"阀门1拦截：所属资源池【{input.PoolTier}】（基础成长或毕业神装/多技能宠/神兽）出炉强制绑定，严禁上架交易行！");
+                ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                CorridorMinUnitPrice: corridor.Item1,
+                CorridorMaxUnitPrice: corridor.Item2,
+                SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                WeeklyQuotaCap: v2.WeeklyConsumableListingQuota,
+                ErrorCode: "MK_VALVE1_POOL1_OR_POOL2_FORBIDDEN",
+                ErrorMessage: $"阀门1拦截：所属资源池【{input.PoolTier}】（基础成长或毕业神装/多技能宠/神兽）出炉强制绑定，严禁上架交易行！");
         }
 
         // 阀门1禁令：任何带绑定(Bound=true) 或带无法回炉(NoRecycle=true)的物品/召唤兽/宝石，
@@ -85,19 +85,19 @@ public static class DualTrackMarketValveRules
             // This check ignores the config switch and runs for every tier, so an item flagged
             // Bound or NoRecycle is never accepted.
             return new MarketListingAdmissionResult(
-                Accepted: false,
+                IsAllowed: false,
                 PoolTier: input.PoolTier,
                 ServerLockedCurrency: serverLockedCurrency,
                 UnitPrice: input.UnitPrice,
                 Quantity: input.Quantity,
-                ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                CorridorMinPrice: corridor.Item1,
-                CorridorMaxPrice: corridor.Item2,
-                UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota,
-                RejectCode: "MK_VALVE1_ALREADY_BOUND_OR_NORECYCLE",
-                RejectionReason: "阀门1拦截：已绑定 (Bound=true) 或带有购入禁回炉标记 (NoRecycle=true) 的物品/召唤兽严禁再次上架交易！");
+                ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                CorridorMinUnitPrice: corridor.Item1,
+                CorridorMaxUnitPrice: corridor.Item2,
+                SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                WeeklyQuotaCap: v2.WeeklyConsumableListingQuota,
+                ErrorCode: "MK_VALVE1_ALREADY_BOUND_OR_NORECYCLE",
+                ErrorMessage: "阀门1拦截：已绑定 (Bound=true) 或带有购入禁回炉标记 (NoRecycle=true) 的物品/召唤兽严禁再次上架交易！");
         }
 
         // 2. 第三池半成品上架上限拦截（召唤兽技能数、装备等级、词条数与毕业特效）
@@ -109,19 +109,19 @@ public static class DualTrackMarketValveRules
                 if (v1.ForbidShenShouAndAdvancedPet && (input.IsShenShou || input.IsAdvancedPet))
                 {
                     return new MarketListingAdmissionResult(
-                        Accepted: false,
+                        IsAllowed: false,
                         PoolTier: input.PoolTier,
                         ServerLockedCurrency: serverLockedCurrency,
                         UnitPrice: input.UnitPrice,
                         Quantity: input.Quantity,
-                        ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                        CorridorMinPrice: corridor.Item1,
-                        CorridorMaxPrice: corridor.Item2,
-                        UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                        UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                        WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota,
-                        RejectCode: "MK_VALVE1_SHENSHOU_OR_ADVANCED_PET_FORBIDDEN",
-                        RejectionReason: "阀门1拦截：神兽或已进阶召唤兽属于终局池2资产，严禁作为半成品上架！");
+                        ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                        CorridorMinUnitPrice: corridor.Item1,
+                        CorridorMaxUnitPrice: corridor.Item2,
+                        SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                        SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                        WeeklyQuotaCap: v2.WeeklyConsumableListingQuota,
+                        ErrorCode: "MK_VALVE1_SHENSHOU_OR_ADVANCED_PET_FORBIDDEN",
+                        ErrorMessage: "阀门1拦截：神兽或已进阶召唤兽属于终局池2资产，严禁作为半成品上架！");
                 }
 
                 // Pet and equipment ceilings are strict greater-than checks, so a value equal to
@@ -129,19 +129,19 @@ public static class DualTrackMarketValveRules
                 if (input.PetSkillCount > v1.Pool3MaxPetSkillCount)
                 {
                     return new MarketListingAdmissionResult(
-                        Accepted: false,
+                        IsAllowed: false,
                         PoolTier: input.PoolTier,
                         ServerLockedCurrency: serverLockedCurrency,
                         UnitPrice: input.UnitPrice,
                         Quantity: input.Quantity,
-                        ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                        CorridorMinPrice: corridor.Item1,
-                        CorridorMaxPrice: corridor.Item2,
-                        UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                        UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                        WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota,
-                        RejectCode: "MK_VALVE1_POOL3_PET_SKILL_EXCEEDS_CEILING",
-                        RejectionReason: $"阀门1拦截：半成品召唤兽最多允许 {v1.Pool3MaxPetSkillCount} 个技能（当前 {input.PetSkillCount} 技能已达毕业宠线，强制禁售）！");
+                        ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                        CorridorMinUnitPrice: corridor.Item1,
+                        CorridorMaxUnitPrice: corridor.Item2,
+                        SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                        SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                        WeeklyQuotaCap: v2.WeeklyConsumableListingQuota,
+                        ErrorCode: "MK_VALVE1_POOL3_PET_SKILL_EXCEEDS_CEILING",
+                        ErrorMessage: $"阀门1拦截：半成品召唤兽最多允许 {v1.Pool3MaxPetSkillCount} 个技能（当前 {input.PetSkillCount} 技能已达毕业宠线，强制禁售）！");
                 }
             }
             // B. 基础装备拦截
@@ -150,37 +150,37 @@ public static class DualTrackMarketValveRules
                 if (input.EquipLevel > v1.Pool3MaxEquipLevel)
                 {
                     return new MarketListingAdmissionResult(
-                        Accepted: false,
+                        IsAllowed: false,
                         PoolTier: input.PoolTier,
                         ServerLockedCurrency: serverLockedCurrency,
                         UnitPrice: input.UnitPrice,
                         Quantity: input.Quantity,
-                        ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                        CorridorMinPrice: corridor.Item1,
-                        CorridorMaxPrice: corridor.Item2,
-                        UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                        UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                        WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota,
-                        RejectCode: "MK_VALVE1_POOL3_EQUIP_LEVEL_EXCEEDS_CEILING",
-                        RejectionReason: $"阀门1拦截：半成品装备最高允许 {v1.Pool3MaxEquipLevel} 级流通（当前 {input.EquipLevel} 级属终局神装池，强制禁售）！");
+                        ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                        CorridorMinUnitPrice: corridor.Item1,
+                        CorridorMaxUnitPrice: corridor.Item2,
+                        SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                        SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                        WeeklyQuotaCap: v2.WeeklyConsumableListingQuota,
+                        ErrorCode: "MK_VALVE1_POOL3_EQUIP_LEVEL_EXCEEDS_CEILING",
+                        ErrorMessage: $"阀门1拦截：半成品装备最高允许 {v1.Pool3MaxEquipLevel} 级流通（当前 {input.EquipLevel} 级属终局神装池，强制禁售）！");
                 }
 
                 if (input.AffixCount > v1.Pool3MaxAffixCount)
                 {
                     return new MarketListingAdmissionResult(
-                        Accepted: false,
+                        IsAllowed: false,
                         PoolTier: input.PoolTier,
                         ServerLockedCurrency: serverLockedCurrency,
                         UnitPrice: input.UnitPrice,
                         Quantity: input.Quantity,
-                        ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                        CorridorMinPrice: corridor.Item1,
-                        CorridorMaxPrice: corridor.Item2,
-                        UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                        UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                        WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota,
-                        RejectCode: "MK_VALVE1_POOL3_AFFIX_EXCEEDS_CEILING",
-                        RejectionReason: $"阀门1拦截：半成品装备最多允许 {v1.Pool3MaxAffixCount} 条附加词条（当前 {input.AffixCount} 条已超毕业门槛，强制禁售）！");
+                        ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                        CorridorMinUnitPrice: corridor.Item1,
+                        CorridorMaxUnitPrice: corridor.Item2,
+                        SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                        SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                        WeeklyQuotaCap: v2.WeeklyConsumableListingQuota,
+                        ErrorCode: "MK_VALVE1_POOL3_AFFIX_EXCEEDS_CEILING",
+                        ErrorMessage: $"阀门1拦截：半成品装备最多允许 {v1.Pool3MaxAffixCount} 条附加词条（当前 {input.AffixCount} 条已超毕业门槛，强制禁售）！");
                 }
 
                 // 无级别限制等毕业逆天特效硬禁售拦截
@@ -193,19 +193,19 @@ public static class DualTrackMarketValveRules
                     if (hasForbiddenEndgameEffect)
                     {
                         return new MarketListingAdmissionResult(
-                            Accepted: false,
+                            IsAllowed: false,
                             PoolTier: input.PoolTier,
                             ServerLockedCurrency: serverLockedCurrency,
                             UnitPrice: input.UnitPrice,
                             Quantity: input.Quantity,
-                            ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                            CorridorMinPrice: corridor.Item1,
-                            CorridorMaxPrice: corridor.Item2,
-                            UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                            UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                            WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota,
-                            RejectCode: "MK_VALVE1_POOL3_FORBIDDEN_ENDGAME_EFFECT",
-                            RejectionReason: "阀门1拦截：携带【无级别限制】等逆天毕业特效的装备属于池2终局神装，严禁上架交易行！");
+                            ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                            CorridorMinUnitPrice: corridor.Item1,
+                            CorridorMaxUnitPrice: corridor.Item2,
+                            SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                            SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                            WeeklyQuotaCap: v2.WeeklyConsumableListingQuota,
+                            ErrorCode: "MK_VALVE1_POOL3_FORBIDDEN_ENDGAME_EFFECT",
+                            ErrorMessage: "阀门1拦截：携带【无级别限制】等逆天毕业特效的装备属于池2终局神装，严禁上架交易行！");
                     }
                 }
             }
@@ -222,19 +222,19 @@ public static class DualTrackMarketValveRules
             if (!string.Equals(requestedCurrency, serverLockedCurrency, StringComparison.OrdinalIgnoreCase))
             {
                 return new MarketListingAdmissionResult(
-                    Accepted: false,
+                    IsAllowed: false,
                     PoolTier: input.PoolTier,
                     ServerLockedCurrency: serverLockedCurrency,
                     UnitPrice: input.UnitPrice,
                     Quantity: input.Quantity,
-                    ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                    CorridorMinPrice: corridor.Item1,
-                    CorridorMaxPrice: corridor.Item2,
-                    UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                    UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                    WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota,
-                    RejectCode: "MK_VALVE2_CLIENT_CURRENCY_TAMPERED",
-                    RejectionReason: $"阀门2拦截：该商品目录由服务端强制锁定为【{serverLockedCurrency}】轨，严禁客户端篡改币种为【{input.ClientRequestedCurrency}】！");
+                    ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                    CorridorMinUnitPrice: corridor.Item1,
+                    CorridorMaxUnitPrice: corridor.Item2,
+                    SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                    SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                    WeeklyQuotaCap: v2.WeeklyConsumableListingQuota,
+                    ErrorCode: "MK_VALVE2_CLIENT_CURRENCY_TAMPERED",
+                    ErrorMessage: $"阀门2拦截：该商品目录由服务端强制锁定为【{serverLockedCurrency}】轨，严禁客户端篡改币种为【{input.ClientRequestedCurrency}】！");
             }
         }
 
@@ -245,19 +245,19 @@ public static class DualTrackMarketValveRules
             if (input.UnitPrice < corridor.Item1 || input.UnitPrice > corridor.Item2)
             {
                 return new MarketListingAdmissionResult(
-                    Accepted: false,
+                    IsAllowed: false,
                     PoolTier: input.PoolTier,
                     ServerLockedCurrency: serverLockedCurrency,
                     UnitPrice: input.UnitPrice,
                     Quantity: input.Quantity,
-                    ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                    CorridorMinPrice: corridor.Item1,
-                    CorridorMaxPrice: corridor.Item2,
-                    UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                    UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                    WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota,
-                    RejectCode: "MK_VALVE2_PRICE_OUT_OF_7D_CORRIDOR",
-                    RejectionReason: $"阀门2拦截：银两柜台单价 ({input.UnitPrice:N0}) 越出近 7 日均价 ({resolvedSevenDayAvgPrice:N0}) 的指导价走廊 [{corridor.Item1:N0}, {corridor.Item2:N0}]，封死异常倒金！");
+                    ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                    CorridorMinUnitPrice: corridor.Item1,
+                    CorridorMaxUnitPrice: corridor.Item2,
+                    SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                    SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                    WeeklyQuotaCap: v2.WeeklyConsumableListingQuota,
+                    ErrorCode: "MK_VALVE2_PRICE_OUT_OF_7D_CORRIDOR",
+                    ErrorMessage: $"阀门2拦截：银两柜台单价 ({input.UnitPrice:N0}) 越出近 7 日均价 ({resolvedSevenDayAvgPrice:N0}) 的指导价走廊 [{corridor.Item1:N0}, {corridor.Item2:N0}]，封死异常倒金！");
             }
         }
 
@@ -273,19 +273,19 @@ public static class DualTrackMarketValveRules
             if (input.SellerUsedWeeklyQuota + input.Quantity > weeklyLimit)
             {
                 return new MarketListingAdmissionResult(
-                    Accepted: false,
+                    IsAllowed: false,
                     PoolTier: input.PoolTier,
                     ServerLockedCurrency: serverLockedCurrency,
                     UnitPrice: input.UnitPrice,
                     Quantity: input.Quantity,
-                    ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-                    CorridorMinPrice: corridor.Item1,
-                    CorridorMaxPrice: corridor.Item2,
-                    UsedWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
-                    UsedWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
-                    WeeklyQuotaLimit: weeklyLimit,
-                    RejectCode: "MK_VALVE2_WEEKLY_QUOTA_EXCEEDED",
-                    RejectionReason: $"阀门2拦截：卖家本周池4耗材上架配额不足（已用 {input.SellerUsedWeeklyQuota}/{weeklyLimit}，本次请求上架 {input.Quantity} 件）！");
+                    ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+                    CorridorMinUnitPrice: corridor.Item1,
+                    CorridorMaxUnitPrice: corridor.Item2,
+                    SellerWeeklyQuotaBefore: input.SellerUsedWeeklyQuota,
+                    SellerWeeklyQuotaAfter: input.SellerUsedWeeklyQuota,
+                    WeeklyQuotaCap: weeklyLimit,
+                    ErrorCode: "MK_VALVE2_WEEKLY_QUOTA_EXCEEDED",
+                    ErrorMessage: $"阀门2拦截：卖家本周池4耗材上架配额不足（已用 {input.SellerUsedWeeklyQuota}/{weeklyLimit}，本次请求上架 {input.Quantity} 件）！");
             }
         }
 
@@ -299,17 +299,17 @@ public static class DualTrackMarketValveRules
         // the value lifted to at least 1, so the two can differ when the config is zero or
         // negative.
         return new MarketListingAdmissionResult(
-            Accepted: true,
+            IsAllowed: true,
             PoolTier: input.PoolTier,
             ServerLockedCurrency: serverLockedCurrency,
             UnitPrice: input.UnitPrice,
             Quantity: input.Quantity,
-            ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-            CorridorMinPrice: corridor.Item1,
-            CorridorMaxPrice: corridor.Item2,
-            UsedWeeklyQuotaBefore: usedBefore,
-            UsedWeeklyQuotaAfter: usedAfter,
-            WeeklyQuotaLimit: v2.WeeklyConsumableListingQuota);
+            ReferenceSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+            CorridorMinUnitPrice: corridor.Item1,
+            CorridorMaxUnitPrice: corridor.Item2,
+            SellerWeeklyQuotaBefore: usedBefore,
+            SellerWeeklyQuotaAfter: usedAfter,
+            WeeklyQuotaCap: v2.WeeklyConsumableListingQuota);
     }
 
     /// <summary>
@@ -492,28 +492,28 @@ public static class DualTrackMarketValveRules
         string payoutSourceId = isXianyuTrack ? "market_valves.seller_payout_xianyu" : "market_valves.seller_payout_silver";
 
         return new MarketTradeSettlementEvaluation(
-            Accepted: true,
+            IsAllowed: true,
             PoolTier: poolTier,
             ServerLockedCurrency: serverLockedCurrency,
             UnitPrice: unitPrice,
             Quantity: safeQuantity,
-            BuyerTotalGross: buyerTotalGross,
+            GrossAmount: buyerTotalGross,
             BaseTaxRate: baseTaxRate,
-            BaseFee: baseFee,
-            FinancialLiteracyReductionApplied: hasFinancialLiteracyBuff,
-            FinancialLiteracyCutRatio: literacyCutRatio,
-            ComradeLowTaxApplied: comradeLowTaxApplied,
-            ComradeLowTaxCutRatio: comradeLowTaxCutRatio,
-            ComradeLowTaxRemainingSlots: remainingSlots,
-            SellerServiceFee: sellerServiceFee,
-            SellerNetAmount: sellerNetAmount,
-            ResolvedBound: resolvedBound,
-            ResolvedNoRecycle: resolvedNoRecycle,
-            ResolvedSevenDayAvgPrice: resolvedSevenDayAvgPrice,
-            UpdatedRollingSevenDayAvg: updatedRollingAvg,
+            BaseFeeAmount: baseFee,
+            HasFinancialLiteracyBuff: hasFinancialLiteracyBuff,
+            AppliedFinancialLiteracyCutRatio: literacyCutRatio,
+            ConsumedComradeLowTaxSlot: comradeLowTaxApplied,
+            AppliedComradeSlotDiscountRatio: comradeLowTaxCutRatio,
+            ComradeLowTaxSlotsAfter: remainingSlots,
+            FinalFeeAmount: sellerServiceFee,
+            SellerNetPayout: sellerNetAmount,
+            BuyerOutputForceBound: resolvedBound,
+            BuyerOutputForceNoRecycle: resolvedNoRecycle,
+            PreviousSevenDayAvgPrice: resolvedSevenDayAvgPrice,
+            UpdatedSevenDayAvgPrice: updatedRollingAvg,
             FeeSinkId: feeSinkId,
             BuyerPaySinkId: buyerPaySinkId,
-            PayoutSourceId: payoutSourceId);
+            SellerPayoutSourceId: payoutSourceId);
     }
 
     /// <summary>
@@ -586,7 +586,7 @@ public static class DualTrackMarketValveRules
             equipLevel: equipLevel,
             isLingShi: isLingShi,
             isNoRecycleLocked: isNoRecycleLocked,
-            decomposeConfig: decomposeConfig);
+            config: decomposeConfig);
     }
 
     /// <summary>
@@ -603,19 +603,19 @@ public static class DualTrackMarketValveRules
         if (mainPetNoRecycle || subPetNoRecycle)
         {
             return new PetSynthesisRecycleGuardResult(
-                Accepted: false,
+                IsAllowed: false,
                 MainPetId: mainPetId,
                 SubPetId: subPetId,
-                IsNoRecycleLocked: true,
-                RejectCode: "MK_PET_SYNTHESIS_NORECYCLE_LOCKED",
-                RejectionReason: "炼妖炉权威拦截：含有交易行购入的半成品召唤兽 (NoRecycle=true)，严禁二次炼妖回炉！");
+                BlockedByNoRecycle: true,
+                ErrorCode: "MK_PET_SYNTHESIS_NORECYCLE_LOCKED",
+                ErrorMessage: "炼妖炉权威拦截：含有交易行购入的半成品召唤兽 (NoRecycle=true)，严禁二次炼妖回炉！");
         }
 
         return new PetSynthesisRecycleGuardResult(
-            Accepted: true,
+            IsAllowed: true,
             MainPetId: mainPetId,
             SubPetId: subPetId,
-            IsNoRecycleLocked: false);
+            BlockedByNoRecycle: false);
     }
 
     // ────────── 第十九链 · 阀门3 单向铁闸生产化：仙玉 -> 银两 专属单向委托升华逻辑 ──────────
@@ -643,32 +643,32 @@ public static class DualTrackMarketValveRules
             !string.Equals(normalizedTo, "silver", StringComparison.OrdinalIgnoreCase))
         {
             return new OneWayBankExchangeEvaluation(
-                Accepted: false,
+                IsAllowed: false,
                 FromCurrency: normalizedFrom,
                 ToCurrency: normalizedTo,
-                InputAmount: inputAmount,
+                InputXianyuAmount: inputAmount,
                 ExchangeRate: c.XianyuToSilverRate,
-                OutputAmount: 0L,
-                SinkSourceId: "sink.bank.one_way_xianyu_to_silver",
-                SourceScene: "bank.one_way.xianyu_to_silver_grant",
-                RejectCode: "MK_VALVE3_REVERSE_EXCHANGE_FORBIDDEN",
-                RejectionReason: $"钱庄单向铁闸拦截：仅允许【仙玉 -> 银两】单向兑换，永久封死【{fromCurrency} -> {toCurrency}】逆向兑换通道！");
+                GrantedSilverAmount: 0L,
+                SinkId: "sink.bank.one_way_xianyu_to_silver",
+                SourceId: "bank.one_way.xianyu_to_silver_grant",
+                ErrorCode: "MK_VALVE3_REVERSE_EXCHANGE_FORBIDDEN",
+                ErrorMessage: $"钱庄单向铁闸拦截：仅允许【仙玉 -> 银两】单向兑换，永久封死【{fromCurrency} -> {toCurrency}】逆向兑换通道！");
         }
 
         // 2. 兑换数额范围归一化校验
         if (inputAmount < c.MinExchangeXianyu || inputAmount > c.MaxSingleExchangeXianyu)
         {
             return new OneWayBankExchangeEvaluation(
-                Accepted: false,
+                IsAllowed: false,
                 FromCurrency: "xianyu",
                 ToCurrency: "silver",
-                InputAmount: inputAmount,
+                InputXianyuAmount: inputAmount,
                 ExchangeRate: c.XianyuToSilverRate,
-                OutputAmount: 0L,
-                SinkSourceId: "sink.bank.one_way_xianyu_to_silver",
-                SourceScene: "bank.one_way.xianyu_to_silver_grant",
-                RejectCode: "MK_VALVE3_EXCHANGE_AMOUNT_OUT_OF_RANGE",
-                RejectionReason: $"单次兑换仙玉数量须在 [{c.MinExchangeXianyu}, {c.MaxSingleExchangeXianyu:N0}] 范围内（当前请求：{inputAmount}）。");
+                GrantedSilverAmount: 0L,
+                SinkId: "sink.bank.one_way_xianyu_to_silver",
+                SourceId: "bank.one_way.xianyu_to_silver_grant",
+                ErrorCode: "MK_VALVE3_EXCHANGE_AMOUNT_OUT_OF_RANGE",
+                ErrorMessage: $"单次兑换仙玉数量须在 [{c.MinExchangeXianyu}, {c.MaxSingleExchangeXianyu:N0}] 范围内（当前请求：{inputAmount}）。");
         }
 
         // 3. 按配置汇率计算服务端权威下发银两
@@ -678,14 +678,14 @@ public static class DualTrackMarketValveRules
         long outputSilver = checked(inputAmount * rate);
 
         return new OneWayBankExchangeEvaluation(
-            Accepted: true,
+            IsAllowed: true,
             FromCurrency: "xianyu",
             ToCurrency: "silver",
-            InputAmount: inputAmount,
+            InputXianyuAmount: inputAmount,
             ExchangeRate: rate,
-            OutputAmount: outputSilver,
-            SinkSourceId: "sink.bank.one_way_xianyu_to_silver",
-            SourceScene: "bank.one_way.xianyu_to_silver_grant");
+            GrantedSilverAmount: outputSilver,
+            SinkId: "sink.bank.one_way_xianyu_to_silver",
+            SourceId: "bank.one_way.xianyu_to_silver_grant");
     }
 
     // ────────── 第十九链 · 阀门4 热点四池化改造：仙玉绑定夺宝池 -> 零回炉池软闸引擎 ──────────
@@ -706,18 +706,18 @@ public static class DualTrackMarketValveRules
         if (pool is null || pool.Items.Count == 0)
         {
             return new XianyuPoolDrawEvaluationResult(
-                Accepted: false,
+                IsAllowed: false,
                 PoolId: poolId ?? string.Empty,
                 PoolNameZh: string.Empty,
                 DrawCount: drawCount,
-                CostXianyu: 0L,
+                XianyuCost: 0L,
                 PityCounterBefore: currentPityCounter,
                 PityCounterAfter: currentPityCounter,
-                IsAllBound: true,
-                SinkSourceId: "sink.xianyu_pool.xianyuan_wheel",
-                DrawnItems: Array.Empty<XianyuPoolDrawnItemOutcome>(),
-                RejectCode: "MK_XIANYU_POOL_NOT_FOUND",
-                RejectionReason: $"未找到仙玉绑定夺宝池 '{poolId}'。");
+                AllOutputsBound: true,
+                SinkId: "sink.xianyu_pool.xianyuan_wheel",
+                Outcomes: Array.Empty<XianyuPoolDrawnItemOutcome>(),
+                ErrorCode: "MK_XIANYU_POOL_NOT_FOUND",
+                ErrorMessage: $"未找到仙玉绑定夺宝池 '{poolId}'。");
         }
 
         // Only single and ten-pull draws are accepted; any other count is refused before the cost
@@ -725,18 +725,18 @@ public static class DualTrackMarketValveRules
         if (drawCount != 1 && drawCount != 10)
         {
             return new XianyuPoolDrawEvaluationResult(
-                Accepted: false,
+                IsAllowed: false,
                 PoolId: pool.PoolId,
                 PoolNameZh: pool.PoolNameZh,
                 DrawCount: drawCount,
-                CostXianyu: 0L,
+                XianyuCost: 0L,
                 PityCounterBefore: currentPityCounter,
                 PityCounterAfter: currentPityCounter,
-                IsAllBound: true,
-                SinkSourceId: ResolvePoolSinkId(pool.PoolId),
-                DrawnItems: Array.Empty<XianyuPoolDrawnItemOutcome>(),
-                RejectCode: "MK_XIANYU_POOL_INVALID_DRAW_COUNT",
-                RejectionReason: "仙玉祈愿夺宝池仅支持单抽 (drawCount=1) 或十连抽 (drawCount=10)。");
+                AllOutputsBound: true,
+                SinkId: ResolvePoolSinkId(pool.PoolId),
+                Outcomes: Array.Empty<XianyuPoolDrawnItemOutcome>(),
+                ErrorCode: "MK_XIANYU_POOL_INVALID_DRAW_COUNT",
+                ErrorMessage: "仙玉祈愿夺宝池仅支持单抽 (drawCount=1) 或十连抽 (drawCount=10)。");
         }
 
         long cost = drawCount == 10 ? Math.Max(1L, pool.TenDrawCostXianyu) : Math.Max(1L, pool.SingleCostXianyu);
@@ -794,10 +794,10 @@ public static class DualTrackMarketValveRules
                 ItemTemplateId: selectedEntry.ItemTemplateId,
                 NameZh: selectedEntry.NameZh,
                 Count: Math.Max(1, selectedEntry.Count),
-                Tier: EconomyPoolTier.Pool2_EndgameBreakthroughBound,
+                PoolTier: EconomyPoolTier.Pool2_EndgameBreakthroughBound,
                 IsBound: true,
-                IsPityTriggered: isPityTrigger,
-                IsRarePityTarget: selectedEntry.IsRarePityTarget,
+                TriggeredHardPity: isPityTrigger,
+                IsRareTarget: selectedEntry.IsRarePityTarget,
                 GemLevel: selectedEntry.GemLevel,
                 EquipSlot: selectedEntry.EquipSlot,
                 EquipLevel: selectedEntry.EquipLevel,
@@ -805,16 +805,16 @@ public static class DualTrackMarketValveRules
         }
 
         return new XianyuPoolDrawEvaluationResult(
-            Accepted: true,
+            IsAllowed: true,
             PoolId: pool.PoolId,
             PoolNameZh: pool.PoolNameZh,
             DrawCount: drawCount,
-            CostXianyu: cost,
+            XianyuCost: cost,
             PityCounterBefore: currentPityCounter,
             PityCounterAfter: pityCounter,
-            IsAllBound: outcomes.All(o => o.IsBound), // 绝对锁定闸门：产出全部 Bound=true
-            SinkSourceId: ResolvePoolSinkId(pool.PoolId),
-            DrawnItems: outcomes);
+            AllOutputsBound: outcomes.All(o => o.IsBound), // 绝对锁定闸门：产出全部 Bound=true
+            SinkId: ResolvePoolSinkId(pool.PoolId),
+            Outcomes: outcomes);
     }
 
     /// <summary>

@@ -177,12 +177,12 @@ namespace Lordemex.SharedLogic.MarketSinkProcess
                     state.ItemTemplateId,
                     state.Name,
                     safeQuantity,
-                    IsBoundSilver: true,
+                    IsBound: true,
                     BaseCeilingUnitPrice: basePrice,
-                    FirstUnitPriceBeforePurchase: firstUnit,
-                    LastUnitPriceAfterPurchase: lastUnitAfterPurchase,
-                    TotalCostSilver: total,
-                    WindowPurchaseVolumeAfterPurchase: state.WindowPurchaseVolume);
+                    UnitPriceBeforePurchase: firstUnit,
+                    UnitPriceAfterPurchase: lastUnitAfterPurchase,
+                    TotalSilverCost: total,
+                    WindowVolumeAfterPurchase: state.WindowPurchaseVolume);
             }
         }
 

@@ -78,7 +78,8 @@ namespace Lordemex.SharedLogic.MarketSinkProcess
         SpiritArtifactAwaken = 3,      // 通灵开悟
         LingShiSingleLockQuench = 4,   // 灵石淬炼
         MeridianAcupointPulse = 5,     // 经脉点穴
-        MountTaming = 6                // 灵宠捕捉洗练
+        MountTaming = 6,               // 灵宠捕捉洗练
+        SuitDianhuaDynamic = 7         // 套装动态点化
     }
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Numerics;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Lordemex.SharedLogic;
-using Lordemex.SharedLogic.RareShopExchange;
 
 namespace Lordemex.SharedLogic.MarketSinkProcess;
 /// <summary>
