@@ -454,13 +454,13 @@ public sealed class GameplayKnobDef
 
         return new KnobDescriptor(
             Key: Key,
-            Label: string.IsNullOrWhiteSpace(Label) ? Key : Label,
-            Description: defaultDesc,
+            LabelZh: string.IsNullOrWhiteSpace(Label) ? Key : Label,
+            DescriptionZh: defaultDesc,
             ValueType: vt,
-            CurrentValue: currentVal,
+            DefaultValue: currentVal,
             Min: Min,
             Max: Max,
-            Locked: locked,
+            IronLawLocked: locked,
             GroupTitleZh: string.IsNullOrWhiteSpace(GroupTitleZh) ? "玩法核心旋钮" : GroupTitleZh,
             UnitZh: unit,
             LockedReasonZh: lockedReason
