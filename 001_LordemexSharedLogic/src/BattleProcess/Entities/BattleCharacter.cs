@@ -65,4 +65,19 @@ public class BattleParty
     [JsonPropertyName("characters")]     public List<BattleCharacter> Characters { get; set; } = new();
     [JsonPropertyName("pets")]           public List<BattlePet> Pets { get; set; } = new();
     [JsonPropertyName("summons")]        public List<BattleSummon> Summons { get; set; } = new();
+
+    public BattleCharacter? GetCharacter(long charId)
+        => Characters.FirstOrDefault(c => c.CharacterId == charId);
+
+    public BattleCharacter? GetAnyCharacter()
+        => Characters.FirstOrDefault();
+
+    public BattlePet? GetPet(long petId)
+        => Pets.FirstOrDefault(p => p.PetId == petId);
+
+    /// <summary>
+    /// Owner ids are stored as "char_{id}" (see LineupBattleFixture).
+    /// </summary>
+    public IEnumerable<BattlePet> GetPetsByOwner(long charId)
+        => Pets.Where(p => p.OwnerCharacterInstanceId == $"char_{charId}");
 }

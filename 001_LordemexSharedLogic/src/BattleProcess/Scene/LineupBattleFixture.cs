@@ -174,7 +174,7 @@ namespace Lordemex.SharedLogic.BattleProcess.Scene
                     continue;
                 }
                 // 倒推修炼 · 沿 Lv 反推 attack/magic/defense/magicDefense 4 项 · 数据有值时优先
-                var (atkCult, magCult, defCult, mdCult) = MonsterCultivationDeriver.DeriveAll(ch.Level);
+                var (atkCult, defCult, magCult, mdCult) = MonsterCultivationDeriver.DeriveAll(ch.Level);
                 var petU = new BattlePet
                 {
                     ModelKey = ch.Model,

@@ -1,5 +1,4 @@
 using Lordemex.SharedLogic.BattleProcess.Entities;
-using Lordemex.SharedLogic.BattleProcess.SchemaV4.Defs;
 
 namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Registry
 {

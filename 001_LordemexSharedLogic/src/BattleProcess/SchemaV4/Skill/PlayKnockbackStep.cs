@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text.Json;
-using Lordemex.SharedLogic.Dsl.Schema;
 using static Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill.EffectAuthor;
 
 namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill;

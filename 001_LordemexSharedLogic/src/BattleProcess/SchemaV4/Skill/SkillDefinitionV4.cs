@@ -1,6 +1,5 @@
 using System.Text.Json.Serialization;
 using Lordemex.SharedLogic.BattleProcess.SchemaV4.ResourceExp;
-using Lordemex.SharedLogic.BattleProcess.SchemaV4.StatusExp;
 using Lordemex.SharedLogic.BattleProcess.SchemaV4.StatusVisual;
 
 namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill;

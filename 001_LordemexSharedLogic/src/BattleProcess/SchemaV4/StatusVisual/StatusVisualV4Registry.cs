@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Lordemex.SharedLogic.Models;
 using Lordemex.SharedLogic.BattleProcess.Data;
 using Lordemex.SharedLogic.BattleProcess.Diagnostics;
 using Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill;
