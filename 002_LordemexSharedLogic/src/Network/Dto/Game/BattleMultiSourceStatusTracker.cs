@@ -394,10 +394,10 @@ public sealed class BattleMultiSourceStatusTracker
 
     /// <summary>
     /// 摘要合并规则：
-    /// - RefCount 求和；TotalStackChip 为各来源 max(RefCount, Stacks) 之和；RemainingTurns 取最大剩余；
+    /// - RefCount 求和；AggregatedStacks 为各来源 max(RefCount, Stacks) 之和；RemainingTurns 取最大剩余；
     /// - IsPermanent / ShowRedDot 为 OR —— 任一来源要求就亮起；
     /// - Label 取 OrderSeq 最大（最近授予）且非空的来源标签，全部为空时回落到 statusKey；
-    /// - 各来源按 SourceUnitId 升序输出 Entries，便于 UI 排队/绘图。
+    /// - 各来源按 SourceUnit 升序输出 Sources，便于 UI 排队/绘图。
     /// </summary>
     private static BattleStatusVisualSummary BuildSummary(
         int targetUnit,
@@ -420,7 +420,7 @@ public sealed class BattleMultiSourceStatusTracker
         var bestLabelSeq = long.MinValue;
 
         var entries = new List<BattleStatusSourceEntry>(sources.Count);
-        // 按 SourceUnitId 升序保证输出稳定，便于 UI 排队/绘图与测试断言。
+        // 按 SourceUnit 升序保证输出稳定，便于 UI 排队/绘图与测试断言。
         foreach (var pair in sources.OrderBy(p => p.Key))
         {
             var source = pair.Value;
@@ -441,9 +441,9 @@ public sealed class BattleMultiSourceStatusTracker
             }
 
             entries.Add(new BattleStatusSourceEntry(
-                TargetUnitId: targetUnit,
+                TargetUnit: targetUnit,
                 StatusKey: statusKey,
-                SourceUnitId: pair.Key,
+                SourceUnit: pair.Key,
                 RefCount: source.RefCount,
                 Stacks: source.Stacks,
                 RemainingTurns: source.RemainingTurns,
@@ -453,15 +453,15 @@ public sealed class BattleMultiSourceStatusTracker
         }
 
         return new BattleStatusVisualSummary(
-            TargetUnitId: targetUnit,
+            TargetUnit: targetUnit,
             StatusKey: statusKey,
             Label: defaultLabel,
             ActiveSourceCount: sources.Count,
             TotalRefCount: totalRef,
-            TotalStackChip: totalStackChip,
+            AggregatedStacks: totalStackChip,
             MaxRemainingTurns: maxRemaining,
             IsPermanent: anyPermanent,
             ShowRedDot: anyRedDot,
-            Entries: entries);
+            Sources: entries);
     }
 }

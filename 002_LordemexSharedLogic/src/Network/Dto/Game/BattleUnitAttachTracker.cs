@@ -130,10 +130,10 @@ public sealed class BattleUnitAttachTracker
                 : payload.Anchor.Trim(),
             OffsetX: payload.OffsetX,
             OffsetY: payload.OffsetY,
-            AppliedTick: currentTick,
+            StartTick: currentTick,
             DurationTicks: resolvedDuration,
-            TtlUntilTick: ttlUntilTick,
-            IsNaturalAttach: isNaturalAttach);
+            ExpireAtTick: ttlUntilTick,
+            IsEventPulse: isNaturalAttach);
         // Writing to an existing id replaces the earlier state, so a repeated attach refreshes its
         // tick and duration rather than adding a second entry.
         _attaches[attachId] = state;
