@@ -74,20 +74,20 @@ namespace Lordemex.SharedLogic.Character.Data
             d.Speed += eq.Speed;
             d.Dodge += eq.Dodge;
             d.Spirit += eq.Spirit;
-            // These stats have no race formula; they only accumulate, so repeated calls without
-            // resetting Derived keep adding the gear bonus.
-            d.MagicDamage += eq.MagicDamage;
-            d.MagicDefense += eq.MagicDefense;
-            d.CritRate += eq.CritRate;
-            d.MagicCritRate += eq.MagicCritRate;
-            d.Penetrate += eq.Penetrate;
-            d.FixedDamage += eq.FixedDamage;
-            d.Block += eq.Block;
-            d.AntiCrit += eq.AntiCrit;
-            d.SealHit += eq.SealHit;
-            d.AntiSeal += eq.AntiSeal;
-            d.HpRegen += eq.HpRegen;
-            d.Heal += eq.Heal;
+            // These stats have no race formula; they come from gear alone, so a repeated call
+            // gives the same values.
+            d.MagicDamage = eq.MagicDamage;
+            d.MagicDefense = eq.MagicDefense;
+            d.CritRate = eq.CritRate;
+            d.MagicCritRate = eq.MagicCritRate;
+            d.Penetrate = eq.Penetrate;
+            d.FixedDamage = eq.FixedDamage;
+            d.Block = eq.Block;
+            d.AntiCrit = eq.AntiCrit;
+            d.SealHit = eq.SealHit;
+            d.AntiSeal = eq.AntiSeal;
+            d.HpRegen = eq.HpRegen;
+            d.Heal = eq.Heal;
         }
 
         private static int CeilInt(double v) => (int)Math.Ceiling(v);
