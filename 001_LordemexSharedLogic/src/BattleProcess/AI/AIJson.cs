@@ -22,6 +22,7 @@ namespace Lordemex.SharedLogic.BattleProcess.AI
         public Dictionary<string, object> LuaOrigin { get; set; }
 
         [JsonPropertyName("类型")]
+        [JsonConverter(typeof(JsonStringEnumConverter))]
         public AIType Type { get; set; }
 
         /// <summary>

@@ -15,10 +15,9 @@ public class ItemJson
     [JsonPropertyName("id")] public string Id { get; set; } = string.Empty;
     [JsonPropertyName("名称")] public string Name { get; set; } = string.Empty;
     /// <summary>
-    /// Uses the serializer's default enum handling, so a numeric value is expected unless a
-    /// converter is registered on ItemType.
+    /// Read as the member name ("NormalDrug") or its number.
     /// </summary>
-    [JsonPropertyName("类型")] public ItemType Type { get; set; }
+    [JsonPropertyName("类型"), JsonConverter(typeof(JsonStringEnumConverter))] public ItemType Type { get; set; }
     [JsonPropertyName("描述")] public string Description { get; set; } = string.Empty;
 
     // ---- 效果字段 ----

@@ -388,9 +388,24 @@ public sealed class ActionScriptRecorder
             _room.ActionBarOrder.FirstOrDefault(u => u.Number == hit.Target)?.Side != caster.Side);
     }
 
+    /// <summary>
+    /// Events read back from JSON carry JsonElement values; they are turned into the plain values
+    /// (long, double, string, bool, lists, dictionaries) that live events carry.
+    /// </summary>
+    private static object Plain(object value) => value is not System.Text.Json.JsonElement e ? value : e.ValueKind switch
+    {
+        System.Text.Json.JsonValueKind.Number => e.TryGetInt64(out var l) ? l : e.GetDouble(),
+        System.Text.Json.JsonValueKind.String => e.GetString()!,
+        System.Text.Json.JsonValueKind.True => true,
+        System.Text.Json.JsonValueKind.False => false,
+        System.Text.Json.JsonValueKind.Array => e.EnumerateArray().Select(item => Plain(item)).ToList(),
+        System.Text.Json.JsonValueKind.Object => e.EnumerateObject().ToDictionary(p => p.Name, p => Plain(p.Value)),
+        _ => null!,
+    };
+
     public void Record(BattleEvent ev)
     {
-        var f = ev.Fields;
+        var f = ev.Fields.ToDictionary(kv => kv.Key, kv => Plain(kv.Value));
         // Missing keys throw KeyNotFoundException; GetInt parses text, so its values must be
         // integer strings.
         long GetLong(string key) => Convert.ToInt64(f[key]);

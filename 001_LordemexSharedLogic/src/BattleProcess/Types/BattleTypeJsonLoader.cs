@@ -26,6 +26,7 @@ namespace Lordemex.SharedLogic.BattleProcess.Types
         public int BattleTypeId { get; set; }
 
         [System.Text.Json.Serialization.JsonPropertyName("类型")]
+        [System.Text.Json.Serialization.JsonConverter(typeof(System.Text.Json.Serialization.JsonStringEnumConverter))]
         public BattleCategoryType Type { get; set; }
 
         [System.Text.Json.Serialization.JsonPropertyName("允许捕捉")]

@@ -21,22 +21,22 @@ public sealed record MagicFormula(
 {
     /// <summary>
     /// The JSON omits Jitter, so any consumer reading this output never sees that flag; only ToSpec
-    /// carries it. Keys are camelCase literals and must match what the reader of the step expects.
+    /// carries it. Keys are the snake_case names that DamageFormulaSpec reads.
     /// </summary>
     public JsonElement ToJson() => JsonSerializer.SerializeToElement(new
     {
         kind = "magic",
-        enableCrit = EnableCrit,
-        flatFormula = FlatFormula,
-        critRateBonus = CritRateBonus,
+        enable_crit = EnableCrit,
+        flat_formula = FlatFormula,
+        crit_rate_bonus = CritRateBonus,
         element = Element,
-        drainMpRatio = DrainMpRatio,
-        maxHpWoundRatio = MaxHpWoundRatio,
-        maxHpWoundCounterElement = MaxHpWoundCounterElement,
-        isFixed = IsFixed,
-        addMpFormula = AddMpFormula,
-        extraHpLossFormula = ExtraHpLossFormula,
-        spellLifestealRatio = SpellLifestealRatio,
+        drain_mp_ratio = DrainMpRatio,
+        max_hp_wound_ratio = MaxHpWoundRatio,
+        max_hp_wound_counter_element = MaxHpWoundCounterElement,
+        is_fixed = IsFixed,
+        add_mp_formula = AddMpFormula,
+        extra_hp_loss_formula = ExtraHpLossFormula,
+        spell_lifesteal_ratio = SpellLifestealRatio,
     });
 
     /// <summary>

@@ -7,10 +7,10 @@ namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill;
 public sealed record DealFixedDamageStep(FixedFormula Formula) : EffectAuthor
 {
     /// <summary>
-    /// All three damage records emit the same "DealDamage" step name, and only the name is passed
-    /// here.
+    /// All three damage records emit the same "DealDamage" step name; the formula goes under
+    /// "formula" as a DamageFormulaSpec.
     /// </summary>
-    public override EffectStep ToStep() => Step("DealDamage");
+    public override EffectStep ToStep() => Step("DealDamage", new() { ["formula"] = J(Formula.ToSpec()) });
 }
 
 /// <summary>统一法术伤害公式规格。</summary>
@@ -49,13 +49,13 @@ public sealed record SpellFormula(
 /// <c>damage</c>/<c>formula_damage</c>。</summary>
 public sealed record DealSpellDamageStep(SpellFormula Formula, double SequentialDelaySec = 0) : EffectAuthor
 {
-    public override EffectStep ToStep() => Step("DealDamage");
+    public override EffectStep ToStep() => Step("DealDamage", new() { ["formula"] = J(Formula.ToSpec()) });
 }
 
 /// <summary>原始 <see cref="DamageFormulaSpec"/> 输出（不含 spell 特殊语义）。</summary>
 public sealed record DealDamageSpecStep(DamageFormulaSpec Spec) : EffectAuthor
 {
-    public override EffectStep ToStep() => Step("DealDamage");
+    public override EffectStep ToStep() => Step("DealDamage", new() { ["formula"] = J(Spec) });
 }
 
 /// <summary>战斗脚本 <c>ScheduleMovement</c>。</summary>

@@ -8,13 +8,13 @@ namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill;
 public sealed record ReflectFormula(string FlatFormula)
 {
     /// <summary>
-    /// Only kind and flatFormula are written; reflect damage carries no crit, element or drain
+    /// Only kind and flat_formula are written; reflect damage carries no crit, element or drain
     /// options.
     /// </summary>
     public JsonElement ToJson() => JsonSerializer.SerializeToElement(new
     {
         kind = "reflect",
-        flatFormula = FlatFormula,
+        flat_formula = FlatFormula,
     });
 
     /// <summary>

@@ -138,9 +138,9 @@ namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.StatusVisual
         public int MeleeRedirectChance { get; set; } = 0;
 
         // 派生特征
-        [JsonPropertyName("类型")] public StatusEffectKind Kind { get; set; } = StatusEffectKind.Neutral;
+        [JsonPropertyName("类型"), JsonConverter(typeof(JsonStringEnumConverter))] public StatusEffectKind Kind { get; set; } = StatusEffectKind.Neutral;
         [JsonPropertyName("驱散抗性")] public DispelResist DispelResist { get; set; } = DispelResist.Dispellable;
-        [JsonPropertyName("驱散类别")] public DispelCategory DispelCategory { get; set; } = DispelCategory.None;
+        [JsonPropertyName("驱散类别"), JsonConverter(typeof(JsonStringEnumConverter))] public DispelCategory DispelCategory { get; set; } = DispelCategory.None;
         /// <summary>
         /// Defaults to 1, meaning a single instance unless the data raises it.
         /// </summary>
