@@ -37,53 +37,53 @@ public sealed class DirectorSystemSelfDomain : IVersionedConfigDomain
         new KnobDescriptor(
             "ghost_king_prob", "鬼王触发概率",
             "每环抓鬼刷出鬼王（加开16格高级转盘）的概率，上调将提升高星书铁与五宝日产出。",
-            KnobValueType.Percent, defaultValue: 0.1667, min: 0.0, max: 1.0, ironLawLocked: false,
-            defenceSlot: "核心刷怪与分支", unitZh: "%"),
+            KnobValueType.Percent, DefaultValue: 0.1667, Min: 0.0, Max: 1.0, IronLawLocked: false,
+            GroupTitleZh: "核心刷怪与分支", UnitZh: "%"),
         new KnobDescriptor(
             "daily_full_reward_cap", "每日抓鬼全额收益只数",
             "单日全额银两与物品掉落只数上限，超出后进入半衰期以保护全服日印钞池。",
-            KnobValueType.Int, defaultValue: 30, min: 10, max: 200, ironLawLocked: false,
-            defenceSlot: "防刷衰减与水闸", unitZh: "只"),
+            KnobValueType.Int, DefaultValue: 30, Min: 10, Max: 200, IronLawLocked: false,
+            GroupTitleZh: "防刷衰减与水闸", UnitZh: "只"),
         new KnobDescriptor(
             "monster_stat_scale", "全局测试怪物攻防微调倍率",
             "对试点玩法主副怪气血与物法伤害做整体缩放。",
-            KnobValueType.Float, defaultValue: 1.0, min: 0.5, max: 2.0, ironLawLocked: false,
-            defenceSlot: "核心刷怪与分支", unitZh: "倍"),
+            KnobValueType.Float, DefaultValue: 1.0, Min: 0.5, Max: 2.0, IronLawLocked: false,
+            GroupTitleZh: "核心刷怪与分支", UnitZh: "倍"),
         new KnobDescriptor(
             "protected_child_prob", "远古封妖被胁迫幼童出现率",
             "战斗中刷出中立受保护幼童的概率，留活口通关可获额外功德嘉奖。",
-            KnobValueType.Percent, defaultValue: 0.05, min: 0.0, max: 0.5, ironLawLocked: false,
-            defenceSlot: "核心刷怪与分支", unitZh: "%"),
+            KnobValueType.Percent, DefaultValue: 0.05, Min: 0.0, Max: 0.5, IronLawLocked: false,
+            GroupTitleZh: "核心刷怪与分支", UnitZh: "%"),
         new KnobDescriptor(
             "double_point_merit_isolation", "双倍经验点禁乘功德与高难掉落",
             "强制隔离双倍点数与功德门票、第2池终局稀有掉落，防止通货膨胀。",
-            KnobValueType.Boolean, defaultValue: true, ironLawLocked: true,
-            defenceSlot: "经济安全铁律", lockedReasonZh: "经济铁律：双倍时间仅加成经验，绝不翻倍功德门票与高难稀有掉落"),
+            KnobValueType.Boolean, DefaultValue: true, IronLawLocked: true,
+            GroupTitleZh: "经济安全铁律", LockedReasonZh: "经济铁律：双倍时间仅加成经验，绝不翻倍功德门票与高难稀有掉落"),
         new KnobDescriptor(
             "raid_forbid_sweep", "高难挑战与团本严禁扫荡",
             "天罡、地煞、归墟、生死劫等高难玩法强制禁止替补一键扫荡。",
-            KnobValueType.Boolean, defaultValue: true, ironLawLocked: true,
-            defenceSlot: "经济安全铁律", lockedReasonZh: "安全铁律：高难与团本严禁扫荡，保卫手操挑战含金量"),
+            KnobValueType.Boolean, DefaultValue: true, IronLawLocked: true,
+            GroupTitleZh: "经济安全铁律", LockedReasonZh: "安全铁律：高难与团本严禁扫荡，保卫手操挑战含金量"),
         new KnobDescriptor(
             "default_welcome_notice", "测试服导演欢迎公告",
             "总导演工作台顶部与测试服连接横幅文案。",
-            KnobValueType.String, defaultValue: "欢迎来到拾梦西游总导演工作台", ironLawLocked: false,
-            defenceSlot: "控制台展示"),
+            KnobValueType.String, DefaultValue: "欢迎来到拾梦西游总导演工作台", IronLawLocked: false,
+            GroupTitleZh: "控制台展示"),
         new KnobDescriptor(
             "wheel16_jackpot_weights", "满环16格转盘权重分布",
             "配置满10环大转盘各档奖励权重占比。",
-            KnobValueType.WeightTable, defaultValue: "{\"五宝礼匣\":5,\"三级宝石\":25,\"储备银箱\":70}", ironLawLocked: false,
-            defenceSlot: "发奖与转盘"),
+            KnobValueType.WeightTable, DefaultValue: "{\"五宝礼匣\":5,\"三级宝石\":25,\"储备银箱\":70}", IronLawLocked: false,
+            GroupTitleZh: "发奖与转盘"),
         new KnobDescriptor(
             "pilot_encounter_ref", "默认预览敌群引用",
             "右侧战斗强度预览默认加载的敌群 ID。",
-            KnobValueType.EncounterRef, defaultValue: "enc.zhuagui.ghost_king", ironLawLocked: false,
-            defenceSlot: "关联引用"),
+            KnobValueType.EncounterRef, DefaultValue: "enc.zhuagui.ghost_king", IronLawLocked: false,
+            GroupTitleZh: "关联引用"),
         new KnobDescriptor(
             "pilot_reward_ref", "默认预览奖励表引用",
             "右侧百次开奖抽样默认加载的奖励表 ID。",
-            KnobValueType.RewardTableRef, defaultValue: "rew.zhuagui.ring10", ironLawLocked: false,
-            defenceSlot: "关联引用")
+            KnobValueType.RewardTableRef, DefaultValue: "rew.zhuagui.ring10", IronLawLocked: false,
+            GroupTitleZh: "关联引用")
     };
 
     // 当前线上快照映射（含铁律旋钮的出厂基线）

@@ -143,10 +143,10 @@ public sealed class MasterConfigReloadService
             return new ConfigDiffPreview(
                 domain.DomainKey,
                 domain.CurrentVersion,
-                isDraftValid: false,
-                humanSummaryZh: "草稿 JSON 不能为空。",
-                changedKnobKeys: Array.Empty<string>(),
-                validationErrors: new[] { "草稿 JSON 不能为空。" });
+                IsDraftValid: false,
+                HumanSummaryZh: "草稿 JSON 不能为空。",
+                ChangedKnobKeys: Array.Empty<string>(),
+                ValidationErrors: new[] { "草稿 JSON 不能为空。" });
         }
 
         // 1. 执行铁律锁前置校验
@@ -175,10 +175,10 @@ public sealed class MasterConfigReloadService
             return new ConfigDiffPreview(
                 domain.DomainKey,
                 domain.CurrentVersion,
-                isDraftValid: false,
-                humanSummaryZh: string.Join("；", combinedErrors),
-                changedKnobKeys: rawPreview.ChangedKnobKeys,
-                validationErrors: combinedErrors);
+                IsDraftValid: false,
+                HumanSummaryZh: string.Join("；", combinedErrors),
+                ChangedKnobKeys: rawPreview.ChangedKnobKeys,
+                ValidationErrors: combinedErrors);
         }
 
         return rawPreview;
@@ -216,13 +216,13 @@ public sealed class MasterConfigReloadService
         if (ironLawErrors.Count > 0)
         {
             return new ConfigHotReloadResult(
-                success: false,
-                domainKey: domain.DomainKey,
-                previousVersion: prevVer,
-                activeVersion: prevVer,
-                operatorName: op,
-                appliedAtUtc: DateTimeOffset.UtcNow,
-                errorMessage: string.Join("；", ironLawErrors));
+                Success: false,
+                DomainKey: domain.DomainKey,
+                PreviousVersion: prevVer,
+                ActiveVersion: prevVer,
+                OperatorName: op,
+                AppliedAtUtc: DateTimeOffset.UtcNow,
+                ErrorMessage: string.Join("；", ironLawErrors));
         }
 
         var diff = domain.PreviewDiff(draftJson!);
@@ -233,13 +233,13 @@ public sealed class MasterConfigReloadService
                 : diff.HumanSummaryZh;
 
             return new ConfigHotReloadResult(
-                success: false,
-                domainKey: domain.DomainKey,
-                previousVersion: prevVer,
-                activeVersion: prevVer,
-                operatorName: op,
-                appliedAtUtc: DateTimeOffset.UtcNow,
-                errorMessage: string.IsNullOrWhiteSpace(msg) ? "草稿配置校验未通过。" : msg);
+                Success: false,
+                DomainKey: domain.DomainKey,
+                PreviousVersion: prevVer,
+                ActiveVersion: prevVer,
+                OperatorName: op,
+                AppliedAtUtc: DateTimeOffset.UtcNow,
+                ErrorMessage: string.IsNullOrWhiteSpace(msg) ? "草稿配置校验未通过。" : msg);
         }
 
         // 内容流水线领域：支持优先版本号，并在热更前自动备份旧基线
@@ -270,9 +270,9 @@ public sealed class MasterConfigReloadService
                             domain.DomainKey,
                             flowPrevVer,
                             flowsDomain.ExportSnapshotDraftJson(prevSnap, null),
-                            auditUser: "system",
-                            auditNote: "热更前自动基线备份",
-                            customSnapshotRoot: _customSnapshotRoot);
+                            operatorName: "system",
+                            summaryZh: "热更前自动基线备份",
+                            customRoot: _customSnapshotRoot);
                     }
                 }
 
@@ -282,9 +282,9 @@ public sealed class MasterConfigReloadService
                     domain.DomainKey,
                     flowResult.ActiveVersion,
                     draftJson!,
-                    auditUser: op,
-                    auditNote: diff.HumanSummaryZh,
-                    customSnapshotRoot: _customSnapshotRoot);
+                    operatorName: op,
+                    summaryZh: diff.HumanSummaryZh,
+                    customRoot: _customSnapshotRoot);
             }
 
             return flowResult;
@@ -293,16 +293,18 @@ public sealed class MasterConfigReloadService
         // 非流水线域：由领域自身应用热更
         var result = await domain.ApplyHotReloadAsync(draftJson!, op, ct);
 
-        if (result.Success)
+        // The domain may already have saved its full state under the new version; that snapshot
+        // stands, and the raw draft is written only when the version has none.
+        if (result.Success && !DataPathResolver.TryLoadSnapshot(domain.DomainKey, result.ActiveVersion, out _, _customSnapshotRoot))
         {
             // 自动写入快照
             DataPathResolver.SaveSnapshot(
                 domain.DomainKey,
                 result.ActiveVersion,
                 draftJson!,
-                auditUser: op,
-                auditNote: diff.HumanSummaryZh,
-                customSnapshotRoot: _customSnapshotRoot);
+                operatorName: op,
+                summaryZh: diff.HumanSummaryZh,
+                customRoot: _customSnapshotRoot);
         }
 
         return result;
@@ -320,13 +322,13 @@ public sealed class MasterConfigReloadService
         if (string.IsNullOrWhiteSpace(targetVersion))
         {
             return new ConfigHotReloadResult(
-                success: false,
-                domainKey: domain.DomainKey,
-                previousVersion: domain.CurrentVersion,
-                activeVersion: domain.CurrentVersion,
-                operatorName: "rollback",
-                appliedAtUtc: DateTimeOffset.UtcNow,
-                errorMessage: "目标回滚版本号(targetVersion)不能为空。");
+                Success: false,
+                DomainKey: domain.DomainKey,
+                PreviousVersion: domain.CurrentVersion,
+                ActiveVersion: domain.CurrentVersion,
+                OperatorName: "rollback",
+                AppliedAtUtc: DateTimeOffset.UtcNow,
+                ErrorMessage: "目标回滚版本号(targetVersion)不能为空。");
         }
 
         // The in-memory rollback is tried first; the disk snapshot is used only when it fails.
@@ -355,13 +357,13 @@ public sealed class MasterConfigReloadService
                 if (replay.Success)
                 {
                     return new ConfigHotReloadResult(
-                        success: true,
-                        domainKey: domain.DomainKey,
-                        previousVersion: prev,
-                        activeVersion: trimmedTarget,
-                        operatorName: "rollback",
-                        appliedAtUtc: DateTimeOffset.UtcNow,
-                        errorMessage: null);
+                        Success: true,
+                        DomainKey: domain.DomainKey,
+                        PreviousVersion: prev,
+                        ActiveVersion: trimmedTarget,
+                        OperatorName: "rollback",
+                        AppliedAtUtc: DateTimeOffset.UtcNow,
+                        ErrorMessage: null);
                 }
             }
         }

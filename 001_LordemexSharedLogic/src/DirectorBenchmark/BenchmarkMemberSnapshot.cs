@@ -1,7 +1,6 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Lordemex.SharedLogic.Battle;
-using Lordemex.SharedLogic.Models;
 using Lordemex.SharedLogic.Network.Dto.Game;
 
 namespace Lordemex.SharedLogic.DirectorBenchmark;

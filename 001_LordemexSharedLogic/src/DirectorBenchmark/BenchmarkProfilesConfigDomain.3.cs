@@ -4,8 +4,6 @@ namespace Lordemex.SharedLogic.DirectorBenchmark
 {
     public sealed partial class BenchmarkProfilesConfigDomain : global::Lordemex.SharedLogic.Interoperability.IVersionedConfigDomain
     {
-        public const string DefaultLineupKey = "L01_balanced_5sect";
-
         /// <summary>
         /// Hard-coded L01 lineup, used only when the bundle defines no lineups. It takes the
         /// caller's slots, so its shape follows whatever PartySlots the bundle carries.
@@ -95,7 +93,7 @@ namespace Lordemex.SharedLogic.DirectorBenchmark
             // The divine-beast grant plan is built once for the whole party. It is passed to every
             // member, so assignment across slots is decided before any member is built.
             var shenShouGrantPlan = BuildShenShouGrantPlan(requested, tier.Score, lineup, slots, targetPetCount);
-            var targetPetSkillSlots = ResolveTargetPetSkillSlots(requested, tier.Score);
+            var targetPetSkillSlots = ResolveTargetPetSkillSlots(requested, tier.Score, 0);
 
             var members = new global::System.Collections.Generic.List<global::Lordemex.SharedLogic.DirectorBenchmark.BenchmarkMemberSnapshot>(slots.Count);
             var primaryPets = new global::System.Collections.Generic.List<global::Lordemex.SharedLogic.DirectorBenchmark.BenchmarkPetSnapshot>(slots.Count);

@@ -21,7 +21,8 @@ namespace Lordemex.SharedLogic.DirectorBenchmark
         private static BenchmarkMemberSnapshot ComputeMemberSnapshot(int level, int equipBracket, BenchmarkTierSpec tier, BenchmarkPartySlotTemplate slot, int outputGemGrade, int armorGemGrade, int gemCap, bool hasJingZhiEffect, int cultLevel, int cultCap, int schoolSkillLevel, IReadOnlyList<BenchmarkPetSnapshot> petMatrix, BenchmarkMountSnapshot? mountSnap = null)
         {
             var isMageRole = IsMageRole(slot.Role);
-            bool postNatalReset = ResolveCharacterAscensionFlags(level).PostNatalBreakdownReset;
+            // The post-natal breakdown reset comes with the first ascension (level 120).
+            bool postNatalReset = ResolveCharacterAscensionFlags(level).IsLv120;
             var (bConstitution, bMagic, bStrength, bStamina, bAgility) = GetRaceBaseStats(slot.Race);
 
             // Point pool per stat before weighting. With level 100, reset flag on and
@@ -471,7 +472,7 @@ namespace Lordemex.SharedLogic.DirectorBenchmark
                 // 槽 2 / 槽 3 的名称随最终战术原型调整
                 if (petSlot == 2 && appliedTactic == "phys_stealth") posLabel = "S2_隐攻奇袭"; else if (petSlot == 2) posLabel = "S2_千速配速";
                 else if (petSlot == 3 && appliedTactic == "speed_shield") posLabel = "S3_法防配速"; else if (petSlot == 3) posLabel = "S3_龟速血盾";
-                list.Add(ComputePetSnapshot(ownerLevel, tier, lineupKey, slot, ownerMemberId, cultLevel, gemGrade, petSlot, posLabel, isPrimary: petSlot == 0, appliedTactic, starLevel, form, shenShou?.Model));
+                list.Add(ComputePetSnapshot(ownerLevel, tier, lineupKey, slot, ownerMemberId, cultLevel, gemGrade, petSlot, posLabel, isActive: petSlot == 0, appliedTactic, starLevel, form, shenShou?.Model));
             }
             return list;
         }

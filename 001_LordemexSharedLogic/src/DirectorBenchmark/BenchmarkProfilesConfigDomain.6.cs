@@ -250,8 +250,8 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
             // Without a level limit, explicit target grades win. Otherwise the grade is 20 at
             // score 99 or more and 18 below, with armor one grade lower except at 99 or more.
             var maxGemGrade = tier.OutputGemTargetGrade > 0 ? tier.OutputGemTargetGrade : tier.Score >= 99 ? 20 : 18;
-            var armorGemGrade = tier.ArmorGemTargetGrade > 0 ? tier.ArmorGemTargetGrade : tier.Score >= 99 ? 20 : Math.Max(1, maxGemGrade - 1);
-            return (maxGemGrade, armorGemGrade, maxGemGrade);
+            var maxArmorGemGrade = tier.ArmorGemTargetGrade > 0 ? tier.ArmorGemTargetGrade : tier.Score >= 99 ? 20 : Math.Max(1, maxGemGrade - 1);
+            return (maxGemGrade, maxArmorGemGrade, maxGemGrade);
         }
 
         // The cap is one grade per 10 bracket levels. For example, bracket 90 gives 9, plus 1 with

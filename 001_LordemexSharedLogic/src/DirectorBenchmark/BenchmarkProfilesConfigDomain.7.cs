@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Lordemex.SharedLogic.ConfigRelease;
-using Lordemex.SharedLogic.ConfigRelease.Services;
-using Lordemex.SharedLogic.Cryptography;
 using Lordemex.SharedLogic.Interoperability;
 
 namespace Lordemex.SharedLogic.DirectorBenchmark;

@@ -135,7 +135,7 @@ public static class StatusEncyclopediaCatalog
                         Dispellable = el.TryGetProperty("dispellable", out var d) && d.ValueKind == JsonValueKind.True,
                         Desc = Str(el, "desc"),
                         DescSource = Str(el, "desc_source"),
-                        VisualSource = Str(el, "visual_source"),
+                        VisualSource = Str(el, "visual_source") is { Length: > 0 } visual ? visual : "无",
                         HasAnimation = el.TryGetProperty("has_animation", out var ha) && ha.ValueKind == JsonValueKind.True,
                         Sources = sourcesList.ToArray(),
                         Aliases = aliasesList.ToArray(),
@@ -233,5 +233,5 @@ public static class StatusEncyclopediaCatalog
     /// Non-integer or out-of-range numbers and non-number values read as zero.
     /// </summary>
     private static int Int(JsonElement obj, string prop)
-        => obj.TryGetProperty(prop, out var el) && el.TryGetInt32(out var v) ? v : 0;
+        => obj.TryGetProperty(prop, out var el) && el.ValueKind == JsonValueKind.Number && el.TryGetInt32(out var v) ? v : 0;
 }

@@ -24,7 +24,7 @@ public interface IOverworldStatusDef
     /// </summary>
     int MaxStacks { get; }
     string[] DispelTags { get; }
-    string ExclusiveGroup { get; }
+    string? ExclusiveGroup { get; }
     StatusSource Source { get; }
     StatusScope Scope { get; }
     /// <summary>

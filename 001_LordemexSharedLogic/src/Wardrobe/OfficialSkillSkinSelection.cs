@@ -1,4 +1,5 @@
 using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace Lordemex.SharedLogic.Wardrobe;
 
@@ -45,9 +46,9 @@ public static class OfficialSkillSkinSelection
 
     public static Dictionary<string, string> ParseFromWardrobeJson(string? wardrobeJson)
     {
-        var selection = DeserializeDictionary(wardrobeJson);
-        return selection.TryGetValue(JsonKey, out string? value)
-            ? Parse(value)
+        var selection = ParseJsonObject(wardrobeJson);
+        return selection is not null && selection.TryGetPropertyValue(JsonKey, out JsonNode? node) && node is JsonValue value && value.TryGetValue(out string? raw)
+            ? Parse(raw)
             : new Dictionary<string, string>(StringComparer.Ordinal);
     }
 
@@ -67,7 +68,7 @@ public static class OfficialSkillSkinSelection
 
     public static string WriteIntoWardrobeJson(string? wardrobeJson, IReadOnlyDictionary<string, string> equipped)
     {
-        var selection = DeserializeDictionary(wardrobeJson);
+        var selection = ParseJsonObject(wardrobeJson) ?? new JsonObject();
         string value = FormatValue(equipped);
         // An empty or all-blank selection removes the key instead of storing an empty string.
         if (string.IsNullOrEmpty(value))
@@ -79,7 +80,7 @@ public static class OfficialSkillSkinSelection
             selection[JsonKey] = value;
         }
 
-        return selection.Count == 0 ? "{}" : JsonSerializer.Serialize(selection);
+        return selection.ToJsonString();
     }
 
     public static string StripFromWardrobeJson(string? wardrobeJson)
@@ -89,9 +90,9 @@ public static class OfficialSkillSkinSelection
             return "{}";
         }
 
-        var selection = DeserializeDictionary(wardrobeJson);
+        var selection = ParseJsonObject(wardrobeJson) ?? new JsonObject();
         _ = selection.Remove(JsonKey);
-        return selection.Count == 0 ? "{}" : JsonSerializer.Serialize(selection);
+        return selection.ToJsonString();
     }
 
     public static bool StripFromDictionary(IDictionary<string, string> selection)
@@ -104,24 +105,22 @@ public static class OfficialSkillSkinSelection
         return WriteIntoWardrobeJson(targetWardrobeJson, equipped);
     }
 
-    private static Dictionary<string, string> DeserializeDictionary(string? json)
+    private static JsonObject? ParseJsonObject(string? json)
     {
         if (string.IsNullOrWhiteSpace(json))
         {
-            return new Dictionary<string, string>(StringComparer.Ordinal);
+            return null;
         }
 
         try
         {
-            // The whole record must be a flat object of string values; any number, nested object
-            // or array fails the parse and the record is treated as empty, so writing then drops
-            // the other keys.
-            var parsed = JsonSerializer.Deserialize<Dictionary<string, string>>(json);
-            return parsed ?? new Dictionary<string, string>(StringComparer.Ordinal);
+            // The record is read as a JSON object, so the other wardrobe slots (numbers or strings)
+            // are kept when the skill_skins key is written or stripped.
+            return JsonNode.Parse(json) as JsonObject;
         }
         catch (JsonException)
         {
-            return new Dictionary<string, string>(StringComparer.Ordinal);
+            return null;
         }
     }
 }
