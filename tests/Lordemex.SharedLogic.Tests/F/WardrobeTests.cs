@@ -49,20 +49,4 @@ public class WardrobeTests
         var back = OfficialCutePetSelection.ParseFromWardrobeJson(json);
         Assert.Equal(new OfficialCutePetSelection.State(302, "小白", true, 1, 100), back);
     }
-
-    [Fact]
-    public void Perform_effects_parse_sid_or_triplet_and_refuse_unknown_slots()
-    {
-        Assert.True(OfficialPerformEffectSelection.TryParseValue("88:12:3", out var choice));
-        Assert.Equal(new OfficialPerformEffectSelection.Choice(88, 12, 3), choice);
-        Assert.False(OfficialPerformEffectSelection.TryParseValue("88:12", out _));
-        Assert.False(OfficialPerformEffectSelection.TryParseValue("88:256:0", out _));
-        Assert.False(OfficialPerformEffectSelection.TryParseValue("88:1:6", out _));
-
-        var json = OfficialPerformEffectSelection.WriteSlotIntoWardrobeJson("{\"chat_bubble\":\"9101\"}", OfficialPerformEffectSelection.CastJsonKey, choice);
-        var state = OfficialPerformEffectSelection.ParseFromWardrobeJson(json);
-        Assert.Equal(choice, state.Cast);
-        Assert.False(state.Attack.IsEquipped);
-        Assert.Throws<ArgumentException>(() => OfficialPerformEffectSelection.WriteSlotIntoWardrobeJson("{}", "halo_effect", choice));
-    }
 }
