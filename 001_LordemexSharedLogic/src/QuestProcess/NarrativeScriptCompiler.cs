@@ -151,7 +151,7 @@ public static class NarrativeScriptCompiler
                 Kind = "flow",
                 SchemaVersion = "1.0",
                 Revision = "r1",
-                ScopeKind = "player"
+                ScopeKind = "character"
             },
             Admission = "manual",
             Entries = new List<Lordemex.SharedLogic.ContentProcess.FlowEntry>
@@ -170,14 +170,14 @@ public static class NarrativeScriptCompiler
             // and "finish" behave the same.
             var kind = (scene.Kind ?? "dialogue").ToLowerInvariant();
             // Finish scenes get no outgoing edge, and any next_scene_id or choices on them are
-            // dropped. Their set_flag becomes the "completed" param, which may be null.
+            // dropped. Their set_flag becomes the run result; a null one finishes as "completed".
             if (kind == "finish")
             {
                 flow.Nodes.Add(new Lordemex.SharedLogic.ContentProcess.FlowNode
                 {
                     Id = scene.SceneId,
                     CapabilityRef = new Lordemex.SharedLogic.ContentProcess.CapabilityRef { Id = "finish" },
-                    Params = System.Text.Json.JsonSerializer.SerializeToElement(new Dictionary<string, string?> { ["completed"] = scene.SetFlag })
+                    Params = System.Text.Json.JsonSerializer.SerializeToElement(new Dictionary<string, string?> { ["result"] = scene.SetFlag })
                 });
                 continue;
             }
@@ -194,7 +194,7 @@ public static class NarrativeScriptCompiler
                     {
                         speaker = scene.Speaker,
                         text = scene.Text,
-                        options = scene.Choices.Select(c => new { optionId = c.OptionId, label = c.Label }).ToArray()
+                        options = scene.Choices.Select(c => new { id = c.OptionId, label = c.Label, value = c.OptionId }).ToArray()
                     })
                 });
                 // Each option becomes an edge leaving through a port named after its option id.
@@ -250,7 +250,7 @@ public static class NarrativeScriptCompiler
             {
                 Id = "__auto_finish__",
                 CapabilityRef = new Lordemex.SharedLogic.ContentProcess.CapabilityRef { Id = "finish" },
-                Params = System.Text.Json.JsonSerializer.SerializeToElement(new { completed = "completed" })
+                Params = System.Text.Json.JsonSerializer.SerializeToElement(new { result = "completed" })
             });
         }
 

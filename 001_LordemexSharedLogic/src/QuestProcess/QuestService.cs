@@ -68,8 +68,8 @@ public sealed class QuestService
 
         // facts 重载 → host 一等公民;cond 重载 → 过渡 adapter(内部 wrap)
         return facts != null
-            ? ConditionEvaluator.Evaluate(pred, facts, ownerQuestId: q.QuestId)
-            : ConditionEvaluator.Evaluate(pred, cond!, ownerQuestId: q.QuestId, questCatalog: _catalog);
+            ? ConditionEvaluator.Evaluate(pred, facts, questId: q.QuestId)
+            : ConditionEvaluator.Evaluate(pred, cond!, questId: q.QuestId, catalog: _catalog);
     }
 
     public QuestOpResult Accept(QuestProgressState state, int questId, IConditionContext cond, long nowUnix) =>
@@ -88,7 +88,7 @@ public sealed class QuestService
         if (!IsAvailableInternal(state, questId, cond, facts)) { BattleLog.Debug($"[QuestService] Accept 拒 · quest_id={questId} 不可接(前置/互斥/重复)"); return QuestOpResult.NotAvailable; }
 
         // Revision 0 or negative is stored as version 1, so a stored version is always at least 1.
-        state.SetInProgress(questId, def.FirstStageId, nowUnix, version: def.Revision > 0 ? def.Revision : 1);
+        state.SetInProgress(questId, def.FirstStageId, nowUnix, revision: def.Revision > 0 ? def.Revision : 1);
         BattleLog.Info($"[QuestService] Accept · quest_id={questId} → InProgress stage={def.FirstStageId}");
         return QuestOpResult.Ok;
     }
@@ -395,9 +395,9 @@ public sealed class QuestService
             ? facts
             : new TransitionFactProvider(state, flags, facts, catalog);
         var outcome = PredicateEvaluator.Eval(pred, effectiveFacts);
-        // Evaluation errors and budget overruns count as not taken, so a bad condition blocks a
-        // branch instead of throwing.
-        if (outcome.Result is PredResult.Error or PredResult.BudgetExceeded)
+        // Invalid and unknown outcomes count as not taken, so a bad condition blocks a branch
+        // instead of throwing.
+        if (outcome.Result is PredResult.Invalid or PredResult.Unknown)
         {
             BattleLog.Warn($"[QuestService] 阶段分支条件求值异常({outcome.Result}) questId={definition.QuestId} stageId={stage.Id} nextStageId={transition.NextStageId} · reason={outcome.Reason}");
             return false;
