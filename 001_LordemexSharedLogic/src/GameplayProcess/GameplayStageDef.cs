@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Lordemex.SharedLogic.ConfigRelease;
 
 namespace Lordemex.SharedLogic.GameplayProcess;
 
@@ -29,14 +28,3 @@ public sealed class GameplayStageDef
     [JsonExtensionData]
     public Dictionary<string, JsonElement>? UnknownFields { get; set; }
 }
-
-/// <summary>
-/// 单个积木渲染出的阶段卡片段：标题、中文摘要句、旋钮胶囊与引用的敌群/奖励表。
-/// </summary>
-public sealed record GameplayBlockSummaryFragment(
-    string BlockType,
-    string BlockTitleZh,
-    string SummarySentenceZh,
-    IReadOnlyList<StageKnobCapsuleDto> KnobCapsules,
-    IReadOnlyList<string> EncounterRefs,
-    IReadOnlyList<string> RewardTableRefs);
