@@ -12,11 +12,16 @@ public class TimelineStateTests
     {
         var op = TimelineOp.Create(12, TimelineOpNames.BattleLink,
             new BattleLinkOpPayload { SourceUnit = 3, TargetUnit = 7, DurationTicks = 30 });
-        var timeline = new ActionTimeline { ActionSeq = 4, Ops = { op } };
+        var timeline = new ActionTimeline
+        {
+            ActionSeq = 4, Ops = { op },
+            VisualSnapshot = new BattleVisualSnapshotDto { UnitStances = { new() { UnitNumber = 3, RideActive = false } } },
+        };
         var wire = NetworkSerializer.Deserialize<ActionTimeline>(NetworkSerializer.Serialize(timeline))!;
 
         var read = wire.Ops[0].ReadPayload<BattleLinkOpPayload>();
         Assert.Equal((12, "battle_link", 3, 7, 30), (wire.Ops[0].T, wire.Ops[0].Op, read.SourceUnit, read.TargetUnit, read.DurationTicks));
+        Assert.Equal((3, false), (wire.VisualSnapshot!.UnitStances[0].UnitNumber, wire.VisualSnapshot.UnitStances[0].RideActive));
         Assert.True(TimelineOpNames.IsExtendedOp("battle_link"));
         Assert.False(TimelineOpNames.IsExtendedOp("no_such_op"));
         Assert.False(TimelineOpNames.IsExtendedOp(""));

@@ -46,6 +46,11 @@ public class WireSerializationTests
         var json = NetworkSerializer.Serialize(manifest);
         Assert.Contains("\"ModelKey\":\"npc_1\"", json);
         Assert.Contains("\"layers\":[1,2]", json);
+
+        // Map keys are snake-cased on write, except in maps marked to keep their keys.
+        var start = new BattleSessionStartResponseDto { ActorViews = new() { ["HeroA"] = new() } };
+        Assert.Contains("\"HeroA\"", NetworkSerializer.Serialize(start));
+        Assert.Contains("\"hero_a\"", NetworkSerializer.Serialize(new Dictionary<string, int> { ["HeroA"] = 1 }));
     }
 
     [Fact]
