@@ -212,7 +212,7 @@ public sealed class MasterConfigReloadService
         var prevVer = domain.CurrentVersion;
 
         // 铁律校验
-        var ironLawErrors = ValidateIronLawLocks(domain, draftJson!);
+        var ironLawErrors = ValidateIronLawLocks(domain, draftJson ?? string.Empty);
         if (ironLawErrors.Count > 0)
         {
             return new ConfigHotReloadResult(
