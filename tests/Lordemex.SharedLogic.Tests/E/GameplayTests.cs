@@ -36,4 +36,33 @@ public class GameplayTests
         Assert.NotEqual(board.ComputeDeterministicSubSeed("wheel"), board.ComputeDeterministicSubSeed("ambush"));
         Assert.Equal("", RunBlackboard.FromJson(" ").GameplayId);
     }
+
+    [Fact]
+    public void Shipped_blueprint_loads_and_compiles_into_stage_cards()
+    {
+        Assert.True(new GameplaysConfigDomain().TryGetBlueprint(" gp.daily.zhuagui ", out var bp));
+        Assert.False(new GameplaysConfigDomain().TryGetBlueprint("gp.none", out _));
+        var cards = StageCardCompiler.CompileCards(bp, new Dictionary<string, object> { ["daily_full_reward_cap"] = 50 });
+        Assert.Equal(new[] { "s1_accept", "s2_hunt", "s3_settle" }, cards.Select(c => c.StageId));
+        Assert.Equal(("阶段 1 · 地府森罗殿领命", "s2_hunt"), (cards[0].TitleZh, cards[0].NextStageId));
+        Assert.Equal(10, cards[2].LoopUntilRing);
+        Assert.Contains("enc.zhuagui.five_ghosts", cards[1].EncounterRefs);
+        Assert.Contains("rt_zhuagui_ring_base", cards[2].RewardTableRefs);
+        Assert.False(string.IsNullOrWhiteSpace(cards[2].HumanSummaryZh));
+    }
+
+    [Fact]
+    public void Health_check_flags_empty_stages_and_unbounded_reward_mint()
+    {
+        var checker = new GameplayHealthChecker();
+        var empty = checker.CheckBlueprint(new GameplayBlueprint { GameplayId = "gp.t" });
+        Assert.Contains(empty.Issues, i => i.Code == "GP_STAGES_EMPTY");
+
+        var mint = JsonSerializer.Deserialize<GameplayBlueprint>("""
+            {"gameplay_id":"gp.t","stages":[{"stage_id":"s1","next":"s9","blocks":[{"type":"B10","params":{"reward_table_id":"rt_x"}}]}]}
+            """)!;
+        var codes = checker.CheckBlueprint(mint).Issues.Select(i => i.Code).ToList();
+        Assert.Contains("GP_UNBOUNDED_REWARD_MINT", codes);
+        Assert.Contains("GP_STAGE_NEXT_NOT_FOUND", codes);
+    }
 }
