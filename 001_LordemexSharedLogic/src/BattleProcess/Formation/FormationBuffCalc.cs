@@ -37,7 +37,7 @@ namespace Lordemex.SharedLogic.BattleProcess.Formation
                 foreach (var prop in sectionEl.EnumerateObject())
                 {
                     // Values that are not numbers are skipped without an error.
-                    if (prop.Value.TryGetDouble(out var v)) result[prop.Name] = v;
+                    if (prop.Value.ValueKind == JsonValueKind.Number && prop.Value.TryGetDouble(out var v)) result[prop.Name] = v;
                 }
             }
             return result;
