@@ -23,7 +23,7 @@ public static class ConditionEvaluator
 
     /// <summary>
     /// 求值条件 · 可选传入 <paramref name="questId"/> / <paramref name="nodeId"/> 用于日志上下文。
-    /// 求值异常(<see cref="PredResult.Unknown"/> / <see cref="PredResult.Invalid"/>)降级 false + WARN 日志。
+    /// 求值异常(<see cref="PredResult.Undefined"/> / <see cref="PredResult.Error"/>)降级 false + WARN 日志。
     /// </summary>
     public static bool Evaluate(
         ConditionNode? node,
@@ -93,9 +93,9 @@ public static class ConditionEvaluator
         // Eval returns three states; only True maps to true, False falls through to false without
         // logging.
         var outcome = PredicateEvaluator.Eval(predicate, facts);
-        // Unknown and Invalid both become false, so a broken condition never grants access, but
+        // Undefined and Error both become false, so a broken condition never grants access, but
         // they are logged and reported unlike a plain False.
-        if (outcome.Result == PredResult.Unknown || outcome.Result == PredResult.Invalid)
+        if (outcome.Result == PredResult.Undefined || outcome.Result == PredResult.Error)
         {
             // The quest and node parts are omitted when absent so the log line stays readable for
             // anonymous calls.
@@ -104,7 +104,7 @@ public static class ConditionEvaluator
             BattleLog.Warn(
                 $"[ConditionEvaluator] 条件求值异常({outcome.Result}){qPart}{nPart} · reason={outcome.Reason}",
                 null);
-            // The callback fires only for Unknown or Invalid, after the warning, never for True or
+            // The callback fires only for Undefined or Error, after the warning, never for True or
             // False.
             onDiagnostic?.Invoke(outcome);
             return false;

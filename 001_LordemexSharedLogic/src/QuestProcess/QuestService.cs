@@ -395,9 +395,9 @@ public sealed class QuestService
             ? facts
             : new TransitionFactProvider(state, flags, facts, catalog);
         var outcome = PredicateEvaluator.Eval(pred, effectiveFacts);
-        // Invalid and unknown outcomes count as not taken, so a bad condition blocks a branch
-        // instead of throwing.
-        if (outcome.Result is PredResult.Invalid or PredResult.Unknown)
+        // Evaluation errors and budget overruns count as not taken, so a bad condition blocks a
+        // branch instead of throwing.
+        if (outcome.Result is PredResult.Error or PredResult.BudgetExceeded)
         {
             BattleLog.Warn($"[QuestService] 阶段分支条件求值异常({outcome.Result}) questId={definition.QuestId} stageId={stage.Id} nextStageId={transition.NextStageId} · reason={outcome.Reason}");
             return false;
