@@ -205,7 +205,7 @@ public sealed class QuestService
             return QuestOpResult.NotInProgress;
         var stage = def.StageById(state.GetStep(questId));
         if (stage is not null)
-            AdvanceCompletedStage(state, def, stage, flags);
+            AdvanceCompletedStage(state, def, stage, flags, null, _catalog);
         return QuestOpResult.Ok;
     }
 
@@ -239,7 +239,7 @@ public sealed class QuestService
                 var stage = state.GetStatus(record.QuestId) == QuestStatus.InProgress
                     ? definition?.StageById(state.GetStep(record.QuestId))
                     : null;
-                if (stage is not null) AdvanceCompletedStage(state, definition!, stage, flags);
+                if (stage is not null) AdvanceCompletedStage(state, definition!, stage, flags, null, _catalog);
             }
             affected.Add(record.QuestId);
         }
@@ -274,7 +274,7 @@ public sealed class QuestService
 
         // An explicit toStage bypasses objectives and branch conditions; it is only checked to
         // exist.
-        var next = toStage ?? NextStageIdOrSame(def, state.GetStep(questId), flags);
+        var next = toStage ?? NextStageIdOrSame(state, def, state.GetStep(questId), flags, _catalog);
         if (def.StageById(next) is null)
         {
             BattleLog.Warn($"[QuestService] Advance · quest={questId} 阶段={next} 不存在");
@@ -460,7 +460,7 @@ public sealed class QuestService
         return null;
     }
 
-    static int NextStageIdOrSame(QuestDefinition def, int currentStageId, IReadOnlyDictionary<string, bool>? flags = null)
+    static int NextStageIdOrSame(QuestProgressState state, QuestDefinition def, int currentStageId, IReadOnlyDictionary<string, bool>? flags, QuestCatalog catalog)
     {
         var current = def.StageById(currentStageId);
         if (current is not null)
@@ -469,11 +469,8 @@ public sealed class QuestService
                 return currentStageId;
             if (current.Transitions is { Count: > 0 })
             {
-                // A fresh empty state is used, so quest.* facts in branch conditions see no
-                // progress during a manual Advance.
-                var state = new QuestProgressState();
                 foreach (var transition in current.Transitions)
-                    if (MatchesTransition(state, def, current, transition, flags, null, null) && def.StageById(transition.NextStageId) is not null)
+                    if (MatchesTransition(state, def, current, transition, flags, null, catalog) && def.StageById(transition.NextStageId) is not null)
                         return transition.NextStageId;
             }
             if (current.NextStageId is { } configuredNextStageId && def.StageById(configuredNextStageId) is not null)

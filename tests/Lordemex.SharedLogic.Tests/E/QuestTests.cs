@@ -77,6 +77,23 @@ public class QuestTests
     }
 
     [Fact]
+    public void Manual_advance_takes_the_branch_that_the_live_quest_state_satisfies()
+    {
+        var def = JsonSerializer.Deserialize<QuestDefinition>("""
+            {"quest_id":50,"stages":[
+              {"id":1,"next_stage_id":2,"transitions":[{"predicate":{"op":"pred","pred":"quest.status","args":{"quest_id":60,"status":"completed"}},"next_stage_id":3}]},
+              {"id":2},{"id":3,"is_terminal":true}]}
+            """)!;
+        var svc = new QuestService(QuestCatalog.FromDefs(new[] { def }));
+        var state = new QuestProgressState();
+        state.SetInProgress(50, 1, 0);
+        state.SetStatus(60, QuestStatus.Completed);
+        Assert.Equal(QuestOpResult.Ok, svc.Advance(state, 50));
+        Assert.Equal(3, state.GetStep(50));
+        Assert.Equal(QuestOpResult.InvalidStage, svc.Advance(state, 50, 9));
+    }
+
+    [Fact]
     public void Npc_fragments_are_found_by_either_key_form_and_filtered_by_flags()
     {
         var catalog = Shipped();
