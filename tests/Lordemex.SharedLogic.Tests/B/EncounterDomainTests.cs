@@ -17,6 +17,11 @@ public class EncounterDomainTests
         Assert.True(domain.TryGetEncounter("捉鬼.五鬼标准", out var zg));
         Assert.True(domain.TryGetLineup(zg.LineupId, out _));
         Assert.Equal(13, domain.UnitTemplates.Count);
+        // Encounter ids that other parts of the library name come from the companion files.
+        foreach (var id in new[] { "enc_zhuagui_ghost_king", "enc_soudache_patrol_boss",
+                     GuixuAndDestinyAffixEvaluator.ResolveMizongFloor(30).EncounterId,
+                     GuixuAndDestinyAffixEvaluator.SelectGuixuMirrorAndAffix(3).descriptor.EncounterId })
+            Assert.True(domain.TryAssembleBattleLineup(id, new[] { 80 }, 5, out _, out _, out var slots, out _) && slots!.Count > 0, id);
         Assert.Empty(domain.CheckHealth().Issues);
         Assert.Empty(Builtin().CheckHealth().Issues);
         Assert.Contains("天雷斩", domain.GetFormalSkillSuggestions());
