@@ -166,6 +166,17 @@ public class DefinitionTests
         Assert.Throws<ArgumentException>(() => TimelineAnchor.Parse("t=12帧"));
         Assert.Throws<ArgumentException>(() => TimelineAnchor.Parse("frame 3"));
         Assert.Throws<ArgumentException>(() => TimelineAnchor.Parse("t=-1s"));
+
+        var lives = new LifecycleRegistry();
+        var woke = 0;
+        lives.WaitFor("fx1", () => woke++);
+        lives.Register("fx1");
+        lives.WaitFor("fx1", () => woke++);
+        lives.Unregister("fx1");
+        Assert.Equal((2, false, true), (woke, lives.Alive("fx1"), lives.WasEverRegistered("fx1")));
+        Assert.Equal(new[] { "a", "b", "a" }, LifecycleRegistry.DetectCycle(new() { ["a"] = "b", ["b"] = "a" }));
+        Assert.Equal(("target", "hit"), (LifecycleId.Parse("target.hit").EntityRef, LifecycleId.Parse("target.hit").EventId));
+        Assert.Throws<FormatException>(() => LifecycleId.Parse("boss.hit"));
     }
 
     [Fact]
