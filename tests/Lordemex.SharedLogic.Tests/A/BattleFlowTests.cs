@@ -181,6 +181,8 @@ public class BattleFlowTests
         Assert.True(master.HasSkill("反击"));
         Assert.Equal((30, 0), (master.GetSkillLevel("反击"), master.GetSkillLevel("")));
         Assert.Equal(pet.Level + 10, pet.GetSkillLevel("反击"));
+        var back = JsonSerializer.Deserialize<BattleUnit>(JsonSerializer.Serialize<BattleUnit>(master));
+        Assert.Equal((42L, "反击"), (Assert.IsType<BattleCharacter>(back).CharacterId, back!.BattleSkills[0].Name));
 
         var log = new ListLogger();
         BattleLog.SetLogger(log);
