@@ -333,8 +333,10 @@ public static class FlowWaits
                         snapshot.PendingIntents.Any(intent => intent.ActivationId == wait.ActivationId))
                     ?.ActivationId ?? operation.ActivationId;
             }
-            else if (incoming.Source == "content.signal")
+            else if (EventSources.Contains(incoming.Source))
             {
+                // A content signal or an owner's message-idle event resumes the wait registered
+                // under its source and key (message_idle waits use the key "owner").
                 // SingleOrDefault throws if two pending waits share a source and key at the
                 // current node.
                 var signalWait = snapshot.Waits.Values.SingleOrDefault(wait =>

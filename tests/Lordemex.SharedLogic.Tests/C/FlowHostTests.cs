@@ -56,6 +56,12 @@ public class FlowHostTests
         Assert.Equal("e1", onTime.EventReceipt!.EventId);
         var late = FlowDispatcher.ReceiveEvent(runs, store, sessions, new Sink(), DoorFlow(), "b", Signal("e2"), new Facts(), t0.AddMinutes(10));
         Assert.Equal("late", late.Result);
+
+        var idle = Flow("flow.test.idle", "w1", [Node("w1", "wait", """{"clock":"message_idle"}"""), Node("end", "finish")], [Edge("w1", "received", "end")]);
+        FlowDispatcher.Drive(runs, store, sessions, new Sink(), idle, "c", facts: new Facts(), now: t0);
+        var resumed = FlowDispatcher.ReceiveEvent(runs, store, sessions, new Sink(), idle, "c",
+            new FlowEventEnvelope { EventId = "e3", Source = "account.message_idle", CorrelationKey = "owner" }, new Facts(), t0);
+        Assert.Equal("completed", resumed.Status);
     }
 
     [Fact]
