@@ -48,4 +48,31 @@ public class FlowRunTests
         Assert.Single(sink.Granted);
         Assert.Equal("missing", FlowDispatcher.ReceivePresentationAck(runs, store, sessions, sink, flow, "nope", "b", "completed").Status);
     }
+
+    [Fact]
+    public void Locals_flow_through_an_inline_subflow_call_and_back_into_a_condition()
+    {
+        var child = Flow("flow.test.child", "end", [Node("end", "finish")], []);
+        child.Inputs = [new FlowLocal { Key = "gift", Type = "int" }];
+        child.Outputs = [new FlowOutput { Key = "total", Type = "int", Value = new ValueExpr { Kind = "input_ref", Type = "int", Value = J("\"gift\"") } }];
+        var parent = Flow("flow.test.parent", "add",
+            [Node("add", "state", """{"localKey":"n","op":"add","value":2}"""),
+             Node("call", "subflow", """{"flow_ref":"flow.test.child","inputs":{"gift":{"kind":"local_ref","type":"int","unit":null,"value":"n"}},"outputBindings":{"total":"n"}}"""),
+             Node("check", "condition", """{"predicate":{"op":"pred","pred":"local.eq","args":{"key":"n","n":2}}}"""),
+             Node("yes", "finish", """{"result":"two"}"""), Node("no", "finish", """{"result":"other"}""")],
+            [Edge("add", "updated", "call"), Edge("call", "completed", "check"), Edge("check", "true", "yes"), Edge("check", "false", "no")]);
+        parent.Locals = [new FlowLocal { Key = "n", Type = "int" }];
+        var store = new InMemoryContentStore();
+        store.Seed(child.Document.Id, Doc(child));
+
+        var runs = new InMemoryRunStore();
+        var result = FlowHost.Start(runs, parent, "sub1", new Facts(), store);
+        Assert.True(result.Accepted, string.Join(";", result.Diagnostics));
+        runs.TryLoad("sub1", out var snapshot);
+        Assert.Equal(("completed", "two"), (snapshot.Status, snapshot.Result));
+        Assert.Contains(snapshot.Trace, line => line.StartsWith("return flow.test.child(completed)"));
+
+        store.Remove(child.Document.Id);
+        Assert.Contains(FlowHost.Start(new InMemoryRunStore(), parent, "sub2", new Facts(), store).Diagnostics, d => d.Contains("公共流程不存在"));
+    }
 }
