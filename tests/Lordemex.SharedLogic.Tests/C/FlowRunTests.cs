@@ -75,4 +75,21 @@ public class FlowRunTests
         store.Remove(child.Document.Id);
         Assert.Contains(FlowHost.Start(new InMemoryRunStore(), parent, "sub2", new Facts(), store).Diagnostics, d => d.Contains("公共流程不存在"));
     }
+
+    [Fact]
+    public void A_choice_ack_must_name_one_of_its_options_and_writes_the_picked_value()
+    {
+        var flow = Flow("flow.test.ask", "ask",
+            [Node("ask", "choice", """{"options":[{"id":"yes","value":1,"text_key":"c.yes"},{"id":"no","value":2,"text_key":"c.no"}],"cancel_policy":"reject","result_key":"pick"}"""),
+             Node("end", "finish")],
+            [Edge("ask", "yes", "end"), Edge("ask", "no", "end")]);
+        flow.Locals = [new FlowLocal { Key = "pick", Type = "int" }];
+        var runs = new InMemoryRunStore();
+        Assert.Equal("waiting", FlowHost.Start(runs, flow, "c1", new Facts()).Status);
+        Assert.Contains("不在该节点的 options 里", Assert.Single(FlowHost.Deliver(runs, flow, "c1", "ack1", "maybe", new Facts()).Diagnostics));
+        Assert.Contains("不允许取消", Assert.Single(FlowHost.Deliver(runs, flow, "c1", "ack2", "cancel", new Facts()).Diagnostics));
+        Assert.Equal("completed", FlowHost.Deliver(runs, flow, "c1", "ack3", "no", new Facts()).Status);
+        runs.TryLoad("c1", out var snapshot);
+        Assert.Equal(2, snapshot.Locals["pick"].GetInt32());
+    }
 }

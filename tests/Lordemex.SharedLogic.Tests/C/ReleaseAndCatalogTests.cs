@@ -66,9 +66,14 @@ public class ReleaseAndCatalogTests
         Assert.True(store.TryGet("reward.test.coins", out _, out var revision));
         Assert.Equal("r1", revision);
         Assert.Throws<NotSupportedException>(() => store.Remove("reward.test.coins"));
+        var exported = domain.ExportSnapshotDraftJson(snapshot, null);
+        Assert.True(domain.ApplyHotReloadAsync(exported, "备份", "flows-copy").AsTask().Result.Success);
+        Assert.True(domain.TryGetHistorySnapshot("flows-copy", out var copy));
+        Assert.Equal(snapshot.Digest, copy!.Digest);
+        Assert.Contains("版本号已存在", domain.ApplyHotReloadAsync(exported, "备份", "flows-copy").AsTask().Result.ErrorMessage);
         Assert.True(domain.RollbackAsync("flows-init").AsTask().Result.Success);
         Assert.Equal("flows-empty", FlowCatalogSnapshot.Empty().Version);
-        Assert.Equal(2, domain.GetInMemorySnapshotInfos().Count);
+        Assert.Equal(3, domain.GetInMemorySnapshotInfos().Count);
     }
 
     [Fact]
