@@ -34,7 +34,7 @@ public sealed class RunFileStorage : IRunStore
         if (!File.Exists(path)) path = PathOf(_archive, runId);
         if (!File.Exists(path)) return false;
         // Either location may hold the run; the active file is preferred when both exist.
-        snapshot = JsonSerializer.Deserialize<RunSnapshot>(File.ReadAllText(path));
+        snapshot = JsonSerializer.Deserialize<RunSnapshot>(File.ReadAllText(path))!;
         // Snapshots saved by Save carry only ProgramRef; the program is restored from the shared
         // digest file and cached for later loads.
         if (snapshot!.Program is null && snapshot.ProgramRef is { } digest)
