@@ -46,7 +46,8 @@ public class GameplayTests
         Assert.Equal(new[] { "s1_accept", "s2_hunt", "s3_settle" }, cards.Select(c => c.StageId));
         Assert.Equal(("阶段 1 · 地府森罗殿领命", "s2_hunt"), (cards[0].TitleZh, cards[0].NextStageId));
         Assert.Equal(10, cards[2].LoopUntilRing);
-        Assert.Contains("enc.zhuagui.five_ghosts", cards[1].EncounterRefs);
+        Assert.Contains("捉鬼.五鬼标准", cards[1].EncounterRefs);
+        Assert.Empty(new GameplayHealthChecker().CheckBlueprint(bp).Issues);
         Assert.Contains("rt_zhuagui_ring_base", cards[2].RewardTableRefs);
         Assert.False(string.IsNullOrWhiteSpace(cards[2].HumanSummaryZh));
     }
