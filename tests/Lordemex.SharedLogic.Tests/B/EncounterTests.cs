@@ -11,18 +11,8 @@ public class EncounterStaticsCollection { }
 [Collection("B encounter statics")]
 public class EncounterTests
 {
-    internal static string DataRoot()
-    {
-        for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-        {
-            var p = Path.Combine(d.FullName, "server", "data", "json");
-            if (Directory.Exists(p)) return p;
-        }
-        throw new DirectoryNotFoundException("server/data/json");
-    }
-
     private static EncounterV2SeedBundle ShippedSeed() => JsonSerializer.Deserialize<EncounterV2SeedBundle>(
-        File.ReadAllText(Path.Combine(DataRoot(), "encounters_v2", "encounters_seed.json")))!;
+        File.ReadAllText(Path.Combine(Repo.DataJson, "encounters_v2", "encounters_seed.json")))!;
 
     [Fact]
     public void Six_layer_snapshots_of_the_shipped_seed_become_enemy_dtos()

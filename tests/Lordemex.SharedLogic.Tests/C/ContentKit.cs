@@ -55,11 +55,4 @@ internal static class Kit
 
     public static JsonObject RewardDoc() =>
         O("""{"id":"reward.test.coins","kind":"reward","revision":"r1","payload":{"grants":[{"type":"silver","value":50}]}}""");
-
-    public static string RepoRoot()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (dir is not null && !File.Exists(Path.Combine(dir.FullName, "Lordemex.SharedLogic.csproj"))) dir = dir.Parent;
-        return dir!.FullName;
-    }
 }

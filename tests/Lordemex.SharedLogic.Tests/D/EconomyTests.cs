@@ -8,20 +8,13 @@ namespace Lordemex.SharedLogic.Tests.D;
 
 public class EconomyTests
 {
-    private static string ServerDataDir()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(dir.FullName, "Lordemex.SharedLogic.csproj"))) dir = dir.Parent!;
-        return Path.Combine(dir.FullName, "server", "data");
-    }
-
     [Fact]
     public void Shipped_reward_seeds_load_into_the_domain_and_evaluate_formula_drops_and_the_wheel()
     {
         var domain = new EconomyRewardsConfigDomain();
         Assert.False(domain.TryGetTable("rt_zhuagui_ring_base", out _));
         Assert.False(domain.TryLoadDefaultSeeds(Path.GetTempPath()));
-        Assert.True(domain.TryLoadDefaultSeeds(ServerDataDir()));
+        Assert.True(domain.TryLoadDefaultSeeds(Path.Combine(Repo.Root, "server", "data")));
         Assert.True(domain.TryGetTable("RT_ZHUAGUI_RING_BASE", out var table));
 
         var ctx = new RewardEvaluationContext { TeamAverageLevel = 60, RingIndex = 2, DeterministicSeed = 7, PityCounters = new Dictionary<string, int> { ["zhuagui_merit_pity"] = 9 } };
@@ -120,7 +113,7 @@ public class EconomyTests
     [Fact]
     public void Purchasing_power_prices_gems_from_the_shipped_ceiling_shop_file()
     {
-        var path = Path.Combine(ServerDataDir(), "json", "market_sinks", "gem_and_ceiling_shop.json");
+        var path = Path.Combine(Repo.DataJson, "market_sinks", "gem_and_ceiling_shop.json");
         var doc = JsonSerializer.Deserialize<MarketSinkProcess.GemAndCeilingShopDocument>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!;
         double expected = doc.DynamicCeilingShop.Goods.Where(g => g.IsGem && g.GemLevel == 1).Average(g => g.FloorPrice);
 

@@ -10,7 +10,7 @@ public class BenchmarkProfilesTests
     {
         var root = new TempRoot();
         Directory.CreateDirectory(Path.Combine(root.Path, "director"));
-        File.Copy(Path.Combine(TempRoot.RepoDataJson(), "director", "benchmark_party_profiles.json"),
+        File.Copy(Path.Combine(Repo.DataJson, "director", "benchmark_party_profiles.json"),
             Path.Combine(root.Path, "director", "benchmark_party_profiles.json"));
         return root;
     }

@@ -19,7 +19,7 @@ public class CatalogTests
     [Fact]
     public void Status_encyclopedia_loads_the_shipped_file_and_filters()
     {
-        StatusEncyclopediaCatalog.Init(File.ReadAllText(Path.Combine(TempRoot.RepoDataJson(), "status.encyclopedia.json")));
+        StatusEncyclopediaCatalog.Init(File.ReadAllText(Path.Combine(Repo.DataJson, "status.encyclopedia.json")));
         Assert.Equal("催眠符", StatusEncyclopediaCatalog.Get(" seal.cuimian ")!.Name);
         Assert.Equal(new[] { "催眠符", "定身符" }, StatusEncyclopediaCatalog.Filter("已开发", null).Select(e => e.Name));
         Assert.Equal("定身符", Assert.Single(StatusEncyclopediaCatalog.Filter(null, "定身")).Name);

@@ -11,15 +11,4 @@ internal sealed class TempRoot : IDisposable
     {
         try { Directory.Delete(Path, true); } catch (IOException) { }
     }
-
-    /// <summary>server/data/json of the repository, found by walking up from the test binaries.</summary>
-    public static string RepoDataJson()
-    {
-        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir is not null; dir = dir.Parent)
-        {
-            var candidate = System.IO.Path.Combine(dir.FullName, "server", "data", "json");
-            if (Directory.Exists(candidate)) return candidate;
-        }
-        throw new DirectoryNotFoundException("server/data/json not found above " + AppContext.BaseDirectory);
-    }
 }

@@ -179,18 +179,10 @@ public class BattleStateTests
         Assert.Equal(0.25f, s.GetUnitModelSpeedMultiplier(5));
     }
 
-    private static string ShippedSkinCatalog()
-    {
-        var dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (dir != null && !File.Exists(Path.Combine(dir.FullName, "server/data/json/skill_skin.json")))
-            dir = dir.Parent;
-        return Path.Combine(dir!.FullName, "server/data/json/skill_skin.json");
-    }
-
     [Fact]
     public void Pan12_skill_skins_resolve_from_the_shipped_catalog_and_fall_back_with_a_reason()
     {
-        var index = Pan12SkillSkinIndex.LoadFromFile(ShippedSkinCatalog(), out var error);
+        var index = Pan12SkillSkinIndex.LoadFromFile(Path.Combine(Repo.DataJson, "skill_skin.json"), out var error);
         Assert.Null(error);
         Assert.Equal(2, index.SetCount);
         Assert.Same(Pan12SkillSkinIndex.Empty, Pan12SkillSkinIndex.LoadFromFile("/nope/skill_skin.json", out error));
