@@ -110,21 +110,6 @@ public class EconomyTests
         Assert.True(doubledCap.TotalFaucetInflow > rs.TotalFaucetInflow);
     }
 
-    [Fact]
-    public void Purchasing_power_prices_gems_from_the_shipped_ceiling_shop_file()
-    {
-        var path = Path.Combine(Repo.DataJson, "market_sinks", "gem_and_ceiling_shop.json");
-        var doc = JsonSerializer.Deserialize<MarketSinkProcess.GemAndCeilingShopDocument>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!;
-        double expected = doc.DynamicCeilingShop.Goods.Where(g => g.IsGem && g.GemLevel == 1).Average(g => g.FloorPrice);
-
-        var r = EconomyPurchasingPowerCalculator.Calculate(new PurchasingPowerInputDto { Level = 0, Silver = 1_000_000, ReserveSilver = 0, DurationMinutes = double.NaN });
-        Assert.Equal((69, 60, 25.0), (r.Level, r.EquipBracketLevel, r.DurationMinutes));
-        Assert.Equal(Math.Round(expected, 1), r.UnitCostLv1GemSilver);
-        Assert.Equal(500.0, r.CultivationExpEquivalent);
-        Assert.Equal(Math.Round(1_000_000 / expected, 2), r.LimitUpLv1GemCount);
-        Assert.Equal(2_400_000L, r.HourlySilverEquivalent);
-    }
-
     private static EconomyBlueprintDocument ValidBlueprint()
     {
         var doc = new EconomyBlueprintDocument();
@@ -172,5 +157,34 @@ public class EconomyTests
         Assert.Contains("BP_GP_COUNT_INVALID", codes);
         Assert.Contains("BP_DROP_ITEM_INDEX_OUT_OF_RANGE", codes);
         Assert.Throws<JsonException>(() => JsonSerializer.Deserialize<BlueprintDropEntry>("[1,2,3,4]"));
+    }
+}
+
+/// <summary>The purchasing-power test points the data root elsewhere, so it runs alone.</summary>
+[CollectionDefinition("D data root override", DisableParallelization = true)]
+public class DataRootOverrideCollection { }
+
+[Collection("D data root override")]
+public class PurchasingPowerTests
+{
+    [Fact]
+    public void Purchasing_power_prices_level_1_gems_from_the_ceiling_shop_file()
+    {
+        // The shipped level-1 floor prices average to the 79375 fallback, so the test reads a copy
+        // of the shipped file with the sun stone's floor raised by 64000.
+        var root = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(root, "market_sinks"));
+        var shipped = File.ReadAllText(Path.Combine(Repo.DataJson, "market_sinks", "gem_and_ceiling_shop.json"));
+        File.WriteAllText(Path.Combine(root, "market_sinks", "gem_and_ceiling_shop.json"), shipped.Replace("\"floorPrice\": 100000", "\"floorPrice\": 164000"));
+        ConfigRelease.DataPathResolver.SetTestRootOverride(root);
+        PurchasingPowerBreakdownDto r;
+        try { r = EconomyPurchasingPowerCalculator.Calculate(new PurchasingPowerInputDto { Level = 0, Silver = 1_000_000, ReserveSilver = 0, DurationMinutes = double.NaN }); }
+        finally { ConfigRelease.DataPathResolver.SetTestRootOverride(""); }
+
+        Assert.Equal((69, 60, 25.0), (r.Level, r.EquipBracketLevel, r.DurationMinutes));
+        Assert.Equal(87_375.0, r.UnitCostLv1GemSilver);   // (635000 + 64000) / 8 level-1 gems; the non-gem good stays out
+        Assert.Equal(500.0, r.CultivationExpEquivalent);
+        Assert.Equal(Math.Round(1_000_000 / 87_375.0, 2), r.LimitUpLv1GemCount);
+        Assert.Equal(2_400_000L, r.HourlySilverEquivalent);
     }
 }
