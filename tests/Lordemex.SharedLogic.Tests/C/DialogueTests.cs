@@ -49,7 +49,7 @@ public class DialogueTests
         var next = service.Choose("1001_21", "greet", "accept", player, player);
         Assert.Equal("accepted", next.Next!.NodeId);
         Assert.Equal(QuestStatus.InProgress, player.Progress.GetStatus(1001));
-        Assert.Contains("met.1001_21", player.Flags);
+        Assert.Contains("npc.1001_21.met", player.Flags);
 
         // Accepted: the offer option is gone, and a forged choice of it closes the box.
         Assert.Equal(["bye"], service.Open("1001_21", player)!.Options.Select(o => o.Id));
