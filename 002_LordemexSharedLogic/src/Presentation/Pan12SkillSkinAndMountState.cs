@@ -381,7 +381,7 @@ public sealed class Pan12SkillSkinAndMountState
             }
         }
 
-        // SkinAssetId is taken from layer 0's sha256. The decision keeps the full layer list,
+        // EffectiveAssetId is taken from layer 0's sha256. The decision keeps the full layer list,
         // which is what the locked-path recheck later iterates.
         var ok = new Pan12SkinResolutionDecision(unit, baseMid, setId, true, Pan12SkinFallbackReason.None,
             baseId, entry.Layers[0].Sha256, entry.RecipeId, entry.SoundKey, entry.Layers, true,

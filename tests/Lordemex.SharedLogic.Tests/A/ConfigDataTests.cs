@@ -12,6 +12,7 @@ public class ConfigDataTests
     public void Atb_config_from_shipped_file_gives_anchor_and_rate()
     {
         var cfg = BattleAtbConfigLoader.Get();
+        Assert.NotNull(cfg.Comment); // read from the shipped file, not the built-in defaults
         Assert.Equal((30d, 140d), (cfg.BaseFloor, cfg.CurveSpan));
         var anchor = BattleAtbConfigLoader.ComputeSpeedAnchor(10);
         Assert.Equal(80d, anchor);

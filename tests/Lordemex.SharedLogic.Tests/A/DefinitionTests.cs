@@ -90,10 +90,10 @@ public class DefinitionTests
         Assert.Contains(meta, SkillMetadataRegistry.ByPanel("panel_法宝"));
 
         var status = JsonSerializer.Deserialize<StatusVisualDefinitionV4>(
-            "{\"id\":\"测试毒A\",\"status_id\":99102,\"驱散类别\":\"封印\",\"metadata\":{\"category\":\"debuff\",\"tags\":[\"毒\"]}}")!;
+            "{\"id\":\"测试毒A\",\"status_id\":99102,\"类型\":\"Seal\",\"驱散类别\":\"封印\",\"metadata\":{\"category\":\"debuff\",\"tags\":[\"毒\"]}}")!;
         StatusVisualV4Registry.Register(status);
         var got = StatusVisualV4Registry.Get(99102)!;
-        Assert.Equal(StatusEffectKind.Debuff, got.Kind);
+        Assert.Equal(StatusEffectKind.Seal, got.Kind); // a kind given as text is kept over the category's
         Assert.Equal(DispelCategory.封印 | DispelCategory.毒, got.DispelCategory);
 
         var tick = new StatusVisualDefinitionV4 { Id = "测试毒B", AffectEntries = { new AffectEntry { Trigger = "OnTick" } } };
