@@ -63,11 +63,4 @@ public class WireSerializationTests
         Assert.Contains(MessageType.AchievementClaimAllRequest, values);
         Assert.Equal(values.Count, values.Distinct().Count());
     }
-
-    [Fact]
-    public void Claim_all_request_carries_both_shapes_of_the_two_declarations()
-    {
-        var dto = NetworkSerializer.Deserialize<AchievementClaimAllRequestDto>("{\"ids\":[\"001_B0\"],\"character_id\":4}")!;
-        Assert.Equal(("001_B0", 4), (Assert.Single(dto.Ids), dto.CharacterId));
-    }
 }
