@@ -671,7 +671,7 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
         {
             // Role resolution order: bound metadata first, then the neutral flag, then the stored
             // role number (only if it is a defined enum value). If none apply, IsEliteBoss gives
-            // Boss and everything else defaults to Guard.
+            // Boss and everything else defaults to Normal.
             if (GetUnitMetadata(unit, room) is { } meta)
                 return meta.Role;
 
