@@ -1,3 +1,6 @@
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
 namespace Lordemex.SharedLogic.Network.Dto.Game;
 
 /// <summary>
@@ -28,7 +31,6 @@ public sealed class PartyBattleEnemyDto
     /// <summary>"头领" marks a boss; compared as data.</summary>
     public string Variant { get; set; } = string.Empty;
     public bool Catchable { get; set; }
-    public bool IsHidden { get; set; }
     public bool IsMutated { get; set; }
 
     /// <summary>Formation name; set on the first enemy only, empty on the others.</summary>
@@ -46,50 +48,21 @@ public sealed class PartyBattleEnemyDto
 }
 
 /// <summary>
-/// One skill of a party battle character. Source "装备特效" marks an equipment effect rather than a
-/// skill (LineupBattleFixture).
+/// One skill of a party battle character ("skills" of a player entry). Nothing in the library reads a
+/// field of it: the peer's fields are kept as they come (by name, unchanged) and written back on serialization.
 /// </summary>
 public sealed class PartyBattleSkillDto
 {
-    public string Name { get; set; } = string.Empty;
-    public int Level { get; set; }
-    public string Source { get; set; } = string.Empty;
+    [JsonExtensionData]
+    public Dictionary<string, JsonElement>? Fields { get; set; }
 }
 
 /// <summary>
-/// One pet of a party battle (fielded or carried on the bench). Zero stats mean "derive from the
-/// level" on the reading side (LineupBattleFixture.BuildPlayerBattlePet).
+/// One pet of a party battle ("pets", "carried_bench_pets"). Nothing in the library reads a field of it:
+/// the peer's fields are kept as they come (by name, unchanged) and written back on serialization.
 /// </summary>
 public sealed class PartyBattlePetDto
 {
-    public long Id { get; set; }
-    public long AccountId { get; set; }
-    public long OwnerCharacterId { get; set; }
-    public string AuthCode { get; set; } = string.Empty;
-    public string Name { get; set; } = string.Empty;
-    public string Model { get; set; } = string.Empty;
-    public string Kind { get; set; } = string.Empty;
-    public string Element { get; set; } = string.Empty;
-    public bool IsMutated { get; set; }
-    public bool IsAdvanced { get; set; }
-    public int Level { get; set; }
-    public int Lifespan { get; set; }
-    public int Loyalty { get; set; }
-    public int Hp { get; set; }
-    public int MaxHp { get; set; }
-    public int Mp { get; set; }
-    public int MaxMp { get; set; }
-    public int Hit { get; set; }
-    public int Damage { get; set; }
-    public int MagicDamage { get; set; }
-    public int MagicPower { get; set; }
-    public int Defense { get; set; }
-    public int MagicDefense { get; set; }
-    public int Speed { get; set; }
-    public double HitRateBonusPct { get; set; }
-    public int OwnerAttackCultivation { get; set; }
-    public int OwnerMagicCultivation { get; set; }
-    public int OwnerPhysicalDefenseCultivation { get; set; }
-    public int OwnerMagicDefenseCultivation { get; set; }
-    public List<string> Skills { get; set; } = [];
+    [JsonExtensionData]
+    public Dictionary<string, JsonElement>? Fields { get; set; }
 }
