@@ -7,15 +7,6 @@ namespace Lordemex.SharedLogic.Tests.D;
 
 public class MarketValveTests
 {
-    private sealed class Facts : IPlayerFactProvider
-    {
-        public Dictionary<string, bool> Bools { get; } = new();
-        public bool TryGetInt(long accountId, string key, out long val) { val = 0; return false; }
-        public bool TryGetBool(long accountId, string key, out bool val) => Bools.TryGetValue(key, out val);
-        public bool TryGetString(long accountId, string key, out string val) { val = ""; return false; }
-        public bool EvaluateCondition(long accountId, string expression) => false;
-    }
-
     [Fact]
     public void Listing_whitelist_allows_by_category_or_name_and_refuses_mall_quest_excluded_and_banned_pets()
     {
@@ -61,7 +52,7 @@ public class MarketValveTests
     [Fact]
     public void Trade_settlement_taxes_the_seller_applies_both_discounts_and_binds_a_pool3_purchase()
     {
-        var facts = new Facts();
+        var facts = new PlayerFacts();
         Assert.False(DualTrackMarketValveRules.ResolveFinancialLiteracyFromFacts(7, facts));
         facts.Bools["buff.chamber_tax_cut"] = true;
         bool literacy = DualTrackMarketValveRules.ResolveFinancialLiteracyFromFacts(7, facts);

@@ -8,17 +8,6 @@ namespace Lordemex.SharedLogic.Tests.F;
 
 public class WorldTests
 {
-    /// <summary>The game server's facts, as a test dictionary.</summary>
-    private sealed class Facts : IPlayerFactProvider
-    {
-        public Dictionary<string, long> Ints { get; } = new();
-        public HashSet<string> Flags { get; } = new();
-        public bool TryGetInt(long accountId, string key, out long val) => Ints.TryGetValue(key, out val);
-        public bool TryGetBool(long accountId, string key, out bool val) => val = Flags.Contains(key);
-        public bool TryGetString(long accountId, string key, out string val) { val = ""; return false; }
-        public bool EvaluateCondition(long accountId, string expression) => Flags.Contains(expression);
-    }
-
     private const string NpcJson = """
     {"npc_id":"npc.li","default_name":"李老汉","default_model":"老者","default_title":"村民",
      "pages":[
@@ -35,13 +24,13 @@ public class WorldTests
     public void Tri_state_npc_picks_the_winning_page_and_merges_options()
     {
         var profile = JsonSerializer.Deserialize<TriStateNpcProfile>(NpcJson)!;
-        var facts = new Facts();
+        var facts = new PlayerFacts();
 
         var idle = TriStateNpcEvaluator.Resolve(profile, 1, facts);
         Assert.Equal(("idle", "李老汉", "少侠找老夫有何贵干？"), (idle.ActivePageId, idle.DisplayName, idle.GreetingText));
         Assert.Equal(new[] { "Shop", "chat" }, idle.MergedOptions.Select(o => o.OptionId));
 
-        facts.Flags.Add("quest.active:q1");
+        facts.Bools["quest.active:q1"] = true;
         var quest = TriStateNpcEvaluator.Resolve(profile, 1, facts);
         Assert.Equal((TriStateNpcMode.Quest, "焦急的李老汉"), (quest.ActiveMode, quest.DisplayName));
         // "shop" from the quest page outranks the base "Shop" service; keys compare case-insensitively.
