@@ -231,9 +231,8 @@ namespace Lordemex.SharedLogic.ExtractionProcess
                 {
                     issues.Add(new HealthCheckIssue(HealthDimension.EncounterSkillsValid, "EX_PATROL_COUNT_MISMATCH", "初始巡逻怪配置必须满足 12 只（7普通+4精英+1古冢首领）。", DomainKeyConst, true));
                 }
-                // Chest tiers must add up to InitialChestCount, which must be at least 20. The
-                // initial_chest_count knob allows values from 5, but apply never writes that
-                // field, so the knob cannot push it below this floor.
+                // Chest tiers must add up to InitialChestCount, which must be at least 20, so an
+                // initial_chest_count draft that the tiers do not add up to is refused.
                 if (r.InitialChestCount < 20 || (r.InitialWoodenBoxCount + r.InitialJadeBoxCount + r.InitialPrimordialCoffinCount) != r.InitialChestCount || r.ZodiacRingItemTemplateId <= 0)
                 {
                     issues.Add(new HealthCheckIssue(HealthDimension.ItemFieldsComplete, "EX_CHEST_OR_ZODIAC_RING_INVALID", "初始宝箱配比（20箱）或太初古棺十二辰兽环模板 ID 配置不完整。", DomainKeyConst, true));
@@ -358,6 +357,7 @@ namespace Lordemex.SharedLogic.ExtractionProcess
                     if (TryGetDoubleProperty(root, "alert_buffer_seconds", out double abs)) currentRules.AlertBufferSeconds = Math.Clamp(abs, 0.5, 5.0);
                     if (TryGetDoubleProperty(root, "search_channel_seconds", out double sch)) currentRules.SearchChannelSeconds = Math.Clamp(sch, 1.0, 10.0);
                     if (TryGetDoubleProperty(root, "extract_channel_seconds", out double ech)) currentRules.ExtractChannelSeconds = Math.Clamp(ech, 2.0, 15.0);
+                    if (TryGetIntProperty(root, "initial_chest_count", out int icc)) currentRules.InitialChestCount = Math.Clamp(icc, 5, 40);
                     if (TryGetIntProperty(root, "respawn_chest_count", out int rcc)) currentRules.RespawnChestCount = Math.Clamp(rcc, 1, 20);
                     if (TryGetDoubleProperty(root, "high_luck_special_skill_mult", out double hlm)) currentRules.HighLuckSpecialSkillMult = Math.Clamp(hlm, 1.0, 5.0);
                     if (TryGetDoubleProperty(root, "zodiac_ring_easter_egg_prob", out double zrp)) currentRules.ZodiacRingEasterEggProb = Math.Clamp(zrp, 0.005, 1.0);

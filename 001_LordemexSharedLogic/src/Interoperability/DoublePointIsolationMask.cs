@@ -63,7 +63,7 @@ public sealed record DoublePointIsolationMask
             return false;
         }
 
-        return false;
+        return true;
     }
 
     public void Deconstruct(out bool AllowDoubleExp, out bool AllowDoubleBaseSilver, out bool IsolateMerit, out bool IsolateHighDiffRareDrop)

@@ -53,6 +53,7 @@ public sealed class Pan07BattleEnvState
     public IReadOnlyDictionary<string, string> DegradedAssets => _degradedAssets;
     public bool IsTransitioning => _transitionDurationSec > 0 && _transitionElapsedSec < _transitionDurationSec;
     public bool HasActiveVisual => CurrentSample.HasActiveVisual;
+    private bool HasBgDim => _targetDimAlpha > 0f || !string.IsNullOrEmpty(_overlayPreset);
     public int TotalFireworksSpawned { get; private set; }
     public int TotalFireworksCompleted { get; private set; }
 
@@ -147,6 +148,7 @@ public sealed class Pan07BattleEnvState
         // A null payload is reported as not applied and leaves state unchanged.
         if (payload is null) return new Pan07EnvApplyResult(false, false, false, null, Array.Empty<Pan07FireworkCue>(), CurrentSample);
 
+        var hadBgDim = HasBgDim;
         Pan07FireworkCue[] cleared = Array.Empty<Pan07FireworkCue>();
         var resetApplied = false;
         if (payload.Reset)
@@ -245,7 +247,7 @@ public sealed class Pan07BattleEnvState
         }
 
         RebuildSample();
-        return new Pan07EnvApplyResult(true, resetApplied, false, firstCompleted, cleared, CurrentSample);
+        return new Pan07EnvApplyResult(true, resetApplied, hasDimLikeSignal || (hadBgDim && !HasBgDim), firstCompleted, cleared, CurrentSample);
     }
 
     public Pan07EnvAdvanceResult Advance(double deltaSeconds)
@@ -316,13 +318,14 @@ public sealed class Pan07BattleEnvState
     {
         // Fireworks are never restored from a snapshot. They are always cleared and returned, even
         // for a null snapshot.
+        var hadBgDim = HasBgDim;
         var cleared = ClearFireworksInternal();
         if (snapshot is null)
         {
             ResetPersistentFieldsInternal();
             RebuildSample();
             // A null snapshot counts as a reset, with the second flag set.
-            return new Pan07EnvApplyResult(true, true, false, null, cleared, CurrentSample);
+            return new Pan07EnvApplyResult(true, true, hadBgDim, null, cleared, CurrentSample);
         }
 
         _weather = NormalizeWeather(snapshot.Weather);
@@ -343,7 +346,7 @@ public sealed class Pan07BattleEnvState
         // continued.
         BeginTransition(dim, weatherIntensity, 0);
         RebuildSample();
-        return new Pan07EnvApplyResult(true, false, false, null, cleared, CurrentSample);
+        return new Pan07EnvApplyResult(true, false, hadBgDim || HasBgDim, null, cleared, CurrentSample);
     }
 
     /// <summary>
@@ -375,22 +378,23 @@ public sealed class Pan07BattleEnvState
     public Pan07EnvResetResult ResetEnv()
     {
         var hadActiveVisual = HasActiveVisual;
+        var hadBgDim = HasBgDim;
         var cleared = ResetPersistentAndFireworksInternal();
         RebuildSample();
-        return new Pan07EnvResetResult(hadActiveVisual, false, cleared, CurrentSample);
+        return new Pan07EnvResetResult(hadActiveVisual, hadBgDim, cleared, CurrentSample);
     }
 
     /// <summary>
-    /// This matches ResetEnv but also forgets degraded assets. The second reset flag is always
-    /// false here.
+    /// This matches ResetEnv but also forgets degraded assets.
     /// </summary>
     public Pan07EnvResetResult ClearAll()
     {
         var hadActiveVisual = HasActiveVisual;
+        var hadBgDim = HasBgDim;
         var cleared = ResetPersistentAndFireworksInternal();
         _degradedAssets.Clear();
         RebuildSample();
-        return new Pan07EnvResetResult(hadActiveVisual, false, cleared, CurrentSample);
+        return new Pan07EnvResetResult(hadActiveVisual, hadBgDim, cleared, CurrentSample);
     }
 
     /// <summary>

@@ -42,7 +42,7 @@ public class DefinitionTests
         var items = Folder(("i.json", "{\"id\":\"item_A1\",\"名称\":\"金创药\",\"类型\":\"NormalDrug\"}"));
         Assert.Equal(1, ItemJsonLoader.LoadFromDirectory(items));
         Assert.Equal(ItemType.NormalDrug, ItemRegistry.Get("item_A1")!.Type);
-        Assert.Contains(BattleUiQueryHelpers.BuildItemSummaries(), s => s.Id == "item_A1");
+        Assert.Contains(BattleUiQueryHelpers.BuildItemSummaries(), s => s.Id == "item_A1" && s.Name == "金创药");
 
         var equips = Folder(("e.json", "{\"id\":\"equip_A1\",\"触发模式\":0,\"境界_等级\":3}"));
         Assert.Equal(1, EquipSkillJsonLoader.LoadFromDirectory(equips));
@@ -115,6 +115,21 @@ public class DefinitionTests
         var spell = Formula(new DealSpellDamageStep(new SpellFormula(new MagicDamageFormulaSpec(), Element: "水")).ToStep());
         Assert.Equal(("magic", "水", true), (spell.Kind, spell.Element, spell.MagicSpec != null));
         Assert.Equal("x*2", Formula(new DealDamageSpecStep(new DamageFormulaSpec { FlatFormula = "x*2" }).ToStep()).FlatFormula);
+        Assert.Equal(0.3, new DealDamageStep(new MagicFormula("x"), 0.3).ToStep().Params["sequential_delay_sec"].GetDouble());
+        Assert.Equal(0.3, new DealSpellDamageStep(new SpellFormula(new MagicDamageFormulaSpec()), 0.3).ToStep().Params["sequential_delay_sec"].GetDouble());
+
+        EffectAuthor[] composites =
+        [
+            new ConditionalStep("true", [new PlaySfxStep("a")]) { BindToLifecycle = "fx1" },
+            new ParallelGroupStep(new PlaySfxStep("a")) { BindToLifecycle = "fx1" },
+            new SequenceGroupStep(new PlaySfxStep("a")) { BindToLifecycle = "fx1" },
+        ];
+        foreach (var author in composites)
+        {
+            var step = author.ToStep();
+            Assert.Equal("fx1", step.BindToLifecycle);
+            Assert.Same(author, step.Author);
+        }
 
         var seal = new AddStatusStep("封", Duration: "3", SealGated: true).ToStep();
         Assert.Equal(("封", "3", true), (seal.Params["status_name"].GetString(), seal.Params["duration"].GetString(), seal.Params["seal_gated"].GetBoolean()));

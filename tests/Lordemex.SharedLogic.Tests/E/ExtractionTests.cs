@@ -19,6 +19,9 @@ public class ExtractionTests
         var applied = await domain.ApplyHotReloadAsync("{\"rules\":{\"run_duration_seconds\":9999}}", "gm");
         Assert.True(applied.Success, applied.ErrorMessage);
         Assert.Equal(1800, domain.Config.Rules.RunDurationSeconds);
+        var version = domain.CurrentVersion;
+        Assert.False((await domain.ApplyHotReloadAsync("{\"initial_chest_count\":24}", "gm")).Success);
+        Assert.Equal((20, version), (domain.Config.Rules.InitialChestCount, domain.CurrentVersion));
 
         var diff = domain.PreviewDiff("{\"forbid_raw_silver_drop\":false}");
         Assert.False(diff.IsDraftValid);

@@ -70,7 +70,7 @@ public class InteroperabilityTests
     }
 
     [Fact]
-    public void Double_points_never_reach_merit_unknown_keys_or_item_pools()
+    public void Double_points_never_reach_merit_unknown_keys_or_an_isolated_pool2()
     {
         var mask = DoublePointIsolationMask.Default;
         Assert.True(mask.IsCompliantWithIronLaw);
@@ -80,5 +80,6 @@ public class InteroperabilityTests
         Assert.False(mask.CanApplyDoubleToCurrency("gold"));
         Assert.False(mask.CanApplyDoubleToCurrency(" "));
         Assert.False(mask.CanApplyDoubleToPool(EconomyPoolTier.Pool2_EndgameBreakthroughBound));
+        Assert.True((mask with { IsolateHighDiffRareDrop = false }).CanApplyDoubleToPool(EconomyPoolTier.Pool2_EndgameBreakthroughBound));
     }
 }

@@ -90,22 +90,24 @@ public class BattleStateTests
     {
         var env = new Pan07BattleEnvState();
         Assert.False(env.ApplyOp(null!).Changed);
-        env.ApplyOp(new BattleEnvOpPayload { Weather = "雨", DimAlpha = 0.6f, TransitionTicks = 30 });
+        Assert.True(env.ApplyOp(new BattleEnvOpPayload { Weather = "雨", DimAlpha = 0.6f, TransitionTicks = 30 }).TouchedBgDim);
         Assert.True(env.IsTransitioning);
         env.Advance(0.5);
         Assert.Equal(("rain", 0.6f), (env.CurrentSample.Weather, env.CurrentSample.CurrentDimAlpha));
 
         var fw = env.ApplyOp(new BattleEnvOpPayload { Weather = "", FireworkPreset = "gold", FireworkCount = 50 });
-        Assert.Equal(32, fw.SpawnedFirework!.Count);
+        Assert.Equal((32, false), (fw.SpawnedFirework!.Count, fw.TouchedBgDim));
         Assert.Equal("rain", env.CurrentSample.Weather);
         Assert.Single(env.Advance(1.5).CompletedFireworks);
 
         var snap = env.ExportSnapshot();
         var other = new Pan07BattleEnvState();
-        other.ApplySnapshot(snap);
+        Assert.True(other.ApplySnapshot(snap).TouchedBgDim);
         Assert.Equal(env.CurrentSample, other.CurrentSample);
-        env.ApplyOp(new BattleEnvOpPayload { Weather = "晴" });
+        Assert.True(other.ResetEnv().TouchedBgDim);
+        Assert.True(env.ApplyOp(new BattleEnvOpPayload { Weather = "晴" }).TouchedBgDim);
         Assert.Equal("none", env.CurrentSample.Weather);
+        Assert.False(env.ResetEnv().TouchedBgDim);
     }
 
     private static BattleVisualSnapshotDto Full(long? seq, string timing, params int[] stanceUnits) => new()

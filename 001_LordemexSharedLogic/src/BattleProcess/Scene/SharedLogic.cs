@@ -18,9 +18,8 @@ namespace Lordemex.SharedLogic.BattleProcess.Scene
             {
                 // Null registry entries are skipped, so the list can be shorter than the registry.
                 if (item == null) continue;
-                // The item id fills both Id and Name, and Count is always 0, so the display shows
-                // ids with zero counts.
-                list.Add(new ItemSummaryData(item.Id, item.Id, 0));
+                // The registry holds no counts, so Count is always 0.
+                list.Add(new ItemSummaryData(item.Id, item.Name, 0));
             }
             return list;
         }

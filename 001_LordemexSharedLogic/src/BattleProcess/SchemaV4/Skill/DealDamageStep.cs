@@ -5,8 +5,5 @@ namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill;
 /// </summary>
 public sealed record DealDamageStep(MagicFormula Formula, double SequentialDelaySec = 0) : EffectAuthor
 {
-    /// <summary>
-    /// SequentialDelaySec is not passed into the step; only the formula is emitted.
-    /// </summary>
-    public override EffectStep ToStep() => Step("DealDamage", new() { ["formula"] = Formula.ToJson() });
+    public override EffectStep ToStep() => Step("DealDamage", new() { ["formula"] = Formula.ToJson(), ["sequential_delay_sec"] = J(SequentialDelaySec) });
 }

@@ -49,7 +49,7 @@ public sealed record SpellFormula(
 /// <c>damage</c>/<c>formula_damage</c>。</summary>
 public sealed record DealSpellDamageStep(SpellFormula Formula, double SequentialDelaySec = 0) : EffectAuthor
 {
-    public override EffectStep ToStep() => Step("DealDamage", new() { ["formula"] = J(Formula.ToSpec()) });
+    public override EffectStep ToStep() => Step("DealDamage", new() { ["formula"] = J(Formula.ToSpec()), ["sequential_delay_sec"] = J(SequentialDelaySec) });
 }
 
 /// <summary>原始 <see cref="DamageFormulaSpec"/> 输出（不含 spell 特殊语义）。</summary>

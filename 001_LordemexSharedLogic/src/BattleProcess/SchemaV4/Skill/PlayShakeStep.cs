@@ -44,6 +44,8 @@ namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill
                 Type = "Conditional",
                 Target = Target,
                 RegisterLifecycle = RegisterLifecycle,
+                BindToLifecycle = BindToLifecycle,
+                Author = this,
                 Guard = Guard,
                 Then = Then.Select(e => e.ToStep()).ToList(),
                 Else = Else?.Select(e => e.ToStep()).ToList(),
@@ -64,6 +66,8 @@ namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill
             Type = "ParallelGroup",
             Target = Target,
             RegisterLifecycle = RegisterLifecycle,
+            BindToLifecycle = BindToLifecycle,
+            Author = this,
             Effects = Effects.Select(e => e.ToStep()).ToList(),
         };
     }
@@ -78,6 +82,8 @@ namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill
             Type = "SequenceGroup",
             Target = Target,
             RegisterLifecycle = RegisterLifecycle,
+            BindToLifecycle = BindToLifecycle,
+            Author = this,
             Effects = Effects.Select(e => e.ToStep()).ToList(),
         };
     }
