@@ -298,7 +298,7 @@ public sealed class Pan04TrackArbitrator
             for (int i = 0; i < previousLingBao.Events.Count; i++)
             {
                 if (!previousLingBao.Events[i].Fired
-                    && previousLingBao.Events[i].Event.Kind == Pan04BoundaryEventKind.LingBaoClosed)
+                    && previousLingBao.Events[i].Event.Kind == Pan04BoundaryEventKind.LingBaoEnd)
                 {
                     hasPendingClose = true;
                     break;

@@ -8,8 +8,8 @@ namespace Lordemex.SharedLogic.Presentation;
 /// <list type="bullet">
 ///   <item>入口单位留有本垛绝对基垛锚（<see cref="HomePos"/>）。</item>
 ///   <item>优先用本地位实际平台立足（<see cref="EffectiveStandingPos"/>）。</item>
-///   <item>执剑取程处于骑墙（<see cref="PlanarKind"/> == WallSkim）时，体态视觉由
-///     <see cref="HeightOffset"/> / <see cref="Phase"/> = Skim 纯视图表达。</item>
+///   <item>跳斩跃出（<see cref="PlanarKind"/> == JumpAttack）时，体态视觉由
+///     <see cref="HeightOffset"/> / <see cref="Phase"/> = JumpOut 纯视图表达。</item>
 ///   <item>灵宝飞遁的虚无态由 <see cref="OpacityMultiplier"/>
 ///     与 <see cref="IsLingBaoActive"/> 暴露，视图层据此降低透明度。</item>
 ///   <item>灵宝短遁中断时 <see cref="LingBaoAborted"/> = true，

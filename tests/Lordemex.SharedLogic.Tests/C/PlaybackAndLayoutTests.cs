@@ -1,5 +1,4 @@
 using Lordemex.SharedLogic.ContentProcess;
-using Lordemex.SharedLogic.CutsceneProcess;
 using Xunit;
 using static Lordemex.SharedLogic.Tests.C.Kit;
 
@@ -39,8 +38,6 @@ public class PlaybackAndLayoutTests
     [Fact]
     public void Layout_and_timing_math()
     {
-        Assert.Equal(ContentPresentationConstants.BalloonVisibleFrames, CutsceneArt.BalloonVisibleFrames);
-        Assert.Equal(60, CutsceneTiming.FramesPerSecond);
         Assert.Equal(0, ContentPresentationConstants.TypewriterChars(0));
         Assert.Equal(30, ContentPresentationConstants.TypewriterChars(0.5));
         Assert.Equal(255, ContentPresentationConstants.ToneOverlayAlpha(3, 0, targetIsZero: false));

@@ -107,10 +107,10 @@ public class ForgeAndSinkTests
         var shop = new DynamicCeilingShop();
         var t0 = new DateTimeOffset(2026, 1, 1, 0, 0, 0, TimeSpan.Zero);
         long before = shop.GetCurrentUnitPrice(14022, t0);
-        var q = shop.RecordPurchase(14022, 20, t0);
-        Assert.Equal(before, q.UnitPriceBeforePurchase);
-        Assert.True(q.UnitPriceAfterPurchase > before);
-        Assert.True(q.UnitPriceAfterPurchase <= 200_000L);
+        var q = shop.RecordPurchase(14022, 50, t0);
+        // 80000 × 1.35 = 108000 with no heat; each unit bought adds 2% of that (2160) until the
+        // 200000 cap, first reached at a heat of 43, so the 50 units cost 6594480 + 7 × 200000.
+        Assert.Equal((108_000L, 108_000L, 200_000L, 7_994_480L), (before, q.UnitPriceBeforePurchase, q.UnitPriceAfterPurchase, q.TotalSilverCost));
         Assert.True(q.IsBound);
         Assert.Equal(1, shop.RecordPurchase(14022, 0, t0).Quantity);
         Assert.True(shop.AdvanceIdleTimeAndDecay(14022, TimeSpan.FromHours(2)) < q.UnitPriceAfterPurchase);
@@ -119,9 +119,14 @@ public class ForgeAndSinkTests
     [Fact]
     public void Cooking_draws_three_times_per_action_and_repair_follows_its_three_tiers()
     {
-        var cook = CookingAndRepairRules.EvaluateCooking(2, rng: new Random(1));
+        // Bands: reserve below 0.45, buff below 0.60, scrap above. The fifth draw is forced to
+        // reserve (none yet); the sixth keeps its own roll, as a scrap was already drawn.
+        var cook = CookingAndRepairRules.EvaluateCooking(2, rng: new Draws(0.5, 0.5, 0.9, 0.5, 0.5, 0.1));
         Assert.Equal((2, 6, 40), (cook.ActionCount, cook.TotalDraws, cook.TotalVitalityCost));
-        Assert.Equal(6, cook.ReserveSoupHitCount + cook.GlobalBuffHitCount + cook.ScrapDishHitCount);
+        Assert.Equal(new[] { CookingOutcomeKind.GlobalBuff24h, CookingOutcomeKind.GlobalBuff24h, CookingOutcomeKind.ScrapDishItem,
+                             CookingOutcomeKind.GlobalBuff24h, CookingOutcomeKind.ReserveSoupPool, CookingOutcomeKind.ReserveSoupPool },
+                     cook.Draws.Select(d => d.OutcomeKind));
+        Assert.Equal((6_000L, "cook_buff_crit_1"), (cook.TotalReserveHpAdded, cook.LatestBuffId));
         Assert.Equal(1, CookingAndRepairRules.EvaluateCooking(0).ActionCount);
 
         var ok = CookingAndRepairRules.EvaluateRepair(EquipmentRepairTier.NormalSilver, 60, 90, 100, 0, fixedRollZeroToOne: 0.0);
@@ -134,5 +139,12 @@ public class ForgeAndSinkTests
         Assert.Equal(50L, CookingAndRepairRules.EvaluateRepair(EquipmentRepairTier.XianyuExpress, 60, 90, 100, 3).XianyuCost);
         Assert.False(CookingAndRepairRules.EvaluateRepair(EquipmentRepairTier.PearlSpecial, 60, 90, 100, 3, providedPearlLevel: 50).IsAllowed);
         Assert.Equal("MK_REPAIR_ALREADY_FULL", CookingAndRepairRules.EvaluateRepair(EquipmentRepairTier.XianyuExpress, 60, 100, 100, 0).ErrorCode);
+    }
+
+    /// <summary>Gives the rolls listed, in order.</summary>
+    private sealed class Draws(params double[] rolls) : Random
+    {
+        private int _next;
+        public override double NextDouble() => rolls[_next++];
     }
 }

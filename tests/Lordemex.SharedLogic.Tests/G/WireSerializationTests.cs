@@ -12,10 +12,10 @@ public class WireSerializationTests
     [Fact]
     public void Envelope_payload_decodes_to_the_typed_dto_and_encodes_back_in_snake_case()
     {
-        var json = "{\"type\":\"" + MessageType.EnterHouseRequest + "\",\"seq\":7,\"payload\":"
+        var json = "{\"type\":\"" + MessageType.StartPartyBattleResponse + "\",\"seq\":7,\"payload\":"
                    + "{\"enemies\":[{\"id\":3,\"name\":\"狼\",\"hp\":120,\"附加阵法\":\"天覆阵\"}],\"formation_side1_level\":2}}";
         var msg = NetworkSerializer.Deserialize<GameMessage>(json)!;
-        Assert.Equal(("enter_house_request", 7L), (msg.Type, msg.Seq));
+        Assert.Equal(("start_party_battle_response", 7L), (msg.Type, msg.Seq));
 
         var battle = NetworkSerializer.DeserializePayload<StartPartyBattleResponseDto>(msg.Payload)!;
         Assert.Equal((3, "狼", 120, "天覆阵", 2),

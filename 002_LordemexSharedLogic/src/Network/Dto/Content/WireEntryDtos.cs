@@ -3,11 +3,11 @@ using System.Text.Json.Serialization;
 
 namespace Lordemex.SharedLogic.Network.Dto.Content;
 
-// Wire entry types that callers name but whose fields the library itself never touches.
+// Wire entry types that callers name but whose fields nothing in the library reads: the
+// peer's fields are kept as they come (by name, unchanged) and written back on serialization.
 
 /// <summary>
-/// World view of a content run ("view"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// World view of a content run ("view").
 /// </summary>
 public sealed class ContentWorldViewDto
 {
@@ -16,8 +16,7 @@ public sealed class ContentWorldViewDto
 }
 
 /// <summary>
-/// One model alias of a movie script payload ("aliases"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One model alias of a movie script payload ("aliases").
 /// </summary>
 public sealed class MovieScriptModelAliasDto
 {

@@ -1,4 +1,3 @@
-
 namespace Lordemex.SharedLogic.Network.Dto.Game;
 
 /// <summary>

@@ -3,11 +3,11 @@ using System.Text.Json.Serialization;
 
 namespace Lordemex.SharedLogic.Network.Dto.Game;
 
-// Wire entry types that callers name but whose fields the library itself never touches.
+// Wire entry types that callers name but whose fields nothing in the library reads: the
+// peer's fields are kept as they come (by name, unchanged) and written back on serialization.
 
 /// <summary>
-/// Client-ready model view ("model_view", "actor_views", "scene_npc_views"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Client-ready model view ("model_view", "actor_views", "scene_npc_views").
 /// </summary>
 public sealed class ModelEntityViewDto
 {
@@ -16,8 +16,7 @@ public sealed class ModelEntityViewDto
 }
 
 /// <summary>
-/// Model reference entry ("model_bindings", "scene_model_bindings"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Model reference entry ("model_bindings", "scene_model_bindings").
 /// </summary>
 public sealed class ModelBindingDto
 {
@@ -26,8 +25,7 @@ public sealed class ModelBindingDto
 }
 
 /// <summary>
-/// Reference to one item slot ("slot", "from", "to" of item requests). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Reference to one item slot ("slot", "from", "to" of item requests).
 /// </summary>
 public sealed class ItemSlotRefDto
 {
@@ -36,8 +34,7 @@ public sealed class ItemSlotRefDto
 }
 
 /// <summary>
-/// Bag slot coordinate ("book_slots"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Bag slot coordinate ("book_slots").
 /// </summary>
 public sealed class BagSlotCoordDto
 {
@@ -46,8 +43,7 @@ public sealed class BagSlotCoordDto
 }
 
 /// <summary>
-/// One item slot picked for a give request ("items"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One item slot picked for a give request ("items").
 /// </summary>
 public sealed class GiveItemSlotSelectionDto
 {
@@ -56,8 +52,7 @@ public sealed class GiveItemSlotSelectionDto
 }
 
 /// <summary>
-/// One FaBao or LingBao slot ("fabao_slots", "lingbao_slots"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One FaBao or LingBao slot ("fabao_slots", "lingbao_slots").
 /// </summary>
 public sealed class FaBaoLingBaoSlotDto
 {
@@ -66,8 +61,7 @@ public sealed class FaBaoLingBaoSlotDto
 }
 
 /// <summary>
-/// One reincarnation vault slot ("relic_slots", "memory_slots", "hunyu_slots"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One reincarnation vault slot ("relic_slots", "memory_slots", "hunyu_slots").
 /// </summary>
 public sealed class ReincarnationVaultSlotDto
 {
@@ -76,8 +70,7 @@ public sealed class ReincarnationVaultSlotDto
 }
 
 /// <summary>
-/// Derived pet stats before or after a change ("base", "preview"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Derived pet stats before or after a change ("base", "preview").
 /// </summary>
 public sealed class PreviewPetDerivedDto
 {
@@ -86,8 +79,7 @@ public sealed class PreviewPetDerivedDto
 }
 
 /// <summary>
-/// Derived character stats before or after an attribute allocation ("base", "preview"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Derived character stats before or after an attribute allocation ("base", "preview").
 /// </summary>
 public sealed class PreviewCharacterDerivedDto
 {
@@ -96,8 +88,7 @@ public sealed class PreviewCharacterDerivedDto
 }
 
 /// <summary>
-/// One pet bless slot view ("slot_views", "saved_slot_views"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One pet bless slot view ("slot_views", "saved_slot_views").
 /// </summary>
 public sealed class PetBlessSlotViewDto
 {
@@ -106,8 +97,7 @@ public sealed class PetBlessSlotViewDto
 }
 
 /// <summary>
-/// Official asset reference ("asset_ref"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Official asset reference ("asset_ref").
 /// </summary>
 public sealed class OfficialAssetRefDto
 {
@@ -116,8 +106,7 @@ public sealed class OfficialAssetRefDto
 }
 
 /// <summary>
-/// One map monster ("spawned", "moved" of MapMonsterSyncDto). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One map monster ("spawned", "moved" of MapMonsterSyncDto).
 /// </summary>
 public sealed class MapMonsterDto
 {
@@ -126,8 +115,7 @@ public sealed class MapMonsterDto
 }
 
 /// <summary>
-/// One map chest ("spawned" of MapChestSyncDto). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One map chest ("spawned" of MapChestSyncDto).
 /// </summary>
 public sealed class MapChestDto
 {
@@ -136,8 +124,7 @@ public sealed class MapChestDto
 }
 
 /// <summary>
-/// One cultivation entry ("items", "pet_items" of CultivationSyncDto). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One cultivation entry ("items", "pet_items" of CultivationSyncDto).
 /// </summary>
 public sealed class CultivationEntryDto
 {
@@ -146,8 +133,7 @@ public sealed class CultivationEntryDto
 }
 
 /// <summary>
-/// Battle visual bootstrap data ("battle_visuals"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Battle visual bootstrap data ("battle_visuals").
 /// </summary>
 public sealed class BattleVisualBootstrapDto
 {
@@ -156,8 +142,7 @@ public sealed class BattleVisualBootstrapDto
 }
 
 /// <summary>
-/// Legacy visual slice of a battle ("legacy_visuals"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Legacy visual slice of a battle ("legacy_visuals").
 /// </summary>
 public sealed class BattleLegacyVisualSliceDto
 {
@@ -166,8 +151,7 @@ public sealed class BattleLegacyVisualSliceDto
 }
 
 /// <summary>
-/// One layer of a battle actor view ("layers"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One layer of a battle actor view ("layers").
 /// </summary>
 public sealed class BattleActorLayerDto
 {
@@ -176,8 +160,7 @@ public sealed class BattleActorLayerDto
 }
 
 /// <summary>
-/// One skill of a battle sandbox reply ("skills"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One skill of a battle sandbox reply ("skills").
 /// </summary>
 public sealed class BattleSandboxSkillEntryDto
 {
@@ -186,8 +169,7 @@ public sealed class BattleSandboxSkillEntryDto
 }
 
 /// <summary>
-/// One status of a battle sandbox reply ("statuses"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One status of a battle sandbox reply ("statuses").
 /// </summary>
 public sealed class BattleSandboxStatusEntryDto
 {
@@ -196,8 +178,7 @@ public sealed class BattleSandboxStatusEntryDto
 }
 
 /// <summary>
-/// One title ("titles"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One title ("titles").
 /// </summary>
 public sealed class TitleEntryDto
 {
@@ -206,8 +187,7 @@ public sealed class TitleEntryDto
 }
 
 /// <summary>
-/// One super flag record ("records"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One super flag record ("records").
 /// </summary>
 public sealed class SuperFlagRecordDto
 {
@@ -216,8 +196,7 @@ public sealed class SuperFlagRecordDto
 }
 
 /// <summary>
-/// One summon voice line ("scenarios" lists). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One summon voice line ("scenarios" lists).
 /// </summary>
 public sealed class SummonVoiceLineDto
 {
@@ -226,8 +205,7 @@ public sealed class SummonVoiceLineDto
 }
 
 /// <summary>
-/// One mengying option ("mengying_options"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One mengying option ("mengying_options").
 /// </summary>
 public sealed class SummonMengyingOptionDto
 {
@@ -236,8 +214,7 @@ public sealed class SummonMengyingOptionDto
 }
 
 /// <summary>
-/// One child jinyi option ("child_jinyi_options"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One child jinyi option ("child_jinyi_options").
 /// </summary>
 public sealed class ChildJinyiOptionDto
 {
@@ -246,8 +223,7 @@ public sealed class ChildJinyiOptionDto
 }
 
 /// <summary>
-/// One skill skin UI asset ("ui_assets"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One skill skin UI asset ("ui_assets").
 /// </summary>
 public sealed class SkillSkinUiAssetDto
 {
@@ -256,8 +232,7 @@ public sealed class SkillSkinUiAssetDto
 }
 
 /// <summary>
-/// One shop item ("items" of a shop reply). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One shop item ("items" of a shop reply).
 /// </summary>
 public sealed class ShopItemDto
 {
@@ -266,8 +241,7 @@ public sealed class ShopItemDto
 }
 
 /// <summary>
-/// One scene sound event ("sound_events"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One scene sound event ("sound_events").
 /// </summary>
 public sealed class SceneSoundEventDto
 {
@@ -276,8 +250,7 @@ public sealed class SceneSoundEventDto
 }
 
 /// <summary>
-/// Potential fruits part of a cultivation op ("potential_fruits"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Potential fruits part of a cultivation op ("potential_fruits").
 /// </summary>
 public sealed class PotentialFruitsOpDto
 {
@@ -286,8 +259,7 @@ public sealed class PotentialFruitsOpDto
 }
 
 /// <summary>
-/// JiYuan part of a cultivation op ("ji_yuan"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// JiYuan part of a cultivation op ("ji_yuan").
 /// </summary>
 public sealed class JiYuanOpDto
 {
@@ -296,8 +268,7 @@ public sealed class JiYuanOpDto
 }
 
 /// <summary>
-/// One perform effect saturation level ("saturation_levels"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One perform effect saturation level ("saturation_levels").
 /// </summary>
 public sealed class PerformEffectSaturationLevelDto
 {
@@ -306,8 +277,7 @@ public sealed class PerformEffectSaturationLevelDto
 }
 
 /// <summary>
-/// One mount source layer part ("layers"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One mount source layer part ("layers").
 /// </summary>
 public sealed class MountSourceLayerPartDto
 {
@@ -316,8 +286,7 @@ public sealed class MountSourceLayerPartDto
 }
 
 /// <summary>
-/// One market sell slot rule ("slot_rules"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One market sell slot rule ("slot_rules").
 /// </summary>
 public sealed class MarketSellSlotRuleDto
 {
@@ -326,8 +295,7 @@ public sealed class MarketSellSlotRuleDto
 }
 
 /// <summary>
-/// One market sell pet rule ("pet_rules"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One market sell pet rule ("pet_rules").
 /// </summary>
 public sealed class MarketSellPetRuleDto
 {
@@ -336,8 +304,7 @@ public sealed class MarketSellPetRuleDto
 }
 
 /// <summary>
-/// One guild skill ("skills" of the guild skill sync). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One guild skill ("skills" of the guild skill sync).
 /// </summary>
 public sealed class GuildSkillEntryDto
 {
@@ -346,8 +313,7 @@ public sealed class GuildSkillEntryDto
 }
 
 /// <summary>
-/// One fly city ("cities"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One fly city ("cities").
 /// </summary>
 public sealed class FlyCityDto
 {
@@ -356,8 +322,7 @@ public sealed class FlyCityDto
 }
 
 /// <summary>
-/// One temporary loot slot of the extraction HUD ("temp_loot_items"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One temporary loot slot of the extraction HUD ("temp_loot_items").
 /// </summary>
 public sealed class ExtractionTempLootSlotDto
 {
@@ -366,8 +331,7 @@ public sealed class ExtractionTempLootSlotDto
 }
 
 /// <summary>
-/// One daily bounty reward ("rewards"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One daily bounty reward ("rewards").
 /// </summary>
 public sealed class DailyBountyRewardDto
 {
@@ -376,8 +340,7 @@ public sealed class DailyBountyRewardDto
 }
 
 /// <summary>
-/// One cute pet UI asset ("ui_assets"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One cute pet UI asset ("ui_assets").
 /// </summary>
 public sealed class CutePetUiAssetDto
 {
@@ -386,8 +349,7 @@ public sealed class CutePetUiAssetDto
 }
 
 /// <summary>
-/// Cute pet state ("state"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Cute pet state ("state").
 /// </summary>
 public sealed class CutePetStateDto
 {
@@ -396,8 +358,7 @@ public sealed class CutePetStateDto
 }
 
 /// <summary>
-/// One cute pet catalog entry ("entries"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One cute pet catalog entry ("entries").
 /// </summary>
 public sealed class CutePetCatalogEntryDto
 {
@@ -406,8 +367,7 @@ public sealed class CutePetCatalogEntryDto
 }
 
 /// <summary>
-/// One coop raid lane stage ("lanes"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One coop raid lane stage ("lanes").
 /// </summary>
 public sealed class CoopRaidLaneStageDto
 {
@@ -416,8 +376,7 @@ public sealed class CoopRaidLaneStageDto
 }
 
 /// <summary>
-/// One pet healed by auto heal ("pets"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One pet healed by auto heal ("pets").
 /// </summary>
 public sealed class AutoHealPetDto
 {
@@ -426,8 +385,7 @@ public sealed class AutoHealPetDto
 }
 
 /// <summary>
-/// One item consumed by auto heal ("consumed"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One item consumed by auto heal ("consumed").
 /// </summary>
 public sealed class AutoHealConsumedDto
 {
@@ -436,8 +394,7 @@ public sealed class AutoHealConsumedDto
 }
 
 /// <summary>
-/// One achievement unlock ("preview_unlocks"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One achievement unlock ("preview_unlocks").
 /// </summary>
 public sealed class AchievementUnlockedPushDto
 {
@@ -446,8 +403,7 @@ public sealed class AchievementUnlockedPushDto
 }
 
 /// <summary>
-/// One achievement category ("categories"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One achievement category ("categories").
 /// </summary>
 public sealed class AchievementCategoryDto
 {
@@ -456,8 +412,7 @@ public sealed class AchievementCategoryDto
 }
 
 /// <summary>
-/// One achievement subcategory ("subcategories"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One achievement subcategory ("subcategories").
 /// </summary>
 public sealed class AchievementSubcategoryDto
 {
@@ -466,8 +421,7 @@ public sealed class AchievementSubcategoryDto
 }
 
 /// <summary>
-/// One achievement milestone ("milestones"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One achievement milestone ("milestones").
 /// </summary>
 public sealed class AchievementMilestoneDto
 {
@@ -476,8 +430,7 @@ public sealed class AchievementMilestoneDto
 }
 
 /// <summary>
-/// One achievement reward preview ("reward_previews"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One achievement reward preview ("reward_previews").
 /// </summary>
 public sealed class AchievementRewardPreviewDto
 {

@@ -3,11 +3,11 @@ using System.Text.Json.Serialization;
 
 namespace Lordemex.SharedLogic.Network.Dto.Save;
 
-// Wire entry types that callers name but whose fields the library itself never touches.
+// Wire entry types that callers name but whose fields nothing in the library reads: the
+// peer's fields are kept as they come (by name, unchanged) and written back on serialization.
 
 /// <summary>
-/// One bag slot ("slots" of InventoryDto, "bag_slots"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One bag slot ("slots" of InventoryDto, "bag_slots").
 /// </summary>
 public sealed class InventorySlotDto
 {
@@ -16,8 +16,7 @@ public sealed class InventorySlotDto
 }
 
 /// <summary>
-/// One storage slot ("slots" of StorageDto, "storage_slots"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One storage slot ("slots" of StorageDto, "storage_slots").
 /// </summary>
 public sealed class StorageSlotDto
 {
@@ -26,8 +25,7 @@ public sealed class StorageSlotDto
 }
 
 /// <summary>
-/// One pet of the login reply ("pets"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One pet of the login reply ("pets").
 /// </summary>
 public sealed class PetDto
 {
@@ -36,8 +34,7 @@ public sealed class PetDto
 }
 
 /// <summary>
-/// One life skill of the login reply ("life_skills"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One life skill of the login reply ("life_skills").
 /// </summary>
 public sealed class LifeSkillDto
 {
@@ -46,8 +43,7 @@ public sealed class LifeSkillDto
 }
 
 /// <summary>
-/// One quest progress entry of the login reply ("quest_progress"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One quest progress entry of the login reply ("quest_progress").
 /// </summary>
 public sealed class QuestProgressDto
 {
@@ -56,8 +52,7 @@ public sealed class QuestProgressDto
 }
 
 /// <summary>
-/// Fatigue state of the login reply ("fatigue"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Fatigue state of the login reply ("fatigue").
 /// </summary>
 public sealed class FatigueDto
 {
@@ -66,8 +61,7 @@ public sealed class FatigueDto
 }
 
 /// <summary>
-/// Character stats ("stats"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// Character stats ("stats").
 /// </summary>
 public sealed class CharacterStatsDto
 {
@@ -76,8 +70,7 @@ public sealed class CharacterStatsDto
 }
 
 /// <summary>
-/// One cultivation skill of a character ("cultivation"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One cultivation skill of a character ("cultivation").
 /// </summary>
 public sealed class CharacterSkillCultivationDto
 {
@@ -86,8 +79,7 @@ public sealed class CharacterSkillCultivationDto
 }
 
 /// <summary>
-/// One hotbar entry of a character ("hotbar"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One hotbar entry of a character ("hotbar").
 /// </summary>
 public sealed class CharacterSkillHotbarDto
 {
