@@ -34,15 +34,22 @@ namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill
         EffectAuthor[]? Else = null) : EffectAuthor
     {
         /// <summary>
-        /// The guard and both branches become nested step records; each branch is converted in
-        /// order.
+        /// Built directly rather than through Step so the guard and both branches become nested
+        /// step records; each branch is converted in order.
         /// </summary>
         public override EffectStep ToStep()
         {
-            var step = Step("Conditional");
-            step.Guard = Guard;
-            step.Then = Then.Select(e => e.ToStep()).ToList();
-            step.Else = Else?.Select(e => e.ToStep()).ToList();
+            var step = new EffectStep
+            {
+                Type = "Conditional",
+                Target = Target,
+                RegisterLifecycle = RegisterLifecycle,
+                BindToLifecycle = BindToLifecycle,
+                Author = this,
+                Guard = Guard,
+                Then = Then.Select(e => e.ToStep()).ToList(),
+                Else = Else?.Select(e => e.ToStep()).ToList(),
+            };
             return step;
         }
     }
@@ -54,12 +61,15 @@ namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill
         /// Children are converted in the order given; the group type alone tells the engine to run
         /// them together.
         /// </summary>
-        public override EffectStep ToStep()
+        public override EffectStep ToStep() => new()
         {
-            var step = Step("ParallelGroup");
-            step.Effects = Effects.Select(e => e.ToStep()).ToList();
-            return step;
-        }
+            Type = "ParallelGroup",
+            Target = Target,
+            RegisterLifecycle = RegisterLifecycle,
+            BindToLifecycle = BindToLifecycle,
+            Author = this,
+            Effects = Effects.Select(e => e.ToStep()).ToList(),
+        };
     }
     /// <summary>SequenceGroup::效果单元（顺序组合）</summary>
     public sealed record SequenceGroupStep(params EffectAuthor[] Effects) : EffectAuthor
@@ -67,12 +77,15 @@ namespace Lordemex.SharedLogic.BattleProcess.SchemaV4.Skill
         /// <summary>
         /// Same shape as ParallelGroup; the child order here is the order they run in.
         /// </summary>
-        public override EffectStep ToStep()
+        public override EffectStep ToStep() => new()
         {
-            var step = Step("SequenceGroup");
-            step.Effects = Effects.Select(e => e.ToStep()).ToList();
-            return step;
-        }
+            Type = "SequenceGroup",
+            Target = Target,
+            RegisterLifecycle = RegisterLifecycle,
+            BindToLifecycle = BindToLifecycle,
+            Author = this,
+            Effects = Effects.Select(e => e.ToStep()).ToList(),
+        };
     }
 
     /// <summary>FilterTarget::选定目标 / SetAttachBlock::将伤害阻断点设为可挂载点</summary>
