@@ -6,8 +6,8 @@ namespace Lordemex.SharedLogic.Network.Dto.Notice;
 // Wire entry types that callers name but whose fields the library itself never touches.
 
 /// <summary>
-/// One announcement ("announcements", "announcement"). Nothing in the library reads a field of it: the peer's fields are kept as they come
-/// (by name, unchanged) and written back on serialization.
+/// One announcement ("announcements", "announcement"). Nothing in the library reads a field of it:
+/// the peer's fields are kept as they come (by name, unchanged) and written back on serialization.
 /// </summary>
 public sealed class AnnouncementDto
 {
