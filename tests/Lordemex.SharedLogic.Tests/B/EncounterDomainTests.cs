@@ -127,6 +127,10 @@ public class EncounterDomainTests
         var ok = domain.UpsertAssembledEncounter(enc, lineup, new[] { unit }, "gm", persistCompanionFile: false);
         Assert.True(ok.Success);
         Assert.Equal("v1.0.2", ok.ActiveVersion);
+        // A blank-version reload after it skips the name v1.0.2, so the upserted version stays reachable.
+        var reload = JsonSerializer.Serialize(EncounterConfigDomainV2.BuildBuiltinSeedBundle() with { Version = "" });
+        Assert.Equal("v1.0.3", domain.ApplyHotReloadAsync(reload, "gm").Result.ActiveVersion);
+        Assert.True(domain.RollbackAsync("v1.0.2").Result.Success);
         Assert.True(domain.TryGetEncounter("gm_e", out var saved));
         Assert.Equal("gm_l", saved.LineupId);
         Assert.Equal(2, domain.PreviewEncounterLevels("gm_e", new[] { 30, 175 }).Count);

@@ -496,10 +496,10 @@ public sealed class EncounterConfigDomainV2 : IVersionedConfigDomain
         {
             string previousVersion = _activeBundle.Version;
             // A blank version or one equal to the active version gets an automatic name from the
-            // history count. With history {v1.0.0}, the next name is v1.0.1. An automatic name can
-            // match an existing entry, which is then overwritten.
+            // history count. With history {v1.0.0}, the next name is v1.0.1. An automatic name
+            // skips any name already in history.
             string nextVersion = string.IsNullOrWhiteSpace(draft.Version) || draft.Version == _activeBundle.Version
-                ? $"v1.0.{_versionHistory.Count}"
+                ? NextFreeAutoVersion(_versionHistory.Count)
                 : draft.Version;
 
             // A draft that names an existing non-active version replaces that history entry.
@@ -507,8 +507,16 @@ public sealed class EncounterConfigDomainV2 : IVersionedConfigDomain
             // Re-storing the outgoing bundle keeps it reachable for rollback even if its entry was
             // overwritten earlier.
             _versionHistory[previousVersion] = _activeBundle;
+            try
+            {
+                RebuildIndexes(finalizedBundle);
+            }
+            catch
+            {
+                RebuildIndexes(_activeBundle);
+                throw;
+            }
             _activeBundle = finalizedBundle;
-            RebuildIndexes(_activeBundle);
             _versionHistory[nextVersion] = finalizedBundle;
 
             return ValueTask.FromResult(new ConfigHotReloadResult(
@@ -694,8 +702,8 @@ public sealed class EncounterConfigDomainV2 : IVersionedConfigDomain
 
     /// <summary>
     /// A miss in default-seed mode re-reads companion files from disk and rebuilds indexes while
-    /// holding the lock. Each lookup of an unknown ID therefore does file I/O, and the active
-    /// bundle is changed in place without a new version.
+    /// holding the lock. Each lookup of an unknown ID therefore does file I/O, and entries missing
+    /// from the active bundle are added to a copy of it without a new version.
     /// </summary>
     public bool TryGetEncounter(string encounterId, out EncounterDefV2 encounter)
     {
@@ -708,12 +716,32 @@ public sealed class EncounterConfigDomainV2 : IVersionedConfigDomain
             // 未命中时若为默认种子模式，则重新合并 companion 种子并重建索引后再查一次
             if (_autoSyncCompanionSeeds)
             {
-                MergeAllCompanionEncounterSeeds(_activeBundle);
-                RebuildIndexes(_activeBundle);
+                MergeMissingCompanionSeeds();
                 return _encounters.TryGetValue(encounterId, out encounter!);
             }
             return false;
         }
+    }
+
+    private string NextFreeAutoVersion(int start)
+    {
+        int n = start;
+        while (_versionHistory.ContainsKey($"v1.0.{n}")) n++;
+        return $"v1.0.{n}";
+    }
+
+    private void MergeMissingCompanionSeeds()
+    {
+        var disk = _activeBundle with { UnitTemplates = new List<UnitTemplateV2>(), Lineups = new List<EncounterLineupTemplateV2>(), Encounters = new List<EncounterDefV2>() };
+        MergeAllCompanionEncounterSeeds(disk);
+        var units = new List<UnitTemplateV2>(_activeBundle.UnitTemplates);
+        units.AddRange(disk.UnitTemplates.Where(u => !_unitTemplates.ContainsKey(u.UnitTemplateId)));
+        var lineups = new List<EncounterLineupTemplateV2>(_activeBundle.Lineups);
+        lineups.AddRange(disk.Lineups.Where(l => !_lineups.ContainsKey(l.LineupId)));
+        var encounters = new List<EncounterDefV2>(_activeBundle.Encounters);
+        encounters.AddRange(disk.Encounters.Where(e => !_encounters.ContainsKey(e.EncounterId)));
+        _activeBundle = _activeBundle with { UnitTemplates = units, Lineups = lineups, Encounters = encounters };
+        RebuildIndexes(_activeBundle);
     }
 
     public bool TryGetLineup(string lineupId, out EncounterLineupTemplateV2 lineup)
@@ -748,8 +776,7 @@ public sealed class EncounterConfigDomainV2 : IVersionedConfigDomain
             if (!_encounters.TryGetValue(encounterId, out EncounterDefV2? enc) && _autoSyncCompanionSeeds)
             {
                 // 场次可能来自 companion 种子，重新合并并同步索引
-                MergeAllCompanionEncounterSeeds(_activeBundle);
-                RebuildIndexes(_activeBundle);
+                MergeMissingCompanionSeeds();
                 _encounters.TryGetValue(encounterId, out enc);
             }
             if (enc is null) return false;
