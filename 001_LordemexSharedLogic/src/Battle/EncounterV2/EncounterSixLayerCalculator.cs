@@ -479,11 +479,11 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
 
             // 先单独跑芬妖幼雏概率判定
             var protectedCandidate = slot.CandidatePool.FirstOrDefault(c => c.OverrideRole.GetValueOrDefault() == SlotRole.NeutralProtected);
-            if (protectedCandidate != null && knobs.FengyaoChildSpawnChance > 0.0)
+            if (protectedCandidate != null)
             {
                 // The protected roll happens before the weighted draw. Only the first protected
                 // candidate can spawn this way, and a hit ends the selection.
-                if (rng.NextDouble() < knobs.FengyaoChildSpawnChance)
+                if (knobs.FengyaoChildSpawnChance > 0.0 && rng.NextDouble() < knobs.FengyaoChildSpawnChance)
                 {
                     return (protectedCandidate.UnitTemplateId, SlotRole.NeutralProtected, protectedCandidate.DisplayNameOverride ?? slot.DisplayNameOverride);
                 }
