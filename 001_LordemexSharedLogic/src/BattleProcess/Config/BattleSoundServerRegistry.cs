@@ -15,7 +15,7 @@ public static class BattleSoundServerRegistry
     private static uint _flyAwayHash = 0;
     private static uint _protectHash = 0;
 
-    private static bool _loaded = false;
+    private static volatile bool _loaded = false;
     private static readonly object _lock = new();
 
     /// <summary>
@@ -27,9 +27,6 @@ public static class BattleSoundServerRegistry
         lock (_lock)
         {
             if (_loaded) return;
-            // Set before loading so a failed load is not retried; later calls return with whatever
-            // was loaded.
-            _loaded = true;
             try
             {
                 LoadSoundsJson();
@@ -41,6 +38,12 @@ public static class BattleSoundServerRegistry
             catch (Exception ex)
             {
                 BattleLog.Error("[BattleSoundServerRegistry·EnsureLoaded·ERROR] sounds.json 加载失败 · 战斗音效将缺失", ex);
+            }
+            finally
+            {
+                // Set once loading ends, even on failure, so a failed load is not retried; later
+                // calls return with whatever was loaded.
+                _loaded = true;
             }
         }
     }
