@@ -59,7 +59,7 @@ namespace Lordemex.SharedLogic.BattleProcess.Config
         private static readonly Dictionary<string, FrameConfig> _frameByModel = new();
         private static readonly List<DistanceGroup> _distanceGroups = new();
         private static readonly Dictionary<string, string> _zlAlias = new();
-        private static bool _loaded;
+        private static volatile bool _loaded;
         private static readonly object _lock = new();
 
         /// <summary>
@@ -71,9 +71,9 @@ namespace Lordemex.SharedLogic.BattleProcess.Config
             lock (_lock)
             {
                 if (_loaded) return;
-                // The flag is set before loading so that a load that throws is never retried; the
-                // registry then keeps whatever was parsed before the exception plus the defaults.
-                _loaded = true;
+                // The flag is set once loading ends, even when it throws, so a failed load is never
+                // retried; the registry then keeps whatever was parsed before the exception plus the
+                // defaults.
                 try
                 {
                     // Order matters only for logging; each loader fills its own table, and a throw
@@ -86,6 +86,10 @@ namespace Lordemex.SharedLogic.BattleProcess.Config
                 catch (Exception ex)
                 {
                     BattleLog.Error("[BattleUnitConfigServerRegistry·EnsureLoaded·ERROR] battle_unit_config.json 加载失败 · fallback 内置 default(避战斗瘫)", ex);
+                }
+                finally
+                {
+                    _loaded = true;
                 }
             }
         }
