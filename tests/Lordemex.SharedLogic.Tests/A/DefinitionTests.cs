@@ -203,6 +203,8 @@ public class DefinitionTests
         Assert.Equal(BattleActionType.Escape, BattleUiActionBuilder.Build("flee", null!, null!).Type);
         var unknown = BattleUiActionBuilder.Build("dance", "x", "y");
         Assert.Equal((BattleActionType.Skill, ""), (unknown.Type, unknown.SkillId ?? ""));
+        var pointed = JsonSerializer.Deserialize<BattleAction>(JsonSerializer.Serialize(new BattleAction { CustomPosition = (3, 4) }))!;
+        Assert.Equal((3, 4), pointed.CustomPosition);
     }
 
     private sealed class MemoryPersister : IPetAutoCommandPersister

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace Lordemex.SharedLogic.BattleProcess.Entities;
@@ -42,5 +43,34 @@ public class BattleAction
     /// Custom position pair (First, Second) · null when unset.
     /// </summary>
     [JsonPropertyName("custom_position")]
+    [JsonConverter(typeof(CustomPositionConverter))]
     public (int First, int Second)? CustomPosition { get; set; }
+
+    private sealed class CustomPositionConverter : JsonConverter<(int First, int Second)?>
+    {
+        public override (int First, int Second)? Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+        {
+            if (reader.TokenType == JsonTokenType.Null) return null;
+            if (reader.TokenType != JsonTokenType.StartObject) throw new JsonException();
+            int first = 0, second = 0;
+            while (reader.Read() && reader.TokenType != JsonTokenType.EndObject)
+            {
+                string? name = reader.GetString();
+                reader.Read();
+                if (name == "Item1") first = reader.GetInt32();
+                else if (name == "Item2") second = reader.GetInt32();
+                else reader.Skip();
+            }
+            return (first, second);
+        }
+
+        public override void Write(Utf8JsonWriter writer, (int First, int Second)? value, JsonSerializerOptions options)
+        {
+            if (value is null) { writer.WriteNullValue(); return; }
+            writer.WriteStartObject();
+            writer.WriteNumber("Item1", value.Value.First);
+            writer.WriteNumber("Item2", value.Value.Second);
+            writer.WriteEndObject();
+        }
+    }
 }
