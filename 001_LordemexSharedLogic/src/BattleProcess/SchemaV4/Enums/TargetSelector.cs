@@ -37,9 +37,10 @@ public static class TargetSelector
     {
         Caster, PrimaryTarget, AllPrimaryTargets,
         AllEnemies, AllAllies,
-        RandomEnemy, RandomAlly,
+        RandomEnemy, RandomOtherEnemy, RandomAlly,
         Self,
         LowestHpAlly, LowestHpEnemy,
+        HighestDamageAlly, HighestDamageEnemy,
         AspectHolder, AspectSource,
         // group 类
         EnemyGroup, AllyGroup,
