@@ -118,7 +118,7 @@ public static class TriggerKind
         OnSuppressCheck, OnEnableCheck, OnAttributeQuery, OnFormulaResolve,
         OnActionBarTick, OnActionBarReset, OnActionBarManipulate, OnSpeedChange,
         OnTimeDilation, OnExtraActionScheduled, OnExtraActionExecuted, OnUnitMovement,
-        OnIncomingPhysicalAttack, OnIncomingMagicAttack,
+        OnIncomingPhysicalAttack, OnIncomingMagicAttack, OnHostileMagicCast,
         OnPostNormalAttack, OnPreNormalAttack, OnAttackResolved, OnPostMagicHit,
         OnCastEffect, OnPassiveRecompute, OnMasterPhysicalHit,
         OnTargetCountResolve, OnFleeCheck,
