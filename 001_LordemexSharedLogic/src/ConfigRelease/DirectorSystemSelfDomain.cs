@@ -227,6 +227,12 @@ public sealed class DirectorSystemSelfDomain : IVersionedConfigDomain
 
             var oldVersion = _currentVersion;
             _versionCounter++;
+            // Numbers already held in memory or saved on disk by an earlier run are skipped.
+            while (_versionSnapshots.ContainsKey($"v1.0.{_versionCounter - 1}") ||
+                   DataPathResolver.TryLoadSnapshot(Key, $"v1.0.{_versionCounter - 1}", out _, _customSnapshotRoot))
+            {
+                _versionCounter++;
+            }
             // The counter is incremented first and the version uses counter minus one, so the
             // first hot reload yields v1.0.1, the second v1.0.2; the counter is never reset on
             // rollback, so later applies after a rollback keep climbing rather than reusing

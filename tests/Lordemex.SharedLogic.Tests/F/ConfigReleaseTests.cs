@@ -27,6 +27,8 @@ public class ConfigReleaseTests
         Assert.Equal(40, Convert.ToInt32(restarted.GetCurrentKnobValues()["daily_full_reward_cap"]));
         Assert.True((await restarted.RollbackAsync("v1.0.0")).Success);
         Assert.Equal(30, Convert.ToInt32(restarted.GetCurrentKnobValues()["daily_full_reward_cap"]));
+        // v1.0.1 is already saved by the first run, so the next apply takes a new number.
+        Assert.Equal("v1.0.2", (await restarted.ApplyHotReloadAsync("{\"daily_full_reward_cap\":40}", "qa")).ActiveVersion);
     }
 
     [Theory]
