@@ -206,6 +206,17 @@ public static class EventPageHost
     public static EventPageStartResult CompleteView(IRunStore runs, string runId, string token, bool applied,
         string? failure, IFactProvider facts)
     {
+        // The lock on the run store makes the load, the receipt check and the Save one step, so
+        // two receipts for the same view cannot both begin the flow.
+        lock (runs)
+        {
+            return CompleteViewLocked(runs, runId, token, applied, failure, facts);
+        }
+    }
+
+    private static EventPageStartResult CompleteViewLocked(IRunStore runs, string runId, string token, bool applied,
+        string? failure, IFactProvider facts)
+    {
         // Every rule below needs the activation saved at prepare time. A runId that was rejected
         // before saving has nothing to confirm.
         if (!runs.TryLoad(runId, out var snapshot) || snapshot.PageActivation is null)
