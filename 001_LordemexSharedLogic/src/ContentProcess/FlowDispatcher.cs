@@ -137,12 +137,15 @@ public static class FlowDispatcher
         outcome.Diagnostics.AddRange(r.Diagnostics);
         // An empty status on rejection is reported as "blocked".
         if (!r.Accepted) { outcome.Status = r.Status.Length == 0 ? "blocked" : r.Status; outcome.BlockReason = r.BlockReason; return outcome; }
+        var intents = r.NewIntents.ToList();
+        var shown = new List<FlowIntent>(intents);
         // Caps the loop at 100 rounds so that domain results which keep producing domain intents
         // cannot loop forever.
         for (var round = 0; round++ < 100;)
         {
-            var handlerIntents = r.NewIntents.Where(IsDomainIntent).ToList();
+            var handlerIntents = intents.Where(IsDomainIntent).ToList();
             if (handlerIntents.Count == 0) break;
+            intents = new List<FlowIntent>();
             bool failed = false;
             foreach (var intent in handlerIntents)
             {
@@ -171,6 +174,8 @@ public static class FlowDispatcher
                 r = FlowHost.Deliver(runs, flow, runId, "domain:" + intent.ActivationId, resultJson, facts);
                 outcome.Diagnostics.AddRange(r.Diagnostics);
                 if (!r.Accepted) break;
+                intents.AddRange(r.NewIntents);
+                shown.AddRange(r.NewIntents);
             }
             if (failed || !r.Accepted) break;
         }
@@ -178,9 +183,8 @@ public static class FlowDispatcher
         outcome.Status = snapshot!.Status;
         outcome.Result = snapshot.Result;
         outcome.BlockReason = snapshot.BlockReason;
-        // Only the intents from the last host result are shown. Display intents from earlier
-        // rounds in the loop are not collected here.
-        var pending = r.NewIntents.Where(intent => !IsDomainIntent(intent) && PresentationGateway.IsPresentation(intent)).ToList();
+        // Display intents from every accepted host result in the loop are collected and shown.
+        var pending = shown.Where(intent => !IsDomainIntent(intent) && PresentationGateway.IsPresentation(intent)).ToList();
         if (pending.Count > 0) outcome.PendingBatch = PresentationGateway.BuildBatch(snapshot, pending, sessions);
         // A child run that has finished hands its outcome back to its parent call.
         if (snapshot.ParentCall != null && !RunSnapshot.IsActiveStatus(snapshot.Status))
