@@ -61,8 +61,11 @@ public sealed class FlowProgramContentStore(FlowProgram program) : IContentStore
         return true;
     }
 
-    public bool TryGetText(string key, out string text) =>
-        program.Texts!.TryGetValue(key, out text!);
+    public bool TryGetText(string key, out string text)
+    {
+        text = null!;
+        return program.Texts?.TryGetValue(key, out text!) == true;
+    }
     public void Put(string id, JsonObject doc, string revision) =>
         throw new NotSupportedException("运行内容快照只读");
     public bool Remove(string id) => throw new NotSupportedException("运行内容快照只读");
