@@ -76,7 +76,7 @@ public static class FlowTriggerAdmission
             if (runs.TryLoad(runId, out RunSnapshot existing))
             {
                 if (existing.Invocation != invocation) return HostResult.Reject("IDEMPOTENCY_CONFLICT: 触发身份不同");
-                return new HostResult { Accepted = true, Duplicate = true, Status = existing.Status, Result = existing.Result, AdmissionPort = existing.Admission!.Outcome };
+                return new HostResult { Accepted = existing.Admission!.Outcome != "rejected" || existing.Status != "blocked", Duplicate = true, Status = existing.Status, Result = existing.Result, AdmissionPort = existing.Admission!.Outcome, BlockReason = existing.BlockReason };
             }
             // A battle page trigger must name its battle, root run and activation, and its page id
             // must equal the trigger reference.
