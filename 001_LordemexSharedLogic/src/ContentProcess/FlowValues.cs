@@ -233,9 +233,9 @@ public static class FlowValues
         // sides, so the two operands must share a unit. A bare-number left gives null and then
         // requires a unitless right.
         var unit = left.ValueKind == JsonValueKind.Object && left.TryGetProperty("unit", out var unitElement) && unitElement.ValueKind == JsonValueKind.String ? unitElement.GetString() : null;
-        // Type stays null here, so only a ValueExpr whose type is null would match through line
-        // 210; int-typed operands report a mismatch.
-        var expected = new FlowLocal { Unit = unit };
+        // Type is int here, so both operands must be int-typed, matching TryCompare, which reads
+        // both sides with GetInt64.
+        var expected = new FlowLocal { Type = "int", Unit = unit };
         ValidateExpression(left, flow, expected, path + "/args/left", issues); ValidateExpression(right, flow, expected, path + "/args/right", issues);
     }
 

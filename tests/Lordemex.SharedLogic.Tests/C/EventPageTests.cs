@@ -36,6 +36,10 @@ public class EventPageTests
 
         var idle = EventPageHost.Start(new InMemoryRunStore(), Store(QuestFlag), "world.test.yuan", "p2", "interaction", new Facts(new() { ["flag.is"] = false }));
         Assert.Equal("idle", idle.Selection.Page!.Id);
+        var compare = EventPageHost.Start(new InMemoryRunStore(), Store("""{"op":"pred","pred":"value.compare","args":{"op":"gte","left":2,"right":1}}"""),
+            "world.test.yuan", "p4", "interaction", new Facts());
+        Assert.True(compare.Outcome.Accepted, string.Join(";", compare.Outcome.Diagnostics));
+        Assert.Equal("quest", compare.Selection.Page!.Id);
         Assert.Contains("未登记触发类型", EventPageHost.Start(runs, Store(QuestFlag), "world.test.yuan", "p3", "jump", new Facts()).Outcome.Diagnostics[0]);
     }
 
