@@ -191,12 +191,12 @@ public static class ReleaseBuilder
             Strings = new Dictionary<string, string>(),
             Capabilities = requiredCaps
         };
-        // The hash comes from the source file and the package gets the same text written back;
+        // The hash comes from the source file and the package gets a byte-for-byte copy of it;
         // VerifyPackage later compares the stored hash against the package copy.
         foreach (var c in contents)
         {
             manifest.Items[c.Id] = Sha256Of(c.File);
-            File.WriteAllText(Path.Combine(dir, c.Id + ".json"), c.Raw);
+            File.Copy(c.File, Path.Combine(dir, c.Id + ".json"));
         }
 
         // 文本库跟包:逐文件复制并记录哈希

@@ -18,7 +18,8 @@ public class ReleaseAndCatalogTests
             Directory.CreateDirectory(content);
             Assert.Equal(["内容库为空"], ReleaseBuilder.BuildFromDirectory(content, "rel-1", "首发").Issues);
             File.WriteAllText(Path.Combine(content, "talk.json"), JsonSerializer.Serialize(TalkAndReward()));
-            File.WriteAllText(Path.Combine(content, "coins.json"), RewardDoc().ToJsonString());
+            // Saved with a byte-order mark, which the package must keep for its hash to match.
+            File.WriteAllText(Path.Combine(content, "coins.json"), RewardDoc().ToJsonString(), new System.Text.UTF8Encoding(true));
             Directory.CreateDirectory(Path.Combine(root, "strings", "zh-CN"));
             File.WriteAllText(Path.Combine(root, "strings", "zh-CN", "npc.json"), """{"strings":{"npc.hello":"你好"}}""");
 
