@@ -107,9 +107,10 @@ public static class WorkspaceEngine
 				case "set_title":
 				{
 					if (!store.TryGet(op.DocId, out var titled, out _)) return CommitResult.Fail("文档不存在: " + op.DocId);
-					// Title falls back to the raw JSON text of Value, so a string value keeps its
-					// quotes, for example "abc" becomes "\"abc\"".
-					titled["title"] = op.Title ?? op.Value?.ToJsonString();
+					// Title falls back to Value: a string value is used as its text, any other value
+					// as its raw JSON text. It goes on the inner body when one exists.
+					var titledBody = titled["document"] as JsonObject ?? titled;
+					titledBody["title"] = op.Title ?? (op.Value is JsonValue titleValue && titleValue.TryGetValue<string>(out var titleText) ? titleText : op.Value?.ToJsonString());
 					store.Put(op.DocId, titled, BumpRev(titled));
 					diff.Add("~ " + op.DocId + " 标题 → " + op.Title);
 					break;
