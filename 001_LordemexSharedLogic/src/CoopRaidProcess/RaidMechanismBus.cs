@@ -199,6 +199,11 @@ public sealed class RaidMechanismBus
                 return (new DualBossKillCheckResult(true, false, false, 0, node.Config.SupportBannerZh), null);
             }
 
+            if (node.Status == RaidStageNodeStatus.Locked)
+            {
+                return (new DualBossKillCheckResult(false, false, false, 0, $"阶段节点 [{node.Config.DisplayName}] 前置机关尚未破除，当前处于封锁态。"), null);
+            }
+
             // A positive per-node tolerance wins; otherwise the bus-wide value, clamped to 10–300
             // seconds at construction with a default of 60, applies.
             int tolerance = node.Config.DualKillToleranceSeconds > 0
