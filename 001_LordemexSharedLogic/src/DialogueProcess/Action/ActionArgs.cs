@@ -18,7 +18,7 @@ namespace Lordemex.SharedLogic.DialogueProcess.Action;
 /// </summary>
 public static class ActionArgs
 {
-    /// <summary>读 int 参数：int/long 直取，<see cref="JsonElement"/> 数字经 GetInt32，JsonElement 字符串与 string 经 int.TryParse，其余兜底 <paramref name="dflt"/>。</summary>
+    /// <summary>读 int 参数：int/long 直取，<see cref="JsonElement"/> 数字经 TryGetInt32，JsonElement 字符串与 string 经 int.TryParse，其余兜底 <paramref name="dflt"/>。</summary>
     public static int GetInt(IReadOnlyDictionary<string, object>? args, string key, int dflt = 0)
     {
         if (args == null || !args.TryGetValue(key, out var v) || v == null) return dflt;
@@ -28,9 +28,8 @@ public static class ActionArgs
             // A long outside the int range wraps on the cast instead of falling back to dflt.
             case long l: return (int)l;
             case JsonElement je when je.ValueKind == JsonValueKind.Number:
-                // GetInt32 throws for fractions or values out of int range rather than returning
-                // dflt.
-                return je.GetInt32();
+                // Fractions or values out of int range fall back to dflt.
+                return je.TryGetInt32(out var ji) ? ji : dflt;
             case JsonElement je when je.ValueKind == JsonValueKind.String:
                 // Uses the current culture, unlike the plain string case below, which parses with
                 // the invariant culture.
