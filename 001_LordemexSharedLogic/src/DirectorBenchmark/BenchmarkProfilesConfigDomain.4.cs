@@ -179,11 +179,11 @@ namespace Lordemex.SharedLogic.DirectorBenchmark
             }
             else if (slot.Role == "healer_support")
             {
-                weaponDamage += gemDamage; equipDamage += gemDamage; equipDefense += gemDefense * 2; equipSpeed += gemSpeed * 2; equipMagicDefense += gemMagicDefense;
+                weaponDamage += gemDamage; equipDamage += gemDamage; equipDefense += gemDefense; equipSpeed += gemSpeed * 2; equipMagicDefense += gemMagicDefense;
             }
             else
             {
-                weaponDamage += gemDamage; equipDamage += gemDamage; equipDefense += gemDefense * 2; equipSpeed += gemSpeed * 2; equipMagicDefense += gemMagicDefense;
+                weaponDamage += gemDamage; equipDamage += gemDamage; equipDefense += gemDefense * 2; equipSpeed += gemSpeed; equipMagicDefense += gemMagicDefense;
             }
 
             // ── 辅助技能 ──
