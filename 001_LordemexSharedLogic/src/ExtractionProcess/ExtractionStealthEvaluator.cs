@@ -454,7 +454,9 @@ namespace Lordemex.SharedLogic.ExtractionProcess
                 .Where(r => r.Start.EuclideanDistanceTo(state.PlayerPosition) >= minDist && r.Start.ManhattanDistanceTo(state.PlayerPosition) >= minDist)
                 .ToList();
 
-            while (newPatrolRouteCandidates.Count < rules.RespawnPatrolCount)
+            // The fill grid repeats after 90 points, so the search stops once it has cycled.
+            int patrolFillTries = 0;
+            while (newPatrolRouteCandidates.Count < rules.RespawnPatrolCount && patrolFillTries++ < 90)
             {
                 int rx = 25 + (rangeCounter * 19 + waveNo * 11) % 90;
                 int ry = 25 + (rangeCounter * 29 + waveNo * 7) % 90;
@@ -577,7 +579,8 @@ namespace Lordemex.SharedLogic.ExtractionProcess
                 }
             }
             int c = 0;
-            while (results.Count < minRequired)
+            // The fallback grid repeats after 84 starts, so the search stops once it has cycled.
+            while (results.Count < minRequired && c < 84)
             {
                 int sx = 26 + (c * 11) % 84;
                 int sy = 24 + (c * 13) % 84;
