@@ -65,6 +65,12 @@ public sealed class InMemorySubstituteDispatchProvider : ISubstituteDispatchProv
         var clampedTurns = Math.Max(1, turnCount);
         var maxTurns = Math.Max(1, crushMaxTurns);
         var now = nowUtc ?? DateTimeOffset.UtcNow;
+        if (clampedTurns > maxTurns && !_badges.ContainsKey(composedKey))
+        {
+            // 未达碾压回合上限的首次通关不点亮徽章
+            return new CrushBadgeRecord(accountId, gameplayId, clampedTurns, maxTurns, now);
+        }
+
         // AddOrUpdate keeps the merge atomic per key; under contention the update delegate may run
         // more than once, so it must stay free of side effects.
         return _badges.AddOrUpdate(

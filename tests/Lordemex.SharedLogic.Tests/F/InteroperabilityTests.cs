@@ -34,6 +34,8 @@ public class InteroperabilityTests
         var provider = new InMemorySubstituteDispatchProvider();
         Assert.False(provider.ValidateAndPrepareDispatch(1, "gp.daily", "daily", "42", new long[] { 10 }, 3).Success);
 
+        provider.UnlockOrUpdateCrushBadge(1, "gp.daily", 10);
+        Assert.False(provider.HasCrushBadge(1, "gp.daily"));
         provider.UnlockOrUpdateCrushBadge(1, "gp.daily", 3);
         Assert.Equal(2, provider.UnlockOrUpdateCrushBadge(1, "GP.DAILY", 2).BestTurnCount);
         Assert.Equal(2, provider.UnlockOrUpdateCrushBadge(1, "gp.daily", 5).BestTurnCount);
