@@ -190,9 +190,8 @@ public static class ChamberOfCommerceRules
         {
             return new TeahouseDrawEvaluationResult(false, 0L, string.Empty, string.Empty, ChamberBuffRarityTier.Common, cfg.DurationHours, string.Empty, 0.0, 0.0, "CHAMBER_TEAHOUSE_LEVEL_TOO_LOW", $"江湖茶馆品茗抽签需达到 {cfg.MinLevel} 级开放（当前 {playerLevel} 级）。");
         }
-        // Without a supplied Random, a fixed seed is used, so every such call yields the same
-        // sequence.
-        var rngSelf = rng ?? new Random(20261113);
+        // Without a supplied Random, the shared process-wide instance is used.
+        var rngSelf = rng ?? Random.Shared;
         double fixedVal = fixedRollZeroToOne ?? rngSelf.NextDouble();
         // The roll is capped just below 1 so a fixed value of 1.0 still falls in the last band.
         double stratifiedRoll = Math.Clamp(fixedVal, 0.0, 0.999999);
