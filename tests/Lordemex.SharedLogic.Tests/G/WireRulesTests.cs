@@ -54,7 +54,7 @@ public class WireRulesTests
             SilhouetteHuntSealTiers.DisplayTitleZh("DI"), SilhouetteHuntSealTiers.Normalize("??")));
         Assert.Equal(("demon", "宗门", "mortal", "未归卷"), (YingShenTuVolumes.Normalize("百妖卷"),
             YingShenTuVolumes.TitleZh(" SECT "), YingShenTuVolumes.Normalize(null), YingShenTuVolumes.TitleZh("x")));
-        Assert.Equal((0.45, 0.30, 0.0), (JinChanTuning.DamagePctForTier(1), JinChanTuning.DamagePctForTier(2), JinChanTuning.DamagePctForTier(3)));
+        Assert.Equal((0.30, 0.45, 0.0), (JinChanTuning.DamagePctForTier(1), JinChanTuning.DamagePctForTier(2), JinChanTuning.DamagePctForTier(3)));
 
         var map = new MapTileManifestDto { MapId = 7 };
         var withNpcs = map.WithSceneNpcVisuals(new List<ModelEntityViewDto> { new() }, new List<ModelBindingDto>());

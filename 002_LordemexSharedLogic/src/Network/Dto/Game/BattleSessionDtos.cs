@@ -217,13 +217,13 @@ namespace Lordemex.SharedLogic.Network.Dto.Game
 
     public static class JinChanTuning
     {
-        public const double LowDamagePct = 0.45;
-        public const double HighDamagePct = 0.30;
+        public const double LowDamagePct = 0.30;
+        public const double HighDamagePct = 0.45;
 
         /// <summary>
-        /// Tier 1 maps to LowDamagePct (0.45) and tier 2 to HighDamagePct (0.30), so the "low" tier
-        /// yields the larger share. Any other tier, including 0, negative or 3+, returns 0 rather
-        /// than throwing. Example: 1000 base gives 450 at tier 1, 300 at tier 2.
+        /// Tier 1 maps to LowDamagePct (0.30) and tier 2 to HighDamagePct (0.45). Any other tier,
+        /// including 0, negative or 3+, returns 0 rather than throwing. Example: 1000 base gives
+        /// 300 at tier 1, 450 at tier 2.
         /// </summary>
         public static double DamagePctForTier(int tier) => tier switch
         {
