@@ -43,15 +43,15 @@ public sealed class OfficialLayerCollision
 
             // The official map kernel stores 95 surface layers, then ten 10-block
             // underground floors. Its editor layer is much larger: 95 + 10 * level.
-            int clientLayer = layer < 95 ? layer : (layer - 95) / 10;
+            int clientLayer = layer < 95 ? layer : 95 + (layer - 95) / 10;
             // A second entry for an existing key must have the same size. It only fills cells that
             // are still open, so a blocked cell is never cleared.
             if (world._grids.TryGetValue((scene, clientLayer), out var existing))
             {
                 if (existing.Cols != cols || existing.Rows != rows)
                     throw new InvalidDataException($"Official layer size mismatch {scene}/{layer}");
-                // Official underground floors come with their matching surface
-                // layers. Keep surface truth and fill floor-only cells.
+                // Several editor layers can map to one client layer. Keep
+                // existing blocked cells and fill cells that are still open.
                 for (int i = 0; i < cells.Length; i++)
                     if (existing.Cells[i] == 0) existing.Cells[i] = cells[i];
                 continue;

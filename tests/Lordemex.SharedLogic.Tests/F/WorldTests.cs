@@ -50,10 +50,11 @@ public class WorldTests
         var path = Path.Combine(root.Path, "collision.json");
         string Layer(int layer, byte[] cells) =>
             $"{{\"scene_id\":1001,\"layer\":{layer},\"cols\":2,\"rows\":2,\"cell_size\":20,\"cells_b64\":\"{Convert.ToBase64String(cells)}\"}}";
-        File.WriteAllText(path, $"{{\"schema_version\":1,\"layers\":[{Layer(1, new byte[] { 1, 0, 0, 0 })},{Layer(105, new byte[] { 0, 0, 2, 0 })}]}}");
+        File.WriteAllText(path, $"{{\"schema_version\":1,\"layers\":[{Layer(1, new byte[] { 1, 0, 0, 0 })},{Layer(105, new byte[] { 0, 0, 2, 0 })},{Layer(106, new byte[] { 0, 1, 0, 0 })}]}}");
 
-        var grid = OfficialLayerCollision.Load(path).Get(1001, 1)!;
-        Assert.Equal(new byte[] { 1, 0, 2, 0 }, grid.Cells);
+        var world = OfficialLayerCollision.Load(path);
+        Assert.Equal(new byte[] { 1, 0, 0, 0 }, world.Get(1001, 1)!.Cells);
+        Assert.Equal(new byte[] { 0, 1, 2, 0 }, world.Get(1001, 96)!.Cells);
         Assert.Null(OfficialLayerCollision.Load(path).Get(1001, 2));
 
         Assert.Throws<InvalidDataException>(() => OfficialLayerCollision.LoadFromJson("{\"schema_version\":2,\"layers\":[]}"));
