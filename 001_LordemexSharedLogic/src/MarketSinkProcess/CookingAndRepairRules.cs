@@ -34,9 +34,8 @@ public static class CookingAndRepairRules
         // overflow int; e.g. 3 actions at cost 10 give 30.
         var vitalityConsumed = (long)normalizedActions * Math.Max(1, cfg.VitalityCostPerAction);
 
-        // Without an injected generator the seed is fixed, so every default call produces the same
-        // draw sequence.
-        var seededRng = rng ?? new Random(20261113);
+        // Without an injected generator, the shared process-wide instance is used.
+        var seededRng = rng ?? Random.Shared;
         var outcomes = new List<CookingSingleDrawOutcome>(totalDraws);
         var hpCount = 0;
         var buffCount = 0;
