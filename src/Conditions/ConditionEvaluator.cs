@@ -6,11 +6,11 @@ namespace Lordemex.SharedLogic.Conditions;
 
 /// <summary>
 /// 条件 DSL 求值(spec §6)· 单一权威实现 · 客户端 / 服务端共享。
-/// <para>更新 8.X · T0-1 阶段:内部已切到 1.17 <see cref="PredicateEvaluator"/> 内核 ·
+/// <para>内部已切到 1.17 <see cref="PredicateEvaluator"/> 内核 ·
 /// <see cref="ConditionToPredicateAdapter"/> 在入口侧将 <see cref="ConditionNode"/> 编译为
 /// <see cref="Predicate"/> · 再由 v1.0 内核统一求值。</para>
-/// <para>T0-1 阶段:调用方需同时提供 <see cref="IConditionContext"/>(旧数据访问契约 · 保留直到
-/// T0-8 删除)· 由本类内部包成 1.17 <see cref="ConditionContextFactProvider"/>。</para>
+/// <para>调用方需同时提供 <see cref="IConditionContext"/>(旧数据访问契约 · 保留直到
+/// 删除)· 由本类内部包成 1.17 <see cref="ConditionContextFactProvider"/>。</para>
 /// </summary>
 public static class ConditionEvaluator
 {
@@ -74,7 +74,7 @@ public static class ConditionEvaluator
     }
 
     /// <summary>
-    /// 更新 9.1 · 暴露 <see cref="PredOutcome"/> 三态结果 · onDiagnostic 回调驱动的可观测性出口。
+    /// 暴露 <see cref="PredOutcome"/> 三态结果 · onDiagnostic 回调驱动的可观测性出口。
     /// 调用方可通过 onDiagnostic 接收 PredResult + Reason · 结合自己的 metrics / event sink 上报。
     /// 默认(null)行为不变 · Undefined / Error 降级 false + WARN 日志。
     /// </summary>

@@ -64,11 +64,11 @@ public class ConditionNode
     public Dictionary<string, JsonElement>? Extra { get; set; }
 
     // ===================================================================
-    // 更新 4.x · 系统环境谓词检测(spec §6.7.3 P1-7)
+    // 系统环境谓词检测(spec §6.7.3)
     // ===================================================================
 
     /// <summary>
-    /// 递归检测节点树是否含 world.* op(spec §6.7.1 P1-5)。
+    /// 递归检测节点树是否含 world.* op(spec §6.7.1)。
     /// ChapterDefinition.ValidateConditionTree 用此时要阻止 world.* 出现在 start/end 条件中。
     /// </summary>
     public bool UsesWorldEnvironment()

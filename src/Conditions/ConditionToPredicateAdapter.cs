@@ -4,8 +4,8 @@ using Lordemex.SharedLogic.QuestProcess.Data;
 namespace Lordemex.SharedLogic.Conditions;
 
 /// <summary>
-/// 更新 8.X T0-1 · <see cref="ConditionNode"/>(旧版 v0.3 一元谓词树) 与
-/// <see cref="Predicate"/>(更新 8.X spec §3 → 1.17 真活迁移切片 · OpenCode 更新 1.17-PredicateDSL-内核契约 spec §5.4) 之间的范型转换。
+/// <see cref="ConditionNode"/>(旧版 v0.3 一元谓词树) 与
+/// <see cref="Predicate"/> 之间的范型转换。
 /// <para>求值时 · 入口侧把旧 ConditionNode 编译为 Predicate · 然后调 <see cref="PredicateEvaluator"/> · 与世界时间 / flag / counter 等事实事件通道完全解耦。</para>
 /// <para>编译规则(与 spec 约定一致):</para>
 /// <list type="bullet">
@@ -52,7 +52,7 @@ public static class ConditionToPredicateAdapter
         }
         if (node.Any != null)
         {
-            // T0-2 守门 · 空数组 any → NOT true(B1-3:空集合 or = false)
+            // 守门 · 空数组 any → NOT true(空集合 or = false)
             if (node.Any.Count == 0) return Not(Predicate.True);
             return new Predicate { Op = "any", Items = node.Any.Select(Compile).ToList() };
         }
@@ -248,8 +248,7 @@ public static class ConditionToPredicateAdapter
     }
 
     /// <summary>
-    /// 【P0-37 后追加】
-    /// <para>判断 Predicate 是否使用环境 world.* pred · spec §6.7.3 P1-7 同款语义:
+    /// <para>判断 Predicate 是否使用环境 world.* pred · spec §6.7.3 同款语义:
     /// 条件依赖环境变量(时辰/日夜/天气)→ 必须请求带 environment 快照上下文 · 且不能被服务端缓存。</para>
     /// </summary>
     public static bool UsesWorldEnvironment(Predicate? predicate)
@@ -281,7 +280,6 @@ public static class ConditionToPredicateAdapter
     }
 
     /// <summary>
-    /// 【P0-37 后追加】
     /// <para>解析 <c>world.shichen_in</c> Pred 参数 · 返回 0-11 时辰索引集合。</para>
     /// <para>参数接受 values 数组 · 每项可为:
     /// <list type="bullet">
@@ -323,7 +321,6 @@ public static class ConditionToPredicateAdapter
     }
 
     /// <summary>
-    /// 【P0-37 后追加】
     /// <para>解析 <c>world.weather_in</c> Pred 参数 · 返回 0-3 天气码集合。</para>
     /// <para>参数接受 values 数组 · 每项可为:
     /// <list type="bullet">

@@ -3,7 +3,7 @@ using System.Text.Json.Serialization;
 namespace Lordemex.SharedLogic.Conditions;
 
 /// <summary>
-/// v0.3 一元谓词 · 任务当前步骤已解锁(spec §6.7.3 P1-6)。
+/// v0.3 一元谓词 · 任务当前步骤已解锁(spec §6.7.3)。
 /// 值为 JSON 对象 {"id": int}。
 ///
 /// 与 <see cref="QuestStatusPredicate"/> <c>is="active"</c> 的区别:

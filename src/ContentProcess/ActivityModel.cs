@@ -33,7 +33,7 @@ public sealed class ActivityDef
     public int ReadBarMs { get; set; }
 }
 
-/// <summary>活动分身。每个活动有独立的空间（地图） + 独立的生成/退场循环 = R2W3 §8.1「活动分身」。
+/// <summary>活动分身。每个活动有独立的空间（地图） + 独立的生成/退场循环 = 「活动分身」。
 /// 终端不读 SpawnedEntity（它是服务端循环私有态），投影出独立的 MapChannelDto AreaChanged 下发。
 /// 世界型共享邻图（频道），活动分身 = 同图异频道。</summary>
 public sealed class SpawnedEntity

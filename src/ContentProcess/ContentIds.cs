@@ -7,7 +7,7 @@ namespace Lordemex.SharedLogic.ContentProcess
     /// <summary>点分稳定 ID（单一权威；eval 当量校验、工厂生成、运行时解析同口径）。须小写、顶层 kind 闭集；各类策划可见 ID 止于被内容引用的那一层级（规定只指定只能指定的，引擎自动父子级联）。</summary>
     public static class ContentIds
     {
-        /// <summary>顶层 kind 闭集，与 LiteDB 集合名 1:1；上线口径裁剪，新增先在此登记。趋势注 2：不得按功能域堆平行 kind；原语表 §1.11 各项亦非 kind。</summary>
+        /// <summary>顶层 kind 闭集，与 LiteDB 集合名 1:1；上线口径裁剪，新增先在此登记。不得按功能域堆平行 kind；原语表各项亦非 kind。</summary>
         public static readonly IReadOnlySet<string> Kinds = new HashSet<string> {
             "flow", "quest", "dialogue", "cutscene", "encounter", "activity", "reward", "character", "world", "layout" };
 

@@ -333,7 +333,7 @@ public static class EventPageHost
         ? snapshot.Status : snapshot.PageActivation.AdmissionStatus;
 }
 
-/// <summary>事件页面定义：legagent set_event_pages → world/event_pages（design §9.7）。
+/// <summary>事件页面定义：legagent set_event_pages → world/event_pages。
 /// 优先级/条件/入口/视图四槽各一处，由选择器一次求值并绑定。无页面须显式hide（源clear_page_settings）；
 /// touch自定义半径20/30的Layer插槽登记，触发族按源。</summary>
 public sealed class EventPageSet
@@ -529,7 +529,7 @@ public static class EventPageValidation
     }
 }
 
-/// <summary>选择器：优先级严格降序，首个条件真者胜出并以该条件求值结果绑定入口（§9.3.1, §9.7.5）。</summary>
+/// <summary>选择器：优先级严格降序，首个条件真者胜出并以该条件求值结果绑定入口。</summary>
 public static class EventPageSelector
 {
     public static EventPageSelection Select(EventPageSet definition, IFactProvider facts)

@@ -208,7 +208,7 @@ public static class FlowCore
                 }
                 case "state":
                 {
-                    // /40 写局部流程值，经出口 updated 继续；scope 为 account/instance 时改发 state 意图等待 ack
+                    // 写局部流程值，经出口 updated 继续；scope 为 account/instance 时改发 state 意图等待 ack
                     var localKey = ParamStr(node, "localKey");
                     var op = ParamStr(node, "op") ?? "set";
                     // Account or instance scope goes to the host as an intent; only local scope is

@@ -362,7 +362,7 @@ public static class FlowHost
 }
 
 /// <summary>
-/// Named 节点在同一 Micro 前沿内完成原子读、分支和写（F7）。禁止把这类派发交给外部事实端口执行。
+/// Named 节点在同一 Micro 前沿内完成原子读、分支和写。禁止把这类派发交给外部事实端口执行。
 /// </summary>
 public sealed class FlowLocalFacts(
     IFactProvider external,

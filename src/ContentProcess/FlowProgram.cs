@@ -8,13 +8,13 @@ namespace Lordemex.SharedLogic.ContentProcess;
 
 /// <summary>
 /// Schema 2 执行策略很小，但属于防止失控/不确定展开的安全合同。它通过独立类型暴露
-/// 默认值与不变量，避免宿主直接写入一个可变无名镜像（F13/NFR1）。
+/// 默认值与不变量，避免宿主直接写入一个可变无名镜像。
 /// </summary>
 public sealed record FlowExecutionPolicy
 {
     public string Version { get; init; } = FlowCore.ExecutionPolicyVersion;
     public int MaxSynchronousSteps { get; init; } = FlowCore.MaximumSynchronousSteps;
-    /// <summary>显式父子流程链深度的安全冥等截断（F21）。</summary>
+    /// <summary>显式父子流程链深度的安全冥等截断。</summary>
     public int MaxCallDepth { get; init; } = FlowCore.MaximumCallDepth;
 }
 

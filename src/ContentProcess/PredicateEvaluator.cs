@@ -2,7 +2,7 @@ using System.Text.Json;
 
 namespace Lordemex.SharedLogic.ContentProcess;
 
-/// <summary>结构化条件 AST（设计 §8.4 / G1）：复合 all/any/not + pred 调用。型别与节点定义单一来源（§13）。</summary>
+/// <summary>结构化条件 AST：复合 all/any/not + pred 调用。型别与节点定义单一来源。</summary>
 public sealed class Predicate
 {
     /// <summary>复合算子：all/any/not/pred。</summary>
@@ -11,10 +11,10 @@ public sealed class Predicate
     /// <summary>复合的子节点（all/any）或 not 的单子项。</summary>
     [System.Text.Json.Serialization.JsonPropertyName("items")]
     public List<Predicate>? Items { get; set; }
-    /// <summary>pred 谓词名（须可在注册表查；§8.3）。</summary>
+    /// <summary>pred 谓词名（须可在注册表查）。</summary>
     [System.Text.Json.Serialization.JsonPropertyName("pred")]
     public string? Pred { get; set; }
-    /// <summary>pred 的字面量参数（大C 装配层解析，内核不解引用；§8.1 明示字面量）。</summary>
+    /// <summary>pred 的字面量参数（大C 装配层解析，内核不解引用；明示字面量）。</summary>
     [System.Text.Json.Serialization.JsonPropertyName("args")]
     public Dictionary<string, JsonElement>? Args { get; set; }
     /// <summary>扩展字段（未知键容忍由大C/校验侧做；内核求值忽略）。</summary>
@@ -28,7 +28,7 @@ public sealed class Predicate
     public static readonly Predicate True = new() { Op = "all", Items = new() };
 }
 
-/// <summary>谓词求值结果（含失败原因，供校验侧报错/诊断；§8.4）。</summary>
+/// <summary>谓词求值结果（含失败原因，供校验侧报错/诊断）。</summary>
 public readonly struct PredOutcome
 {
     public PredResult Result { get; }
@@ -39,12 +39,12 @@ public readonly struct PredOutcome
     /// reason.
     /// </summary>
     public static PredOutcome Ok(bool v) => new(v ? PredResult.True : PredResult.False);
-    // 未知算子 / 错构由大C 装配层（G1 结构校验）负责；内核只报 Invalid。
+    // 未知算子 / 错构由大C 装配层（结构校验）负责；内核只报 Invalid。
 }
 
-/// <summary>条件求值器（G1；纯确定性）：经 <see cref="IFactProvider"/> 取值；
+/// <summary>条件求值器（纯确定性）：经 <see cref="IFactProvider"/> 取值；
 /// all=AND / any=OR（短路；无子项 any→Invalid、all→True）/ not=NOT（Unknown/Invalid 入参原样上抬）。
-/// 任一子结果 Unknown/Invalid 则按失败三态上抬，绝不当 False（§8.3 失败不假）。</summary>
+/// 任一子结果 Unknown/Invalid 则按失败三态上抬，绝不当 False（失败不假）。</summary>
 public static class PredicateEvaluator
 {
     /// <summary>
@@ -214,7 +214,7 @@ public static class PredicateEvaluator
                 }
                 if (hasId)
                 {
-                    // quest_id 为正整数（设计 §3.4）；数值 JSON 或可解析为 int 的字符串均视为合法。
+                    // quest_id 为正整数；数值 JSON 或可解析为 int 的字符串均视为合法。
                     if (idE.ValueKind == JsonValueKind.Number)
                     {
                         if (!idE.TryGetInt32(out var id) || id <= 0)
@@ -310,24 +310,24 @@ public static class PredicateEvaluator
                 return true;
         }
     }
-    /// <summary>注册谓词名单一集合（US-009）；P1.5 第 2 批扩大剧情 AST 用谓词字面量</summary>
+    /// <summary>注册谓词名单一集合；扩大剧情 AST 用谓词字面量</summary>
     public static readonly IReadOnlySet<string> RegisteredPredicates = new HashSet<string>
     {
         "local.eq", "input.eq", "value.compare", "pet.matches",
         "actor.school_is", "team.any_popularity_lt", "team.schools_distinct",
         "battle.round", "battle.alive_count", "battle.round_end",
-        // P1.5 第3批：战斗 / 任务 / 队伍 / 物品谓词
+        // 战斗 / 任务 / 队伍 / 物品谓词
         "battle.enemy_hp_percent_le", "battle.enemy_id_hp_percent_le", "battle.is_night",
         "battle.env_is", "battle.player_defend_streak_ge", "battle.player_defend_streak_eq",
         "quest.can_accept", "quest.status", "level.gte", "team.full", "team.avg_level_gte", "team.max_level_gte",
         "item.has", "flag.is", "var.gte", "team.count", "random.chance",
-        // P1.5 第4批：var 比较 / 钱包 / 属性 / 地图等
+        // var 比较 / 钱包 / 属性 / 地图等
         "var.eq", "var.lt", "wallet.gte", "attr.gte", "map.is",
         "world.is_night", "actor.sex", "time.between", "lifeskill.gte", "party.has_pet",
         "party.has_companion", "ledger.yang_gte", "ledger.yin_gte",
-        // P1.5 第5批：v7 时辰/天气兼容谓词
+        // v7 时辰/天气兼容谓词
         "world.shichen_in", "world.weather_in",
-        // P1.5 第6批：v7 任务系/统计/日历兼容
+        // v7 任务系/统计/日历兼容
         "quest.ready", "stats.gte", "stats.lt", "server.calendar_active_tag"
     };
 

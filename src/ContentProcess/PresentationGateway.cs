@@ -212,7 +212,7 @@ public sealed class InMemorySessionStore : PresentationSessionStore
     private readonly System.Collections.Generic.Dictionary<string, PresentationSession> _s = new();
 }
 
-/// <summary>发布器产物 manifest（D2-3 组2）。</summary>
+/// <summary>发布器产物 manifest。</summary>
 public sealed class ReleaseManifest
 {
     [System.Text.Json.Serialization.JsonPropertyName("id")]

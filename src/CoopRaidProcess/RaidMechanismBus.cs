@@ -3,7 +3,7 @@ using Lordemex.SharedLogic.Interoperability;
 namespace Lordemex.SharedLogic.CoopRaidProcess;
 
 // ========================================================================
-// 00009-M10：团本多路分路、拉 Gambit AI 影子人机补位、跨小队协同机制总线
+// 团本多路分路、拉 Gambit AI 影子人机补位、跨小队协同机制总线
 // ========================================================================
 public sealed class RaidMechanismBus
 {
@@ -430,7 +430,7 @@ public sealed class RaidMechanismBus
     }
 
     // ----------------------------------------------------------------------
-    // 🔐 00010-SEAM-HARDEN-2（红线#9b/#10）：等额功德门票全员前置校验
+    // 🔐 等额功德门票全员前置校验
     // ----------------------------------------------------------------------
     public static EqualMeritCheckResult ValidateEqualMeritTickets(
         CoopRaidMode mode,
@@ -588,7 +588,7 @@ public sealed class RaidMechanismBus
             weeklyGrant = template.WeeklyXianyuGrantB;
         }
 
-        // 🔐 00010-SEAM-HARDEN-3（红线#96-#98）：个人周收益仙玉 500 硬顶封口覆盖团本存量 raid_rt_s/a/b 字面量
+        // 🔐 个人周收益仙玉 500 硬顶封口覆盖团本存量 raid_rt_s/a/b 字面量
         // 剩余周额 = 硬顶 - 本账号本周已领取；剩余额度不足时按剩余额 Clamp 截断（不硬杀奖励条目）
         int remainingWeeklyPool = Math.Max(0, weeklyXianyuPoolCapPerAccount - Math.Max(0, accountWeeklyClaimedXianyu));
         int grantedWeekly = Math.Min(weeklyGrant, remainingWeeklyPool);

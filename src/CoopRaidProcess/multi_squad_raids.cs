@@ -5,7 +5,7 @@ using System.Text.Json.Serialization;
 
 namespace Lordemex.SharedLogic.CoopRaidProcess
 {
-#region 5 大团本坛域与斩首 DLC 常数定义 (Check 1, 2, 3 Config)
+#region 5 大团本坛域与斩首 DLC 常数定义
 
     public sealed class MultiSquadRaidsConfigDocument
     {
@@ -149,10 +149,10 @@ namespace Lordemex.SharedLogic.CoopRaidProcess
 
     #endregion
 
-    #region 多小队多路推进异步跨进程结算领奖回执及账本 (Check 8)
+    #region 多小队多路推进异步跨进程结算领奖回执及账本
 
     /// <summary>
-    /// 结算回执 (Check 8)：
+    /// 结算回执：
     /// 跨 Worker 同领双倍拦截回执契约：ClaimId = roomId + ":" + accountId + ":" + rewardAnchor
     /// </summary>
     public sealed record CoopRaidMemberSettlementReceipt(

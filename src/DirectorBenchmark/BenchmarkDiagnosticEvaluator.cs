@@ -8,7 +8,7 @@ using Lordemex.SharedLogic.GameplayProcess;
 namespace Lordemex.SharedLogic.DirectorBenchmark;
 
 /// <summary>
-/// v2.14 Detection 诊断演算核心逻辑中心。
+/// Detection 诊断演算核心逻辑中心。
 /// 承接统计公式、红黄绿判断准则及容错解析逻辑。
 /// </summary>
 public static class BenchmarkDiagnosticEvaluator
@@ -208,7 +208,7 @@ public static class BenchmarkDiagnosticEvaluator
     }
 
     // ======================================================================
-    // v2.12 基于敌群特征打标落档测速目标
+    // 基于敌群特征打标落档测速目标
     // ======================================================================
     public static (string CategoryKey, string CategoryLabelZh, double TargetMinRounds, double TargetMaxRounds) ClassifyEncounterTarget(
         EncounterDefV2 encounter,
@@ -251,7 +251,7 @@ public static class BenchmarkDiagnosticEvaluator
     }
 
     // ======================================================================
-    // v2.11 + v2.12 + v2.13 挡位分档落档算法（红黄绿判定）
+    // 挡位分档落档算法（红黄绿判定）
     // ======================================================================
     public static (string StatusColor, string VerdictZh) EvaluateTierVerdict(
         string tierKey,
@@ -370,7 +370,7 @@ public static class BenchmarkDiagnosticEvaluator
     }
 
     // ======================================================================
-    // v2.11 + v2.12 + v2.13 综合总评测报告落档算法（5 级回合分档 + 四分档阶梯区分度验收）
+    // 综合总评测报告落档算法（5 级回合分档 + 四分档阶梯区分度验收）
     // ======================================================================
     public static (string StatusColor, string VerdictZh) EvaluateOverallReport(
         string categoryLabelZh,
@@ -393,7 +393,7 @@ public static class BenchmarkDiagnosticEvaluator
         // The worst tier colour decides the overall colour.
         var overallColor = hasRed ? "red" : (hasYellow ? "yellow" : "green");
 
-        // v2.13 差异化分档阶梯表达
+        // 差异化分档阶梯表达
         var tier50 = tierResults.FirstOrDefault(t => t.TierKey == "50_starter");
 
         var tier70 = tierResults.FirstOrDefault(t => t.TierKey == "70_advanced");
@@ -481,7 +481,7 @@ public static class BenchmarkDiagnosticEvaluator
         return false;
     }
 
-    // v2.11 五级回合数分档词典。
+    // 五级回合数分档词典。
     public static readonly IReadOnlyList<RoundGradeTierSpecDto> FiveLevelRoundGrades = new[]
     {
         new RoundGradeTierSpecDto { GradeCode = "G-T1", LabelZh = "G-T1: 1回合", NominalRounds = 1, MinRoundsInclusive = 0.0,  MaxRoundsExclusive = 2.0,   AnchorTierKey = "70_advanced",   AnchorTierLabelZh = "70分·单机进阶",   DescriptionZh = "一回合速清/秒杀档（< 2.0 回合 · 锚定 70分单机进阶，50分允许2~3回合）" },

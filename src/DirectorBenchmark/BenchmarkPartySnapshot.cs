@@ -29,7 +29,7 @@ namespace Lordemex.SharedLogic.DirectorBenchmark;
 /// 满配五开 + 心法"模板计算，保证 11 阵容之间的属性差异只来自"装备档位 / 内丹等级 / 星级 /
 /// 门派" 等维度，而非"阵容模板硬塞"。这样 LINEUP_BALANCE 11 矩阵虽然在数值上"重复性较高"，
 /// 但跨 装备 × 内丹 × 星级 × 如来笑 四维的"属性差调整"暴露充分（量产骨架章节）。
-/// 阵容之间的差异化留给 v2 milestone（plan.md §2.4：仅触及 SharedLogic + 新增 SystemDesigns）。
+/// 阵容之间的差异化留给 v2 milestone（仅触及 SharedLogic + 新增 SystemDesigns）。
 /// </para>
 /// </summary>
 public sealed record BenchmarkPartySnapshot
@@ -70,7 +70,7 @@ public sealed record BenchmarkPartySnapshot
     /// <summary>装备评级内宝石等可见度档位（正常 15 / 极品 30 / 定制上限 60）。</summary>
     public int GemGrade { get; init; }
 
-    /// <summary>防具专属评级宝石（<c>GemGradeArmour{N}</c>，注 071），未装备为 0。</summary>
+    /// <summary>防具专属评级宝石（<c>GemGradeArmour{N}</c>），未装备为 0。</summary>
     public int ArmorGemGrade { get; init; }
 
     /// <summary>评级宝石值上限（<c>GemCap</c>，与 <c>GemGrade</c> 档位对齐）。</summary>
@@ -112,13 +112,13 @@ public sealed record BenchmarkPartySnapshot
     /// <summary>每成员总宠物数（量产骨架章节 2.5 携带规则 QD_TWO_PETS_PER_PERSON = 6 宠口径）。</summary>
     public int PetsPerMember { get; init; }
 
-    /// <summary>神兽类宠物数量（M05/M08 分析用，量产骨架章节 §17.2）。</summary>
+    /// <summary>神兽类宠物数量（分析用，量产骨架章节 §17.2）。</summary>
     public int ShenShouCount { get; init; }
 
-    /// <summary>最高神兽星级 / 羽化次数（M05/M08 分析用）。</summary>
+    /// <summary>最高神兽星级 / 羽化次数（分析用）。</summary>
     public int MaxShenShouStar { get; init; }
 
-    /// <summary>特效标签 — <c>内丹=12;战法=110%;宠物特技</c> 类，渲染到报告表格（M05/M07）。</summary>
+    /// <summary>特效标签 — <c>内丹=12;战法=110%;宠物特技</c> 类，渲染到报告表格。</summary>
     public IReadOnlyList<string> SpecialEffects { get; init; } = Array.Empty<string>();
 
     /// <summary>5 自在人详情。</summary>
@@ -127,7 +127,7 @@ public sealed record BenchmarkPartySnapshot
     /// <summary>头号 1 只主战宠（量产骨架章节 §10.2 / 塔外封顶 20 — 每人 1 只主战宠）。</summary>
     public IReadOnlyList<BenchmarkPetSnapshot> Pets { get; init; } = Array.Empty<BenchmarkPetSnapshot>();
 
-    /// <summary>全携带宠物（StatusStreamer/H10 详情面板用；含备用宠同七维）。</summary>
+    /// <summary>全携带宠物（StatusStreamer 详情面板用；含备用宠同七维）。</summary>
     public IReadOnlyList<BenchmarkPetSnapshot> AllPets { get; init; } = Array.Empty<BenchmarkPetSnapshot>();
 
     /// <summary>坐骑（量产骨架章节 §5 成长系数 5% / 7.5% / 10% toggle）。</summary>
@@ -157,6 +157,6 @@ public sealed record BenchmarkPartySnapshot
     /// <summary>平均 ATB 速率（5 自在人 avg atb rate）。</summary>
     public double AvgMemberAtbRate { get; init; }
 
-    /// <summary>中文摘要（口语化，给 v2 H2 端到端 WechatSend MD / 报告直接说人话）。</summary>
+    /// <summary>中文摘要（口语化，给 v2 端到端 WechatSend MD / 报告直接说人话）。</summary>
     public string SummaryZh { get; init; } = string.Empty;
 }

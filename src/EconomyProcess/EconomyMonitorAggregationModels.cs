@@ -50,7 +50,7 @@ namespace Lordemex.SharedLogic.EconomyProcess
         DateTimeOffset? OccurredAtUtc = null)
     {
         /// <summary>
-        /// Converts one P1-09 ledger entry into P1-12 deterministic input.
+        /// Converts one ledger entry into deterministic input.
         /// </summary>
         /// <param name="entry">Ledger entry.</param>
         /// <param name="itemTemplateId">Optional item template id.</param>
@@ -96,7 +96,7 @@ namespace Lordemex.SharedLogic.EconomyProcess
     /// <param name="Side">"Income" or "Sink".</param>
     /// <param name="Amount">Deterministic aggregate amount.</param>
     /// <param name="SharePct">Deterministic share percent on its side.</param>
-    /// <param name="TargetSharePct">Target share percent from the P1-12 matrix.</param>
+    /// <param name="TargetSharePct">Target share percent from the matrix.</param>
     /// <param name="DeviationPct">Signed deviation from target.</param>
     /// <param name="AlertLevel">LogOnly / Watch / Page.</param>
     /// <param name="RecommendedDomainKey">Tuning domain key.</param>

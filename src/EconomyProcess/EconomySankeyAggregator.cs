@@ -6,7 +6,7 @@ using Lordemex.SharedLogic.Interoperability;
 namespace Lordemex.SharedLogic.EconomyProcess;
 
 /// <summary>
-/// 阶段N':账本 → 桑基图聚合。
+/// 账本 → 桑基图聚合。
 ///
 /// 输入：<see cref="EconomyLedgerEntry"/> (L1 真实账本) 或 记录级 <see cref="EconomyLedgerRecordInput"/>
 /// 输出：<see cref="EconomySankeyReportDto"/> —— 按 资产(银两/流通银两、储备金、功德、仙玉、精铁、8宝石...) 分流统计。

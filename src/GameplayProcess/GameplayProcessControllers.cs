@@ -8,7 +8,7 @@ public sealed record BattleCrossMidnightSnapshot(
     int TodayCompletedCountAtStart,
     int RingIndexAtStart);
 
-/// <summary>§1.1.6 十六盘转盘单格定义（A+ P5）。</summary>
+/// <summary>§1.1.6 十六盘转盘单格定义。</summary>
 public sealed record GameplayWheel16SlotItem(
     int SlotIndex,
     string Label,
@@ -38,7 +38,7 @@ public sealed class RunBlackboard
     public bool BonusLootBag { get; set; }
     public bool ConcentratedMode { get; set; }
 
-    /// <summary>远程收官标记 · 非本教学 SettleCore 路径（Twisted-T5-v1）。</summary>
+    /// <summary>远程收官标记 · 非本教学 SettleCore 路径。</summary>
     public bool RemoteFinalSettle { get; set; }
 
     /// <summary>远程共存版续挑战二次确认面板。</summary>
@@ -51,7 +51,7 @@ public sealed class RunBlackboard
 
     public string? PendingFlowId { get; set; }
 
-    /// <summary>挂起时活动/runId · afterAccountCommitted 取回写 ref（contentflow-v1-r1 P8-1）。</summary>
+    /// <summary>挂起时活动/runId · afterAccountCommitted 取回写 ref。</summary>
     public string? PendingFlowRunId { get; set; }
 
     public string? PendingFlowResumeStageId { get; set; }
@@ -60,7 +60,7 @@ public sealed class RunBlackboard
 
     public string? PendingFlowHookKind { get; set; }
 
-    /// <summary>挂起前行内 outputs.last_outcome · Patch O2。</summary>
+    /// <summary>挂起前行内 outputs.last_outcome。</summary>
     public string? LastFlowOutcome { get; set; }
 
     public string? SelectedBranchKey { get; set; }
@@ -99,7 +99,7 @@ public sealed class RunBlackboard
     public int CoordFuzzRadius { get; set; } = 50;
     public string? TrackerTextZh { get; set; }
 
-    /// <summary>§2.9.6 当日完成轮数（批阅面板 D22；大环首环首次必 0）。</summary>
+    /// <summary>§2.9.6 当日完成轮数（大环首环首次必 0）。</summary>
     public int TodayCompletedCount { get; set; } = 0;
 
     public PreDeductedTicketSnapshot? PreDeductedTicket { get; set; }
@@ -246,6 +246,6 @@ public sealed class RunBlackboard
     public Dictionary<string, string> LastFlowOutputs { get; set; } =
         new(StringComparer.OrdinalIgnoreCase);
 
-    /// <summary>dungeon/runtime-v1.2 §1 ActivityInstanceId · 诚实 full 线主键（D10/U4）。</summary>
+    /// <summary>dungeon/runtime-v1.2 §1 ActivityInstanceId · 诚实 full 线主键。</summary>
     public string ActivityInstanceId { get; set; } = string.Empty;
 }

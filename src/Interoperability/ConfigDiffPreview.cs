@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Lordemex.SharedLogic.Interoperability;
 
 /// <summary>
-/// 配置变更预览/验证结果 DTO（DOCX 02-5.5）
+/// 配置变更预览/验证结果 DTO
 /// 发布前由 Server 执行 ValidateBatch，Admin 预览变更再确认
 /// </summary>
 public sealed record ConfigDiffPreview(

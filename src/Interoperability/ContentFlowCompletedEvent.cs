@@ -1,7 +1,7 @@
 namespace Lordemex.SharedLogic.Interoperability;
 
 /// <summary>
-/// "真·通关"事件(#8 玩法联动补齐)。
+/// "真·通关"事件(玩法联动补齐)。
 ///
 /// 原本"通关"事件只有多人(WorldBoss/CoopRaid)一条链路联动,单人 ContentFlow 通关
 /// 没有任何派发。GM 直接调 GameplayAchievement/Pass 接口才能完成成就或赛季推进——

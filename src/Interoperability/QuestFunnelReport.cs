@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Lordemex.SharedLogic.Interoperability;
 
 /// <summary>
-/// 预设剧本漏斗分析结果（v4.11.0 新增 A2）。
+/// 预设剧本漏斗分析结果（v4.11.0 新增）。
 /// 运维查看"哪一关是流失热点 / 平均完成耗时 / 哪个选项标签最受欢迎"。
 /// </summary>
 /// <param name="QuestKey">预设剧本键。</param>

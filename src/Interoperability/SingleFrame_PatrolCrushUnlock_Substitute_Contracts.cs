@@ -1,6 +1,6 @@
 namespace Lordemex.SharedLogic.Interoperability;
 
-// 单帧覆盖 GL-003.27-29（秒破徽章 + 委托替班）的共享纯契约模型。
+// 单帧覆盖（秒破徽章 + 委托替班）的共享纯契约模型。
 // 只承载纯 record。
 
 /// <summary>秒破徽章单条记录。</summary>

@@ -3,7 +3,7 @@ using System;
 namespace Lordemex.SharedLogic.Interoperability;
 
 /// <summary>
-/// 探索式"第六人救场合约"角色快照（v4.11.0 新增于 A4）。
+/// 探索式"第六人救场合约"角色快照（v4.11.0 新增）。
 /// v4.12.0 升版：集体收复（IsPermanentCollection=true）时本字段代表"看板展示快照"，
 /// 不再用于结算映射。
 /// </summary>

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 namespace Lordemex.SharedLogic.Interoperability;
 
 /// <summary>
-/// 副本逃生（犯怯逃生）惩罚真值计算结果（新手保护线 30 级以下绝对豁免）。GL-003.31。
+/// 副本逃生（犯怯逃生）惩罚真值计算结果（新手保护线 30 级以下绝对豁免）。
 /// </summary>
 public sealed record WipePenaltyCalculationResult(
     bool IsBeginnerExempt,

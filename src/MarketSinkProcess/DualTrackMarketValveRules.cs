@@ -3,7 +3,7 @@ using Lordemex.SharedLogic.Interoperability;
 namespace Lordemex.SharedLogic.MarketSinkProcess;
 
 /// <summary>
-/// 池化双轨经济物理最终闸门生产化规则引擎（第十九链）。
+/// 池化双轨经济物理最终闸门生产化规则引擎。
 /// 用于在论坛/民间 3 付费思路的对抗生产环境中，彻底关死倒资产、双币洗钱、高倍回炉放大洗钱等系统漏洞。
 /// </summary>
 public static class DualTrackMarketValveRules
@@ -54,7 +54,7 @@ public static class DualTrackMarketValveRules
                 ErrorMessage: "上架商品数量与单价必须大于 0。");
         }
 
-        // 1. 池1/池2 绑定拦截（第 19 链 · 阀门1）
+        // 1. 池1/池2 绑定拦截（阀门1）
         // 所属资源池1（基础成长绑定）与资源池2（毕业神装/多技能宠/神兽绑定）出炉强制绑定保证，绝对不准上架
         if (v1.ForbidPool1AndPool2ListingLock &&
             (input.PoolTier == EconomyPoolTier.Pool1_CoreGrowthBound ||
@@ -211,7 +211,7 @@ public static class DualTrackMarketValveRules
             }
         }
 
-        // 3. 核心闸门阀门2：客户端币种严禁篡改（强制锁定币种服务器端权威） + 价格走廊越界洗钱拦截 + 坊市周配额（第 19 链 · 阀门2）
+        // 3. 核心闸门阀门2：客户端币种严禁篡改（强制锁定币种服务器端权威） + 价格走廊越界洗钱拦截 + 坊市周配额（阀门2）
 
         // 币种强制锁定拦截（阀门2彻底杜绝客户端篡改币种的物理纵深防御）
         if (v2.EnforceServerLockedCurrency && !string.IsNullOrWhiteSpace(input.ClientRequestedCurrency))
@@ -563,7 +563,7 @@ public static class DualTrackMarketValveRules
         return Math.Max(1L, (long)Math.Round(updated, MidpointRounding.AwayFromZero));
     }
 
-    // ────────── 第十九链 · 阀门1 双轨化改造：装备/召唤兽/流通资产分解与炼妖回炉 ──────────
+    // ────────── 阀门1 双轨化改造：装备/召唤兽/流通资产分解与炼妖回炉 ──────────
 
     /// <summary>
     /// 评估装备分解（熔炉/传送炉散碎材料产出）的终极安全回炉拦截闸门（阀门1 双轨化改造）。
@@ -618,7 +618,7 @@ public static class DualTrackMarketValveRules
             BlockedByNoRecycle: false);
     }
 
-    // ────────── 第十九链 · 阀门3 单向铁闸生产化：仙玉 -> 银两 专属单向委托升华逻辑 ──────────
+    // ────────── 阀门3 单向铁闸生产化：仙玉 -> 银两 专属单向委托升华逻辑 ──────────
 
     /// <summary>
     /// 评估钱庄单向（仙玉 -> 银两 单向铁闸专属）钱庄代领委托发放。
@@ -688,7 +688,7 @@ public static class DualTrackMarketValveRules
             SourceId: "bank.one_way.xianyu_to_silver_grant");
     }
 
-    // ────────── 第十九链 · 阀门4 热点四池化改造：仙玉绑定夺宝池 -> 零回炉池软闸引擎 ──────────
+    // ────────── 阀门4 热点四池化改造：仙玉绑定夺宝池 -> 零回炉池软闸引擎 ──────────
 
     /// <summary>
     /// 绝对安全地执行仙玉绑定夺宝池（NPC 仙玉祈愿转盘池 / 混沌异变池）抽奖。

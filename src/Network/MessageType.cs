@@ -401,7 +401,7 @@ public static class MessageType
     public const string IdentifyAllRequest = "identify_all_request";
     public const string IdentifyAllResponse = "identify_all_response";
 
-    // ─── v5.8.62 Phase 2 阅势兑换 ───
+    // ─── v5.8.62 阅势兑换 ───
     public const string ConvertEquipRequest = "convert_equip_request";
     public const string ConvertEquipResponse = "convert_equip_response";
     /// <summary>v5.8.64 物品目录热加载（合蔻丁）.</summary>
@@ -421,7 +421,7 @@ public static class MessageType
     public const string JingmaiCatalogResponse = "jingmai_catalog_response";
     public const string BattleUnitCatalogRequest = "battle_unit_catalog_request";
     public const string BattleUnitCatalogResponse = "battle_unit_catalog_response";
-    /// <summary>状态 VFX 映射目录请求: 服务器 → 仙灵录.当前 Stage 1 仅用于地图 NAH* 特效提示.</summary>
+    /// <summary>状态 VFX 映射目录请求: 服务器 → 仙灵录.当前仅用于地图 NAH* 特效提示.</summary>
     public const string StatusVisualCatalogRequest = "status_visual_catalog_request";
     public const string StatusVisualCatalogResponse = "status_visual_catalog_response";
     /// <summary>统一特效资源目录请求：状态/Buff、技能、用品、宠物 Skill/技能书、环境和 UI 导航图标。</summary>
@@ -487,48 +487,48 @@ public static class MessageType
     /// <summary>v5.8.59 Unsolicited：传送事件（角色成功切换地图后推送，客户端收到后传送到新地图）.</summary>
     public const string TeleportEvent = "teleport_event";
 
-    /// <summary>v5.8.61 QA：开发者测试传送（VIP 周年后 ECT1059 / GM OA-1），传送目标依据权限快照授权.</summary>
+    /// <summary>v5.8.61 QA：开发者测试传送（VIP 周年后），传送目标依据权限快照授权.</summary>
     public const string MapTestTeleportRequest = "map_test_teleport_request";
     public const string MapTestTeleportResponse = "map_test_teleport_response";
 
-    /// <summary>v5.8.61 QA：VIP 周年后配置的主录入传送拦截推送（MAP_050215_MAP_TELEP_05, GM OA-1）.</summary>
+    /// <summary>v5.8.61 QA：VIP 周年后配置的主录入传送拦截推送（MAP_050215_MAP_TELEP_05）.</summary>
     public const string PassTicketGateBlockedPush = "pass_ticket_gate_blocked_push";
 
-    /// <summary>v5.8.62（任务 3 留言系统补齐）留言板 / 灵异事件 / NPC 对话 海母界面目录请求（OA-3）：
+    /// <summary>v5.8.62（留言系统补齐）留言板 / 灵异事件 / NPC 对话 海母界面目录请求：
     /// Client → Server；Server → 海母界面快照（按角色权限授权发言 / 阅读 / 进入对话的条目集合 + 24h 流量摘要）.</summary>
     public const string YingShenTuCatalogRequest = "ying_shen_tu_catalog_request";
     public const string YingShenTuCatalogResponse = "ying_shen_tu_catalog_response";
 
-    /// <summary>v5.8.62 Unsolicited：海母界面某条目解锁/撤回推送（GM OA-3）。
+    /// <summary>v5.8.62 Unsolicited：海母界面某条目解锁/撤回推送。
     /// 通知客户端刷新条目状态（入口高亮 / NPC 气泡色板）.</summary>
     public const string YingShenTuUnlockNotify = "ying_shen_tu_unlock_notify";
 
     // ─── v5.8.65 寄卖行（市场）───
-    /// <summary>任务 2 寄卖行：Client → Server；Server → 市场列表分页查询.</summary>
+    /// <summary>寄卖行：Client → Server；Server → 市场列表分页查询.</summary>
     public const string MarketBrowseRequest = "market_browse_request";
     public const string MarketBrowseResponse = "market_browse_response";
 
-    /// <summary>任务 2：Client → Server；从行囊挂单物品.</summary>
+    /// <summary>Client → Server；从行囊挂单物品.</summary>
     public const string MarketListItemRequest = "market_list_item_request";
     public const string MarketListItemResponse = "market_list_item_response";
 
-    /// <summary>任务 2（入口补货）：Client → Server；从行囊挂单宠物（取走记忆魂玉，按 totalEffect 强制定价）.</summary>
+    /// <summary>（入口补货）：Client → Server；从行囊挂单宠物（取走记忆魂玉，按 totalEffect 强制定价）.</summary>
     public const string MarketListPetRequest = "market_list_pet_request";
     public const string MarketListPetResponse = "market_list_pet_response";
 
-    /// <summary>任务 2：Client → Server；购买商品（礼不换换失败）.</summary>
+    /// <summary>Client → Server；购买商品（礼不换换失败）.</summary>
     public const string MarketBuyRequest = "market_buy_request";
     public const string MarketBuyResponse = "market_buy_response";
 
-    /// <summary>任务 2：Client → Server；撤回挂单.</summary>
+    /// <summary>Client → Server；撤回挂单.</summary>
     public const string MarketRetrieveRequest = "market_retrieve_request";
     public const string MarketRetrieveResponse = "market_retrieve_response";
 
-    /// <summary>任务 2：Client 关闭寄卖行.</summary>
+    /// <summary>Client 关闭寄卖行.</summary>
     public const string MarketClosedRequest = "market_closed_request";
     public const string MarketClosedResponse = "market_closed_response";
 
-    /// <summary>任务 2：Server → Client（推送）；寄卖行挂单 / 购买 / 撤回事件后向所有玩家广播.</summary>
+    /// <summary>Server → Client（推送）；寄卖行挂单 / 购买 / 撤回事件后向所有玩家广播.</summary>
     public const string MarketUpdatePush = "market_update_push";
 
     /// <summary>v5.8.66 寄卖行 UI 重构：Client → Server；按当前表单参数（levelReq + life + feeLevel）查询官方公式给出的交易手续费预览（MarketMgr::calculateFee）.</summary>
@@ -539,32 +539,32 @@ public static class MessageType
     public const string MarketSellCatalogRequest = "market_sell_catalog_request";
     public const string MarketSellCatalogResponse = "market_sell_catalog_response";
 
-    // ─── v5.8.64 任务系统（任务 1）──────────────────────────────────────
-    /// <summary>v5.8.64 任务 1：Client → Server；查询当前角色任务列表.</summary>
+    // ─── v5.8.64 任务系统──────────────────────────────────────
+    /// <summary>v5.8.64：Client → Server；查询当前角色任务列表.</summary>
     public const string QuestListRequest = "quest_list_request";
-    /// <summary>v5.8.64 任务 1：Server → Client.</summary>
+    /// <summary>v5.8.64：Server → Client.</summary>
     public const string QuestListResponse = "quest_list_response";
-    /// <summary>v5.8.64 任务 1：Server → Client（unsolicited）; 任务状态变更通知（接取 / 完成 / 失败）.</summary>
+    /// <summary>v5.8.64：Server → Client（unsolicited）; 任务状态变更通知（接取 / 完成 / 失败）.</summary>
     public const string QuestSyncEvent = "quest_sync_event";
-    /// <summary>v1.2（任务 2 取消追踪）：Client → Server，请求取消当前追踪（UI 上仅 1 条）.</summary>
+    /// <summary>v1.2（取消追踪）：Client → Server，请求取消当前追踪（UI 上仅 1 条）.</summary>
     public const string QuestCancelRequest = "quest_cancel_req";
     /// <summary>v1.2: Server → Client.</summary>
     public const string QuestCancelResponse = "quest_cancel_resp";
 
-    /// <summary>挂单 3 任务完成奖励可选择二选一弹窗：Server → Client（unsolicited）「请选择您的奖励」</summary>
+    /// <summary>任务完成奖励可选择二选一弹窗：Server → Client（unsolicited）「请选择您的奖励」</summary>
     public const string QuestRewardChoicePrompt = "quest_reward_choice_prompt";
-    /// <summary>挂单 3 任务完成奖励二选一选择确认：Client → Server.</summary>
+    /// <summary>任务完成奖励二选一选择确认：Client → Server.</summary>
     public const string QuestRewardChoiceRequest = "quest_reward_choice_req";
-    /// <summary>挂单 3 任务完成奖励二选一选择确认 Response: Server → Client.</summary>
+    /// <summary>任务完成奖励二选一选择确认 Response: Server → Client.</summary>
     public const string QuestRewardChoiceResponse = "quest_reward_choice_resp";
     /// <summary>严格对标官方头顶任务标亮符号：Client → Server，响应前请求当前地图全部可见 NPC 标记.</summary>
     public const string NpcQuestMarkersQueryRequest = "npc_quest_markers_req";
     /// <summary>严格对标官方头顶任务标亮符号 Response: Server → Client.</summary>
     public const string NpcQuestMarkersQueryResponse = "npc_quest_markers_resp";
-    /// <summary>v5.8.64 头顶任务星星（OA-1）：Server → Client（unsolicited）; 同地图玩家任务状态变更时触发该地图可见角色重查.</summary>
+    /// <summary>v5.8.64 头顶任务星星：Server → Client（unsolicited）; 同地图玩家任务状态变更时触发该地图可见角色重查.</summary>
     public const string NpcQuestMarkersSyncEvent = "npc_quest_markers_sync_event";
 
-    // ─── v5.8.64.1 成就系统（任务 5）───────────────────────────────────
+    // ─── v5.8.64.1 成就系统───────────────────────────────────
     public const string AchievementListRequest = "achievement_list_req";
     public const string AchievementListResponse = "achievement_list_resp";
     public const string AchievementClaimRequest = "achievement_claim_req";
@@ -586,7 +586,7 @@ public static class MessageType
     /// <summary>v5.8.66 成就界面完善：服务器推送「当前装备称号」广播给周围玩家（头顶 / 名字条显示）.</summary>
     public const string TitleEquippedPush = "title_equipped_push";
 
-    // ─── v5.8.65 挂单 3：悬赏任务板 ───
+    // ─── v5.8.65 悬赏任务板 ───
     public const string DailyBountyListRequest = "daily_bounty_list_req";
     public const string DailyBountySyncEvent = "daily_bounty_sync_event";
     public const string DailyBountyAcceptRequest = "daily_bounty_accept_req";
@@ -712,10 +712,10 @@ public static class MessageType
     /// <summary>v5.8.98-fix3：喂養饱食度（GM 指令式入口，免费不消耗坐骑行营时间；恢复坐骑 satietyVal）.</summary>
     public const string FeedMountSatietyRequest = "feed_mount_satiety_request";
     public const string FeedMountSatietyResponse = "feed_mount_satiety_response";
-    /// <summary>v1.1.13 1D.3/1E.3：查询 / 设置当前骑乘坐骑的自动喂饱配置.</summary>
+    /// <summary>v1.1.13：查询 / 设置当前骑乘坐骑的自动喂饱配置.</summary>
     public const string AutoFeedMountSatietyRequest = "auto_feed_mount_satiety_request";
     public const string AutoFeedMountSatietyResponse = "auto_feed_mount_satiety_response";
-    /// <summary>v1.1.13.1 1D.4/1E.4：主动使用坐骑道具（喂养 / 复活 / 技能书），Success=false 时客户端撤销乐观消耗.</summary>
+    /// <summary>v1.1.13.1：主动使用坐骑道具（喂养 / 复活 / 技能书），Success=false 时客户端撤销乐观消耗.</summary>
     public const string UseMountItemRequest = "use_mount_item_request";
     public const string UseMountItemResponse = "use_mount_item_response";
     /// <summary>v5.8.98 坐骑：行营修行经验（仅实际增量才扣坐骑 stamina）.</summary>
@@ -805,16 +805,16 @@ public static class MessageType
     /// 客户端只用于刷新右下角红点（不弹气泡、不扰动完整邮件面板）。</summary>
     public const string MailSyncEvent = "mail_sync_event";
 
-    /// <summary>v5.8.64.x（任务 8 天眼索敌）NPC 任务目标索敌（OA-1）.</summary>
+    /// <summary>v5.8.64.x（天眼索敌）NPC 任务目标索敌.</summary>
     public const string QuestTianyanLocateRequest = "quest_tianyan_locate_req";
     public const string QuestTianyanLocateResponse = "quest_tianyan_locate_resp";
 
-    // ─── 战斗结算（T3 out-of-band settlement query）───
-    /// <summary>T3 战斗结算查询.</summary>
+    // ─── 战斗结算（out-of-band settlement query）───
+    /// <summary>战斗结算查询.</summary>
     public const string BattleSettlementQueryRequest = "battle_settlement_query_request";
     public const string BattleSettlementQueryResponse = "battle_settlement_query_response";
 
-    /// <summary>T3 拉取握手确认：客户端 close 弹窗前发 ACK（fire-and-forget）.</summary>
+    /// <summary>拉取握手确认：客户端 close 弹窗前发 ACK（fire-and-forget）.</summary>
     public const string BattleSettlementAckRequest = "battle_settlement_ack_request";
     public const string BattleSettlementAckResponse = "battle_settlement_ack_response";
 

@@ -1,6 +1,6 @@
 namespace Lordemex.SharedLogic.Presentation
 {
-    // 灵宝礼赞阶段边界描述（THCAT_03_08 表现层专供）
+    // 灵宝礼赞阶段边界描述（表现层专供）
     public readonly record struct LingBaoStageBoundaries(
         int PreStartTick,        // 预备帧起始
         int PreEndTick,          // 预备帧结束

@@ -1,7 +1,7 @@
 namespace Lordemex.SharedLogic.Presentation;
 
 /// <summary>
-/// PAN-04：纯逻辑二维地面坐标（double 精度，与 tick 采样一致）。
+/// 纯逻辑二维地面坐标（double 精度，与 tick 采样一致）。
 /// </summary>
 public readonly record struct Pan04Point(double X, double Y)
 {

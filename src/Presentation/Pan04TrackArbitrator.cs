@@ -4,7 +4,7 @@ using Lordemex.SharedLogic.Network.Dto.Game;
 namespace Lordemex.SharedLogic.Presentation;
 
 /// <summary>
-/// PAN-0.4 平面轨道仲裁器：B1（跳击）/ B3（闪现）/ B4（击退）/ A6（战斗外招）/ A8（灵宝）共用的纯逻辑状态机。
+/// 平面轨道仲裁器：跳击 / 闪现 / 击退 / 战斗外招 / 灵宝共用的纯逻辑状态机。
 /// <para>
 /// 严禁依赖 UnityEngine（可在 net8.0 server 项目中直接 import）。合流算法、边界事件生成、首
 /// 估 consumer 终态位置、活跃轨道查询，全部走这一个类。消费侧 <c>Pan045DemoRenderer</c>
@@ -148,7 +148,7 @@ public sealed class Pan04TrackArbitrator
     }
 
     /// <summary>
-    /// 以起始 tick 提交一条灵宝阶段轨道（pre/main/post）。自动按 v0.2.1 A8 旧 Apply 顺序生成边界事件。
+    /// 以起始 tick 提交一条灵宝阶段轨道（pre/main/post）。自动按旧 Apply 顺序生成边界事件。
     /// 同一个 unit 重复提交会被最新 track 覆盖（"最后有效输入"）。
     /// </summary>
     public bool TrySubmitLingBaoStage(
@@ -329,7 +329,7 @@ public sealed class Pan04TrackArbitrator
     }
 
     /// <summary>
-    /// 以起始 tick 提交一条 B1 跳击平面轨道。自动按 v0.2.1 A2 旧 Apply 顺序生成边界事件。
+    /// 以起始 tick 提交一条跳击平面轨道。自动按旧 Apply 顺序生成边界事件。
     /// 若该单位已有活跃平面轨道，则先在 <paramref name="currentTick"/> 采样其地面位置作为新轨道起点并取而代之。
     /// </summary>
     public bool TrySubmitJumpAttack(
@@ -413,7 +413,7 @@ public sealed class Pan04TrackArbitrator
     }
 
     /// <summary>
-    /// 以起始 tick 提交一条 B3 闪现平面轨道。自动按 v0.2.1 A3 旧 Apply 顺序生成边界事件。
+    /// 以起始 tick 提交一条闪现平面轨道。自动按旧 Apply 顺序生成边界事件。
     /// 若该单位已有活跃平面轨道，则先在 <paramref name="currentTick"/> 采样其地面位置作为新轨道起点并取而代之。
     /// </summary>
     public bool TrySubmitFlashMove(
@@ -492,7 +492,7 @@ public sealed class Pan04TrackArbitrator
     }
 
     /// <summary>
-    /// 以起始 tick 提交一条 B4 击退平面轨道。自动按 v0.2.1 A5 旧 Apply 顺序生成边界事件。
+    /// 以起始 tick 提交一条击退平面轨道。自动按旧 Apply 顺序生成边界事件。
     /// <para>
     /// Finish=exit（默认）：登记 <see cref="Pan04BoundaryEventKind.ForceMoveStrike"/> + <see cref="Pan04BoundaryEventKind.ForceMoveReturnStart"/>
     /// （后者 tick 为 <c>startTick+MoveTicks+ReturnTicks</c>），单位终态会退回到 <c>HomePos</c>。
@@ -588,7 +588,7 @@ public sealed class Pan04TrackArbitrator
     }
 
     /// <summary>
-    /// 以起始 tick 提交一条 A6 战斗外动作失败平面轨道。自动按 v0.2.1 A6 旧 Apply 顺序生成边界事件（ShowTip + End）。
+    /// 以起始 tick 提交一条战斗外动作失败平面轨道。自动按旧 Apply 顺序生成边界事件（ShowTip + End）。
     /// 若该单位已有活跃平面轨道，则先在 <paramref name="currentTick"/> 采样其地面位置并取而代之。
     /// </summary>
     public bool TrySubmitActionFail(
@@ -650,7 +650,7 @@ public sealed class Pan04TrackArbitrator
     }
 
     /// <summary>
-    /// pan-0.2.4：把"当前播放 tick"同步给 arbitrator，触发所有 <c>EventTick &lt;= tick</c> 且尚未 Fired 的
+    /// 把"当前播放 tick"同步给 arbitrator，触发所有 <c>EventTick &lt;= tick</c> 且尚未 Fired 的
     /// 边界事件，并按 <c>(EventTick, Order, Unit, TrackId)</c> 排序返回。
     /// 同时按同一 tick 采样活跃平面轨道，写入 <see cref="UnitRecord.CurrentGroundPos"/> 等 live 状态；
     /// 轨道完成或 ForceMove 结算事件触发时写入 <see cref="UnitRecord.EffectiveStandingPos"/>。
@@ -666,7 +666,7 @@ public sealed class Pan04TrackArbitrator
         // Non-finite ticks are rejected before the last tick is stored, so NaN or infinity never
         // advances the watermark.
         if (!Pan04TimelineMath.IsFinite(currentTick)) return result;
-        // pan-0.2.4：rewind（拖拽/倒回）直接跳过，避免随机跳 tick 触发"过去"边界事件。
+        // rewind（拖拽/倒回）直接跳过，避免随机跳 tick 触发"过去"边界事件。
         if (currentTick < _lastAdvancedTick) return result;
         _lastAdvancedTick = currentTick;
 
@@ -730,7 +730,7 @@ public sealed class Pan04TrackArbitrator
                         scheduled.Fired = true;
                         result.Add(scheduled.Event);
 
-                        // pan-0.4 B4：ForceMoveSettled 在事件落点把 EffectiveStandingPos 切到 TargetPos（纯逻辑，不写 Unity Transform）。
+                        // ForceMoveSettled 在事件落点把 EffectiveStandingPos 切到 TargetPos（纯逻辑，不写 Unity Transform）。
                         // ForceMoveReturnedHome 则把 EffectiveStandingPos 切回 home。
                         if (scheduled.Event.Kind == Pan04BoundaryEventKind.ForceMoveSettled)
                         {

@@ -1,7 +1,7 @@
 namespace Lordemex.SharedLogic.Presentation;
 
 /// <summary>
-/// 册04 第四轮：视图可见的单位位置 / 姿态 / 状态结果。
+/// 视图可见的单位位置 / 姿态 / 状态结果。
 ///
 /// 视图层消费此契约而不是自行重算
 /// <see cref="Pan04UnitPresentation"/> 的内部公式，从而保证：

@@ -6,7 +6,7 @@ using Lordemex.SharedLogic.Network.Dto.Game;
 namespace Lordemex.SharedLogic.Presentation;
 
 /// <summary>
-/// PAN-09: 全量权威快照 reconcile 协调器。
+/// 全量权威快照 reconcile 协调器。
 /// 对齐 L1 <c>BATTLE_INTERACTION_REQUIREMENTS.md</c> §2.1 契约：
 /// <list type="bullet">
 ///   <item><description>全量权威快照 = <see cref="BattleVisualSnapshotDto.IsFull"/> 为非空且 true</description></item>
@@ -145,7 +145,7 @@ public sealed class Pan09SnapshotReconciler
     }
 
     /// <summary>
-    /// 获取 snapshot_timing 的内部排序权重（checkpoint §4.2 枚举）。
+    /// 获取 snapshot_timing 的内部排序权重。
     /// 未识别或空串返回 0（视为最低；不会影响已知时序比较，因为 seq 仍会先行区分）。
     /// </summary>
     public static int GetTimingRank(string? snapshotTiming)
@@ -302,7 +302,7 @@ public sealed class Pan09SnapshotReconciler
 
         // 4) 原子应用：先在临时副本上构建/替换，全部通过后才一次性写回全量状态。
         //    任一步骤异常或校验失败均不污染 _unitStances/_schoolGauges/_bossPhases/_activeMarks/_buffBadges/_battleEnv，
-        //    从而保证 L1 状态机与 L0 合同保持同步（checkpoint §5 PAN-09 "原子应用" QC）。
+        //    从而保证 L1 状态机与 L0 合同保持同步。
         var nextStances = new Dictionary<int, BattleUnitStanceSnapshotDto>();
         foreach (var kv in snapshot.UnitStances)
         {

@@ -3,7 +3,7 @@ using System;
 namespace Lordemex.SharedLogic.Presentation;
 
 /// <summary>
-/// PAN-10：二维点（X, Y）。
+/// 二维点（X, Y）。
 /// </summary>
 public readonly record struct Pan10Point(float X, float Y)
 {

@@ -3,7 +3,7 @@ using Lordemex.SharedLogic.Network.Dto.Game;
 namespace Lordemex.SharedLogic.Presentation;
 
 /// <summary>
-/// 盼12 战场：坐骑(WarRide) / 技能换肤(SkillSkin) / 头顶换肤特效(WarAvatarEffect)
+/// 战场：坐骑(WarRide) / 技能换肤(SkillSkin) / 头顶换肤特效(WarAvatarEffect)
 /// 的真实客户端逻辑状态机。
 ///
 /// 背景：JS 原版 pan12MarchIso 内部有这些视觉逻辑，但客户端 TargetMod 是
@@ -16,7 +16,7 @@ namespace Lordemex.SharedLogic.Presentation;
 ///   <item><description>在帧切换时锁定本次播放使用的皮肤 recipe（防 mid/组件互换导致 null handleParam）</description></item>
 ///   <item><description>维护 WarRide / WarAvatarEffect 的装备状态、爆炸帧跟随</description></item>
 /// </list>
-/// 真正画图走的是已有 CLIENT-WDF-VISUAL-22/23/24/27 链路；本类仅做"决策 + 状态"，
+/// 真正画图走的是已有链路；本类仅做"决策 + 状态"，
 /// 不依赖任何渲染后端，可独立单元测试。
 /// </summary>
 public sealed class Pan12SkillSkinAndMountState
@@ -31,7 +31,7 @@ public sealed class Pan12SkillSkinAndMountState
     /// <summary>头顶特效登记序号（每次登记递增）。</summary>
     private long _avatarSeq;
 
-    /// <summary>按 (unit, ruleSkillId) → setId 的映射。B-P1-3：一个单位同时装备两件不同 ruleSkillId 的皮肤时，
+    /// <summary>按 (unit, ruleSkillId) → setId 的映射。一个单位同时装备两件不同 ruleSkillId 的皮肤时，
     /// 服务端 stance.SkillSkinSetId 是一串 CSV，客户端必须能按 ruleSkillId 区分，否则会按"单位 → 单一 setId"错把
     /// 摩托皮肤覆盖到步枪动作上。Key 顶层是 unit；二级是 ruleSkillId（大小写敏感，严格匹配官方 NXsx）。</summary>
     private readonly Dictionary<int, Dictionary<string, string>> _unitEquippedByRuleSkill = new();
@@ -172,7 +172,7 @@ public sealed class Pan12SkillSkinAndMountState
     /// <para>
     ///  现有：<paramref name="requiredMinFrames"/> 决策结果写入 _lockedDecisions；
     ///  runtime 帧切换前调用 <see cref="DowngradeLockedSkinToFallback"/> 直接降级本帧。
-    ///  v3 阶段 1 ：当锁定键 (unit,baseMid,setId,baseAssetId) 已命中且非 fallback 时，
+    ///  当锁定键 (unit,baseMid,setId,baseAssetId) 已命中且非 fallback 时，
     ///  调用方仍可传入 candidateValidator 触发**强制复核**——任一 layer 候选 frameCount 不达标
     ///  即返回 fallback，并经 DowngradeLockedSkinToFallback 写回 lockedDecisions。
     ///  调用方可在每帧进入 selector 前合法地执行此操作（候选文件可能在 runtime 生命周期
@@ -215,7 +215,7 @@ public sealed class Pan12SkillSkinAndMountState
         // Negative minimums are clamped to 0, which disables the locked-path recheck.
         var minFrames = Math.Max(0, requiredMinFrames);
 
-        // v3 阶段 1 ：当锁定键已命中且非 fallback 时，调用方仍可传入 candidateValidator
+        // 当锁定键已命中且非 fallback 时，调用方仍可传入 candidateValidator
         // 触发"强制复核"：首次决策的候选校验只在未锁定路径触发，锁定后只能命中复用路径。
         // 本强制复核分支让调用方可在每帧进入 selector 前合法地重做"frame 数足够"探针；
         // 任一 layer 候选 frameCount < requiredMinFrames → fallback，
@@ -303,13 +303,13 @@ public sealed class Pan12SkillSkinAndMountState
             return d;
         }
 
-        // 校验每层候选资源与文件结构（v3 阶段 1 [R-1][R-2][R-3]）：
+        // 校验每层候选资源与文件结构：
         // ResolveAssetById：缺 sha256 → "MissingWdfAsset" → fallback；
         // DecodeFromMemory：格式 text/plain → "DecodeFailed" → fallback；
         // 结果携带 DirectionCount 时可用于 robot-base 兼容防护；
         // 结果携带 FrameCount 时用于 fid 越界防护；任一样本失败 → **整个 setId 决策 fallback**。
         //
-        // v3 阶段 1 ：调用方传入的 candidateValidator 内部可缓存 (recipeId, sha256) → 探针结果。
+        // 调用方传入的 candidateValidator 内部可缓存 (recipeId, sha256) → 探针结果。
         // 本方法不要求缓存实现，但建议外部使用者把
         // (sha256, recipeId, requiredMinFrames, requiredDirections) 作为键。
         for (var li = 0; li < entry.Layers.Count; li++)

@@ -13,7 +13,7 @@ using Lordemex.SharedLogic.WorldProcess;
 namespace Lordemex.SharedLogic.ProgressionProcess;
 
 /// <summary>
-/// R26 轮回重置（绝对铁律）：转生函数禁令与微幅加成衰减清算的共享公约 + 22 子节点配置域。
+/// 轮回重置（绝对铁律）：转生函数禁令与微幅加成衰减清算的共享公约 + 22 子节点配置域。
 /// 配置权威 JSON（严禁 C# 硬编码）：data/json/progression/reincarnation_manifest.json（轮回总表）。
 /// </summary>
 public sealed class ReincarnationManifestCatalog
@@ -67,7 +67,7 @@ public sealed class ReincarnationLiquidationRuleEntry
 }
 
 /// <summary>
-/// R26 十二辰星宿兽环 & 合成秘境（与12生肖神兽解绑）：12枚独立星环采集卷宗 + 无名十二辰石窟 +
+/// 十二辰星宿兽环 & 合成秘境（与12生肖神兽解绑）：12枚独立星环采集卷宗 + 无名十二辰石窟 +
 /// 浮生画坊·造物茶寮（合成NPC 2128_01袁太偶）+ 12合1 传家宝【真·十二辰兽环】。
 /// 配置权威 JSON（严禁 C# 硬编码）：data/json/zodiac/zodiac_star_rings_r26.json。
 /// </summary>
@@ -138,7 +138,7 @@ public static class ReincarnationAndZodiacRules
     /// </summary>
     public const int TotalTianmingRoleCount = 19;
     public const int TotalYingshentuMeridianCount = 59;
-    /// <summary>十二辰星宿兽环总数（R26 解绑生肖神兽后的独立支线线索数量）。</summary>
+    /// <summary>十二辰星宿兽环总数（解绑生肖神兽后的独立支线线索数量）。</summary>
     public const int TotalZodiacStarRingCount = 12;
     /// <summary>12合1 传家宝【真·十二辰兽环】（独立 ID，严禁冲突）。</summary>
     public const int TrueZodiacHeirloomItemId = 26000;

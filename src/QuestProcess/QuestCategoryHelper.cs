@@ -75,7 +75,7 @@ public static class QuestCategoryHelper
 
     /// <summary>
     /// 任务大类 UI 分组标题（中文）。
-    /// 遵循 LESSONS-T19-UI_SEMANTIC_PURITY：禁止在 C# 层直接做像素级排版，
+    /// 禁止在 C# 层直接做像素级排版，
     /// 只产出标签字符串，UI 层由 Godot Container 组合。
     /// </summary>
     public static string ToChineseGroupLabel(QuestCategory category)

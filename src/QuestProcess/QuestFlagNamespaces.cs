@@ -3,7 +3,7 @@ using System;
 namespace Lordemex.SharedLogic.QuestProcess;
 
 /// <summary>
-/// Flag 命名空间硬拦截常量（大纲 1.3 / NEW-7）。
+/// Flag 命名空间硬拦截常量。
 ///
 /// 核心原则：
 ///   - 任务 QuestFlagProcess 写入的每一个 flag（set/add/clear/consume） 必须以合法前缀开头。

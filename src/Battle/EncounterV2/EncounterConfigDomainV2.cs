@@ -68,7 +68,7 @@ public sealed class EncounterConfigDomainV2 : IVersionedConfigDomain
     private EncounterV2SeedBundle _activeBundle = null!;
 
     /// <summary>
-    /// CQ04：外部技能校验器钩子（由 Services 层在启动时注入 PassiveSkillConfigLoader 的判定委托）。
+    /// 外部技能校验器钩子（由 Services 层在启动时注入 PassiveSkillConfigLoader 的判定委托）。
     /// 为 null 时退回内置 <see cref="IsBasePassiveBonusSkill"/> 的行为；非破坏性追加。
     /// 设计：SharedLogic 不依赖 Services 项目（避免循环），故以可选委托接线。
     /// </summary>
@@ -685,7 +685,7 @@ public sealed class EncounterConfigDomainV2 : IVersionedConfigDomain
             return true;
         }
 
-        // 6. 基础被动加成子技能放行（robustness）：内置表 + 外置技能库被动项（CQ04 钩子）
+        // 6. 基础被动加成子技能放行（robustness）：内置表 + 外置技能库被动项（钩子）
         if (IsBasePassiveBonusSkill(skillName)) return true;
         // The external hook is consulted only after the built-in passive table, and only when it
         // has been set.

@@ -2,7 +2,7 @@ using System.Text.Json.Serialization;
 
 namespace Lordemex.SharedLogic.Battle.EncounterV2;
 
-/// <summary>遇敌阵容槽位定义（v0.10）。</summary>
+/// <summary>遇敌阵容槽位定义。</summary>
 public sealed record EncounterLineupSlotV2
 {
     /// <summary>
@@ -38,7 +38,7 @@ public sealed record EncounterLineupSlotV2
     public int MinPartySize { get; init; } = 1;
 }
 
-/// <summary>遇敌阵容模板（v0.10，替代 EncounterTemplate）。</summary>
+/// <summary>遇敌阵容模板（替代 EncounterTemplate）。</summary>
 public sealed record EncounterLineupTemplateV2
 {
     [JsonPropertyName("lineup_id")]
@@ -60,7 +60,7 @@ public sealed record EncounterLineupTemplateV2
     public List<EncounterLineupSlotV2> Slots { get; init; } = new();
 }
 
-/// <summary>遇敌战斗规则（v0.10）。</summary>
+/// <summary>遇敌战斗规则。</summary>
 public sealed record EncounterBattleRulesV2
 {
     [JsonPropertyName("allow_flee")]
@@ -114,7 +114,7 @@ public sealed record EncounterBattleRulesV2
     public ContinuousWaveConfigV2? WaveRush { get; init; }
 }
 
-/// <summary>连续波战配置（v0.11，替代 flag.boss_wave_chambered 过渡态）。</summary>
+/// <summary>连续波战配置（替代 flag.boss_wave_chambered 过渡态）。</summary>
 public sealed record ContinuousWaveConfigV2
 {
     [JsonPropertyName("max_waves")]

@@ -15,7 +15,7 @@ using Lordemex.SharedLogic.Interoperability;
 namespace Lordemex.SharedLogic.Battle.EncounterV2
 {
     /// <summary>
-    /// Gambit AI 条件评估与动作生成引擎（EncounterV2 Stage B）。
+    /// Gambit AI 条件评估与动作生成引擎（EncounterV2）。
     /// 从已注册的 Gambit Profile 读取规则，结合房间上下文（BattleRoom）生成 BattleAction。
     /// </summary>
     public static class GambitRuleEvaluator

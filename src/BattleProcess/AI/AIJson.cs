@@ -7,7 +7,7 @@ namespace Lordemex.SharedLogic.BattleProcess.AI
     /// <summary>
     /// AI JSON schema（沿 docs/character_framework/ai_schema.md v2.0.10）
     /// 沿 87 .lua AI 实装 1:1 改写为 JSON 节点（首批 sample 5 样本 + sk 沿决策规则沿 JsonElement 留存）
-    /// 沿 AGC R3 纯数据原则 — JSON 元素仅留数据（无行为函数）
+    /// 沿 AGC 纯数据原则 — JSON 元素仅留数据（无行为函数）
     /// 字段名必须与 docs/character_framework/ai_schema.md 完整对齐
     /// </summary>
     public class AIJson

@@ -3,8 +3,8 @@ namespace Lordemex.SharedLogic.BattleProcess.ATB;
 using System.ComponentModel;
 using Lordemex.SharedLogic.BattleProcess.Protocol;
 
-// 客户端动图预测桥 (ADR-020/0001 · 纯逻辑 · 零 Godot 依赖)。
-// ADR-020 锚定跑道公式(速度→进度率 effectiveRate(speed)=BaseFloor+CurveSpan*(speed/(speed+SpeedAnchor)))替代旧固定倍率。
+// 客户端动图预测桥 (纯逻辑 · 零 Godot 依赖)。
+// 锚定跑道公式(速度→进度率 effectiveRate(speed)=BaseFloor+CurveSpan*(speed/(speed+SpeedAnchor)))替代旧固定倍率。
 // 纯 C#,不依赖 Godot。Godot 侧适配器 IoBattleActionBarController 提供定时器和场景绑定。
 //
 // 设计原则:
@@ -12,11 +12,11 @@ using Lordemex.SharedLogic.BattleProcess.Protocol;
 //   - 本桥只做客户端平滑动画(预测 + 修正)
 //   - 新建单位首次 Tick 不动(限制A防护)
 //
-// Phase 20E·GAP-I 跑道参数镜像：与 PredictionService.SpeedAnchor/BaseFloor/CurveSpan/MinRatio/ActionBarMax
+// 跑道参数镜像：与 PredictionService.SpeedAnchor/BaseFloor/CurveSpan/MinRatio/ActionBarMax
 // 保持一致；值由 ConfigureRunway 从战报协议 RunwaySpeedAnchor/RunwayBaseFloor/RunwayCurveSpan/RunwayMinRatio/
 // ActionBarMax 回填。缺省（旧战报/未配置 Runway）时锚定 <= 0，Tick 退回 SpeedMultiplier 线性模式 · 行为回归。
 //
-// Phase 22·#212 比例模式：服务端模式 A 写 BattleUnit.Gauge∈[0,ActionBarMax]（绝对量表），快照下发即客户端动图
+// 比例模式：服务端模式 A 写 BattleUnit.Gauge∈[0,ActionBarMax]（绝对量表），快照下发即客户端动图
 // 进度；模式 B（比例）写 [-3,1]：ratioMode=true 时 Tick 按 ActionBarMax 归一化步进量。ActionBarMax<=0 时不归一化（旧逻辑）。
 public class ActionBarPredictorBridge
 {
@@ -30,7 +30,7 @@ public class ActionBarPredictorBridge
     public const double DefaultCurveSpan = 140.0; // 高速增量渐近系数(行动槽/秒)·跑道 span
     public const double DefaultMinRatio = -1.0; // 服务端回退下界(clamp 兜底 · 查价表主判定在服务端预测桥)
 
-    // 行动槽跑道(ADR-020 锚定公式 · 战报协议镜像)
+    // 行动槽跑道(锚定公式 · 战报协议镜像)
     // SpeedAnchor/BaseFloor/CurveSpan/MinRatio/ActionBarMax 由战报协议回填(ConfigureRunway)·默认哨兵/兜底。
     // SpeedAnchor <= 0 ⇒ 旧倍率线性模式(测试/旧战报/未配置时退回 SpeedMultiplier)。
     public double SpeedAnchor { get; private set; } = 0.0;
@@ -57,7 +57,7 @@ public class ActionBarPredictorBridge
     /// Tick iterates these keys, so a unit only advances once a speed has been reported for it.
     /// </summary>
     private readonly Dictionary<int, int> _speedCache = new();
-    // Phase 22·#212 模式 A/B 是否已显式设定：true ⇒ OnSnapshot 不再自动判别。
+    // 模式 A/B 是否已显式设定：true ⇒ OnSnapshot 不再自动判别。
     private bool _ratioModeExplicit = false;
     /// <summary>
     /// Non-null means at least one snapshot has arrived, which gates prediction for units the
@@ -68,11 +68,11 @@ public class ActionBarPredictorBridge
 
     // OnSnapshot 拿快照 ⇒ 阈值切模式(判别用)：仅 ActionBarMax>0 且未显式设定时判别。
     // 模式判别: 任一 |value|>3.5 ⇒ 模式 A(0-X 绝对量表)；否则存在非零且 |value|≤2 ⇒ 模式 B([-3,1] 比例)；其余不切换。
-    // ConfigureRunway(ratioMode=)/SetRatioMode 显式给定时 ⇒ 完全覆盖自动判别(生产主路径·关卡主配置显式声明，D14/D25 IoBattle 启动传入)。
+    // ConfigureRunway(ratioMode=)/SetRatioMode 显式给定时 ⇒ 完全覆盖自动判别(生产主路径·关卡主配置显式声明，IoBattle 启动传入)。
     public bool RatioMode { get; private set; } = false;
 
     /// <summary>
-    /// Phase 22·#212 显式设定行动条是否使用比例模式(模式 B·[-3,1] Gauge)。
+    /// 显式设定行动条是否使用比例模式(模式 B·[-3,1] Gauge)。
     /// IoBattle 启动期从关卡主配置 BaseStageData.IsRatioMode(musicNotes.txt id=28)读取并显式传入：
     /// true ⇒ 锁定比例模式(Tick 步进量按 ActionBarMax 归一化);
     /// false ⇒ 锁定绝对量表模式(0-X 直接显示·默认)。
@@ -86,7 +86,7 @@ public class ActionBarPredictorBridge
     }
 
     // 初始化（IoBattle/IoBattleActionBar 必须先调用·锚定速度跑道 — 服务端判定真相端至关重要）。
-    // speedAnchor/baseFloor/curveSpan/minRatio/actionBarMax 由战报协议回填(D7)·锚定公式 ComputeEffectiveRate 据此决定实际预测 Tick 速度。
+    // speedAnchor/baseFloor/curveSpan/minRatio/actionBarMax 由战报协议回填·锚定公式 ComputeEffectiveRate 据此决定实际预测 Tick 速度。
     // speedAnchor <= 0 或缺省 ⇒ 行动槽跑道未配置 ⇒ 退回 SpeedMultiplier 线性模式 · 行为回归。
     public void ConfigureRunway(double speedAnchor, int actionBarMax = 10000, double minRatio = DefaultMinRatio,
         double baseFloor = DefaultBaseFloor, double curveSpan = DefaultCurveSpan, bool? ratioMode = null)
@@ -99,7 +99,7 @@ public class ActionBarPredictorBridge
         this.BaseFloor = double.IsFinite(baseFloor) ? Math.Clamp(baseFloor, 5.0, 500.0) : DefaultBaseFloor;
         // Zero span makes every unit advance at BaseFloor regardless of speed.
         this.CurveSpan = double.IsFinite(curveSpan) ? Math.Clamp(curveSpan, 0.0, 1000.0) : DefaultCurveSpan;
-        // Phase 22·#212 ratioMode 显式给定 ⇒ 完全覆盖自动阈值判别(生产主路径·IoBattle 启动传 IsRatioMode=musicNotes.txt id=28)
+        // ratioMode 显式给定 ⇒ 完全覆盖自动阈值判别(生产主路径·IoBattle 启动传 IsRatioMode=musicNotes.txt id=28)
         if (ratioMode.HasValue)
         {
             this.RatioMode = ratioMode.Value;
@@ -107,14 +107,14 @@ public class ActionBarPredictorBridge
         }
     }
 
-    // ── #148 行动条跑道锚定（默认 speedAnchor→0 兜底=旧线性）──
-    //   speedAnchor>0 时启用 ADR-020 锚定公式：effectiveRate(speedAnchor)=BaseFloor+CurveSpan/2=100
+    // ── 行动条跑道锚定（默认 speedAnchor→0 兜底=旧线性）──
+    //   speedAnchor>0 时启用 锚定公式：effectiveRate(speedAnchor)=BaseFloor+CurveSpan/2=100
     //   （默认 BaseFloor=30/CurveSpan=140 ⇒ 速度=锚点即 100），
     //   Tick 每步基准递增量=max(round(rate×2), 1)（服务端 PredictionService 镜像）。
     //   speedAnchor<=0 ⇒ 退回旧 SpeedMultiplier 线性 · 单测兼容。
 
     /// <summary>
-    /// ADR-020 锚定跑道公式镜像（与服务端 PredictionService.ComputeEffectiveRate 一致 · 纯函数）：
+    /// 锚定跑道公式镜像（与服务端 PredictionService.ComputeEffectiveRate 一致 · 纯函数）：
     /// anchored = BaseFloor + CurveSpan × (speed / (speed + SpeedAnchor))。
     /// SpeedAnchor &lt;= 0 ⇒ 直接返回 Math.Max(0, speed)。
     /// </summary>
@@ -155,7 +155,7 @@ public class ActionBarPredictorBridge
             float speedProgressRate;
             if (this.SpeedAnchor > 0.0)
             {
-                // ADR-020 锚定公式（与服务端 PredictionService.Tick 一致）：step = max(round(ComputeEffectiveRate(speed) × 2), 1)。
+                // 锚定公式（与服务端 PredictionService.Tick 一致）：step = max(round(ComputeEffectiveRate(speed) × 2), 1)。
                 speedProgressRate = Math.Max(1, (int)Math.Round(this.ComputeEffectiveRate(speed) * 2.0));
             }
             else
@@ -163,7 +163,7 @@ public class ActionBarPredictorBridge
                 // 线性 fallback(默认 SpeedAnchor=0 = 旧现状 SpeedMultiplier)：step = round(SpeedMultiplier × speed)
                 speedProgressRate = (float)Math.Round(speed * SpeedMultiplier);
             }
-            // Phase 22·#212 RatioMode 进度归一化:服务端模式 B 写 _gauge∈[minRatio,1],动图插值按比例推进。
+            // RatioMode 进度归一化:服务端模式 B 写 _gauge∈[minRatio,1],动图插值按比例推进。
             // ActionBarMax<=0 时不归一化(绝对量表)·防除 0。
             if (this.RatioMode && this.ActionBarMax > 0) speedProgressRate = speedProgressRate / this.ActionBarMax;
             // Before any snapshot, a missing unit starts from 0.
@@ -175,8 +175,8 @@ public class ActionBarPredictorBridge
 
     // 服务端快照到达（权威修正）
     // 快照值原样覆盖预测值。
-    // Phase 22·#212 模式判别(阈值切换):仅在未显式设定模式时进行。
-    // Phase 22·#212 ActionBarMax<=0 硬判定保护:Repository 加载缺省/非法 ⇒ ActionBarMax=0,勿误自动设模式 B。
+    // 模式判别(阈值切换):仅在未显式设定模式时进行。
+    // ActionBarMax<=0 硬判定保护:Repository 加载缺省/非法 ⇒ ActionBarMax=0,勿误自动设模式 B。
     public void OnSnapshot(ActionBarSnapshot? snapshot, long nowMs)
     {
         // A null snapshot is ignored completely and does not count as received.
@@ -193,7 +193,7 @@ public class ActionBarPredictorBridge
         var snapCount = 0;
         if (snapshot.AllUnitsProgress != null)
         {
-            // Phase 22·#212 模式判别(阈值切换):仅 ActionBarMax>0 时判别(降误判风险)。
+            // 模式判别(阈值切换):仅 ActionBarMax>0 时判别(降误判风险)。
             if (!this._ratioModeExplicit && this.ActionBarMax > 0 && snapshot.AllUnitsProgress.Count > 0)
             {
                 bool seenIntMode = false, seenFloatMode = false;
@@ -217,7 +217,7 @@ public class ActionBarPredictorBridge
             }
         }
 
-        // ★Phase 15 客户端诊断(shadow #121)· OnSnapshot 后状态 + 接收到的快照字段
+        // ★客户端诊断· OnSnapshot 后状态 + 接收到的快照字段
         BattleProcess.Diagnostics.BattleDiag.V($"[★Phase15·client·OnSnapshot] Clear 前 dict.Count={count} · snapshot.AllUnitsProgress.Count={snapCount} · Clear 后 dict.Count={this._predictedProgress.Count} · 全键=[{string.Join(",", this._predictedProgress.Keys)}]");
     }
 
@@ -238,7 +238,7 @@ public class ActionBarPredictorBridge
     public IReadOnlyCollection<int> AllActiveUnitNumbers => this._predictedProgress.Keys;
 
     // 是否已收到过服务端快照。
-    // ADR-020-A-B1·D5 预测不漂移门控: 服务端快照到达后新建单位须等快照才开始预测。
+    // 预测不漂移门控: 服务端快照到达后新建单位须等快照才开始预测。
     public bool HasReceivedSnapshot => this._serverSnapshot != null;
 
     // 重置单位进度
@@ -265,7 +265,7 @@ public class ActionBarPredictorBridge
         this.CurveSpan = DefaultCurveSpan;
         this.MinRatio = DefaultMinRatio;
         this.ActionBarMax = 10000;
-        // Phase 22·#212 重置 RatioMode 自动阈值判别器(IoBattle 重新进入战斗时生效)
+        // 重置 RatioMode 自动阈值判别器(IoBattle 重新进入战斗时生效)
         this.RatioMode = false;
         // Releases the explicit lock so automatic detection works again in the next battle.
         this._ratioModeExplicit = false;

@@ -9,8 +9,8 @@ namespace Lordemex.SharedLogic.BattleProcess.Config
     /// <summary>
     /// 战斗单位配置服务端 registry · 沿 disease_registry.cs static class 范式 1:1
     /// 沿 server/scripts/battle_units/load_unit_config.py 1:1 字段对齐
-    /// 4 规则 PURE · Furina 沿 bootstrap InitializeFrame:D(R1) / InitializeDistance:N(R4)
-    /// 沿 PM A7 · 攻击帧预算便携化 · 沿 lua wait_time 差值链审计
+    /// 4 规则 PURE · Furina 沿 bootstrap InitializeFrame:D / InitializeDistance:N
+    /// 攻击帧预算便携化 · 沿 lua wait_time 差值链审计
     /// </summary>
     public static class BattleUnitConfigServerRegistry
     {
@@ -95,7 +95,7 @@ namespace Lordemex.SharedLogic.BattleProcess.Config
         }
 
         /// <summary>
-        /// 沿 PM A7 · "用亵渎 5 秒" 即 5 秒施法期 · 服务端 AttackSkill.cs 沿本方法算预算 · 60fps 服务端 simStep
+        /// "用亵渎 5 秒" 即 5 秒施法期 · 服务端 AttackSkill.cs 沿本方法算预算 · 60fps 服务端 simStep
         /// </summary>
         /// <param name="modelKey">"model_zl" 形式 · 沿 ModelZlToModelKey(narbydomina-小动物 等)</param>
         /// <param name="fps">默认 60fps · 沿 SimRuntimeContext.DefaultSimulationFrameRate</param>
@@ -167,7 +167,7 @@ namespace Lordemex.SharedLogic.BattleProcess.Config
             16 => "巨剑", 17 => "伞", 18 => "灯笼", _ => ""
         };
 
-        /// <summary>沿 content-readable 嵌套 (model, zl) 二层覆盖 distance · Question 13 + R4 fallback-info</summary>
+        /// <summary>沿 content-readable 嵌套 (model, zl) 二层覆盖 distance · fallback-info</summary>
         public static (float x, float y) ResolveAttackOffset(string modelKey)
         {
             EnsureLoaded();
@@ -207,7 +207,7 @@ namespace Lordemex.SharedLogic.BattleProcess.Config
         }
 
         // ========================================================================
-        // 沿 Furina bootstrap InitializeFrame:D(R1) / InitializeDistance:N(R4) 1:1
+        // 沿 Furina bootstrap InitializeFrame:D / InitializeDistance:N 1:1
         // ========================================================================
 
         private static string? ProbeFile(string relativePath)

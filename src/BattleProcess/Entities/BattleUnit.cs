@@ -112,7 +112,7 @@ namespace Lordemex.SharedLogic.BattleProcess.Entities
         public int FirstHitPhysicalPerTurn { get; set; }
 
         /// <summary>
-        /// 技能系统重构 2026-07-05：加技能走 SkillId 索引（Phase 3 第二步起）。
+        /// 技能系统重构 2026-07-05：加技能走 SkillId 索引。
         /// 索引/枚举都通过 <see cref="SkillCatalogTextRegistry"/> 做文本桥接；
         /// 调用方应在服务器端解析后传 id；本类只做文本兜底。
         /// </summary>
@@ -131,14 +131,14 @@ namespace Lordemex.SharedLogic.BattleProcess.Entities
             });
         }
 
-        /// <summary>Phase 3 第二步：是否有指定中文名的非装备技能（仅做名字兜底，服务器应走 <see cref="HasSkillId"/>）。</summary>
+        /// <summary>是否有指定中文名的非装备技能（仅做名字兜底，服务器应走 <see cref="HasSkillId"/>）。</summary>
         public bool HasSkill(string name)   => !string.IsNullOrEmpty(name)
                                             && BattleSkills.Exists(s => s.Name == name && s.Source != "装备");
 
-        /// <summary>P3.8 端到端 id 化：是否有指定 SkillId 的非装备技能。0 视为未知，永远返回 false。</summary>
+        /// <summary>端到端 id 化：是否有指定 SkillId 的非装备技能。0 视为未知，永远返回 false。</summary>
         public bool HasSkillId(int skillId) => skillId > 0
                                             && BattleSkills.Exists(s => s.SkillId == skillId && s.Source != "装备");
-        /// <summary>P3.8 端到端 id 化：遍历所有非装备技能的 SkillId（去重）。</summary>
+        /// <summary>端到端 id 化：遍历所有非装备技能的 SkillId（去重）。</summary>
         public System.Collections.Generic.IEnumerable<int> OwnedSkillIds()
         {
             var seen = new System.Collections.Generic.HashSet<int>();

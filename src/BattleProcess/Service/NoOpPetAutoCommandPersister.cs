@@ -4,7 +4,7 @@ using Lordemex.SharedLogic.BattleProcess.Entities;
 namespace Lordemex.SharedLogic.BattleProcess.Service;
 
 /// <summary>
-/// #B27 · 空操作持久化实现 · 单机 / 测试用
+/// 空操作持久化实现 · 单机 / 测试用
 /// 生产环境替换为真持久化定义 (如 Entity Framework SaveChangesAsync)
 /// </summary>
 public sealed class NoOpPetAutoCommandPersister : IPetAutoCommandPersister

@@ -4,7 +4,7 @@ using Lordemex.SharedLogic.BattleProcess.Entities;
 namespace Lordemex.SharedLogic.BattleProcess.Service;
 
 /// <summary>
-/// #B27 · 自动指令变更同步服务
+/// 自动指令变更同步服务
 /// </summary>
 public sealed class PetAutoCommandSync
 {

@@ -3,7 +3,7 @@ using Lordemex.SharedLogic.BattleProcess.Diagnostics;
 namespace Lordemex.SharedLogic.BattleProcess.Service;
 
 /// <summary>
-/// #B1 · 召唤兽仓库系统服务
+/// 召唤兽仓库系统服务
 ///
 /// 数据结构:
 /// - CarryLimitPerCharacter: 角色携带上限 = 10
@@ -23,7 +23,7 @@ public class PetStorageService
     /// <summary>最大页数 · 3 + 47 扩页额度</summary>
     public const int MaxStoragePages = 50;
 
-    /// <summary>初始页数 · SB124 服务器感知仓库页数</summary>
+    /// <summary>初始页数 · 服务器感知仓库页数</summary>
     public const int InitialStoragePages = 3;
 
     /// <summary>扩页银两 · SB124</summary>
@@ -203,7 +203,7 @@ public class PetStorageService
         if (carry.Count >= CarryLimitPerCharacter)
             throw new InvalidOperationException(
                 $"[#B1·AddPetToCarry] 携带召唤兽数量达到上限({CarryLimitPerCharacter})· character={characterId}");
-        // SB124 排除已在携带列表的重复添加
+        // 排除已在携带列表的重复添加
         if (carry.Contains(petId))
             throw new InvalidOperationException(
                 $"[#B1·AddPetToCarry] pet={petId} 已在 character={characterId} 携带列表");

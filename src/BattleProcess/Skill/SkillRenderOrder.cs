@@ -9,17 +9,17 @@ namespace Lordemex.SharedLogic.BattleProcess.Skill;
 /// </summary>
 public sealed class SkillRenderOrder
 {
-    /// <summary>与 skill.json「掉血时机秒数」相同 · 新管线主掉血时刻的唯一真值来源 (#B119)。</summary>
+    /// <summary>与 skill.json「掉血时机秒数」相同 · 新管线主掉血时刻的唯一真值来源。</summary>
     [JsonPropertyName("掉血时机秒数")]
     public double? DamageTimingSeconds { get; set; }
 
-    /// <summary>并行 4 通道 · 施法 / 受击 / VFX / Co · 沿 task #2 #5 硬约束</summary>
+    /// <summary>并行 4 通道 · 施法 / 受击 / VFX / Co · 沿 硬约束</summary>
     [JsonPropertyName("并行通道")]
     public List<ParallelChannelEntry> ParallelChannels { get; set; } = new();
 
     /// <summary>
     /// 同时闪烁画面效果耗尽剩余 BG 三帧公式
-    /// 沿 task #2 #4 · {0:N1} 锚掉血时机秒 · {1:D3} 锚帧 00N
+    /// {0:N1} 锚掉血时机秒 · {1:D3} 锚帧 00N
     /// </summary>
     [JsonPropertyName("掉血帧公式")]
     public string BloodFrameFormula { get; set; } = string.Empty;
@@ -28,7 +28,7 @@ public sealed class SkillRenderOrder
     [JsonPropertyName("异步守门")]
     public AsyncGates? AsyncGates { get; set; }
 
-    /// <summary>施法动作起始延迟秒数 · server 推送 · 夹击类动作序列用 (#B20)</summary>
+    /// <summary>施法动作起始延迟秒数 · server 推送 · 夹击类动作序列用</summary>
     [JsonPropertyName("施法动作起始延迟秒数")]
     public double? SpellCastStartDelaySeconds { get; set; }
 }
@@ -48,7 +48,7 @@ public sealed class ParallelChannelEntry
 }
 
 /// <summary>
-/// 渲染事件条目 · 沿 Visual/RenderEvent.cs (#B40 AOT · 0 反射 + 委托闭环)
+/// 渲染事件条目 · 沿 Visual/RenderEvent.cs (AOT · 0 反射 + 委托闭环)
 /// </summary>
 public sealed class RenderEventEntry
 {
@@ -103,15 +103,15 @@ public sealed class AsyncGates
     [JsonPropertyName("死亡击飞秒")]
     public double DeathFlyDelaySec { get; set; } = 0.5;
 
-    /// <summary>待击退完成 · 沿 #B20 (06-击退 + 07-死亡击飞 server 可等)</summary>
+    /// <summary>待击退完成 · (06-击退 + 07-死亡击飞 server 可等)</summary>
     [JsonPropertyName("待击退完成")]
     public bool WaitKnockbackComplete { get; set; }
 
-    /// <summary>待施法动作完成 · 沿 #B20 (04-隔空位移 server 可等 · 其余 client 推进 done)</summary>
+    /// <summary>待施法动作完成 · (04-隔空位移 server 可等 · 其余 client 推进 done)</summary>
     [JsonPropertyName("待施法动作完成")]
     public bool WaitCasterAnimComplete { get; set; }
 
-    /// <summary>待挨打动作完成 · 沿 #B20 (12-倒地击飞 等 · client done)</summary>
+    /// <summary>待挨打动作完成 · (12-倒地击飞 等 · client done)</summary>
     [JsonPropertyName("待挨打动作完成")]
     public bool WaitTargetAnimComplete { get; set; }
 }

@@ -20,7 +20,7 @@ public static class EventTypes
     // ─── 联合技入队标记（瞬时·procedure 端 AddKongBattleCommand 触发）
     public const string CombineJoin = "combine_join";
 
-    // ─── 播放层（instantaneous，无 duration_ms，P-A3 §3.1.2 exempt）
+    // ─── 播放层（instantaneous，无 duration_ms，§3.1.2 exempt）
     public const string AnimPlay = "anim_play";        // 动画播放——播完为止
     /// <summary>
     /// Play events carry no duration and are not awaited by duration.
@@ -41,7 +41,7 @@ public static class EventTypes
     public const string DamageReflectAggregate = "damage_reflect_aggregate"; // 反弹伤害一帧聚合
     public const string Heal = "heal";
     
-    // ─── O4 hook recipe 前置：HP/资源/状态实时变化（E1-E5·BattleOutcomeBus.OnChange） ──┐
+    // ─── hook recipe 前置：HP/资源/状态实时变化（BattleOutcomeBus.OnChange） ──┐
     public const string HpChanged = "hp_changed";        // 规则五·播放层触发 → EventType.HpChanged
     public const string MpChanged = "mp_changed";        // 规则五·播放层触发 → EventType.MpChanged
     public const string RageChanged = "rage_changed";      // 规则五·播放层触发 → EventType.RageChanged
@@ -93,7 +93,7 @@ public static class EventTypes
     
     // ─── 宠物祝福触发层（备份.as:17829-17834 主动出手 TrigAppendSkill for 宠物技能）
     //   听译 阶段 B 播放只读层 决Q ②：走 segment 方案·与敌宠进场三事件共用 _SummonPet 共管台路径·
-    //   ui 上方小框提示宠物名（SkillTip 走 StreamResolver 现成分支）·MonsterTip 字段未绑定（DRAFT YJ12 延后）。
+    //   ui 上方小框提示宠物名（SkillTip 走 StreamResolver 现成分支）·MonsterTip 字段未绑定（DRAFT 延后）。
     public const string PetBlessTrigger = "pet_bless_trigger"; // 宠物祝福真触发层（Type=62 ResultType=6 + `"第 N 回合，宠物祝福！"`）· 决Q ② BySkillId/FxId="宠物祝福"/PetId/Round 四字段 fold:"visual" 入 segment
 }
 

@@ -121,7 +121,7 @@ namespace Lordemex.SharedLogic.BattleProcess.Types.Data
             if (string.IsNullOrEmpty(battleTypesDir)) return 0;
             if (!Directory.Exists(battleTypesDir)) return 0;
 
-            // v2.0.9 · D-05 · 缓存命中 O(1) 跳过整目录 · 幂等预加载不翻倍
+            // v2.0.9 · 缓存命中 O(1) 跳过整目录 · 幂等预加载不翻倍
             int cached = LoaderGuard.TryGetCachedCount(nameof(BattleTypeJsonLoader), battleTypesDir);
             // A directory already loaded returns its recorded count without rereading files, so
             // repeated calls neither duplicate work nor grow the count.
@@ -149,7 +149,7 @@ namespace Lordemex.SharedLogic.BattleProcess.Types.Data
                 }
             }
 
-            // v2.0.9 · D-05 · 标记已加载 本目录
+            // v2.0.9 · 标记已加载 本目录
             LoaderGuard.MarkLoaded(nameof(BattleTypeJsonLoader), battleTypesDir, count);
             return count;
         }

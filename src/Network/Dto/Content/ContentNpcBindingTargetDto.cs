@@ -4,7 +4,7 @@ namespace Lordemex.SharedLogic.Network.Dto.Content;
 
 /// <summary>
 /// `POST /interact` 响应 `binding_target`：与 legacy `npc_dialog` 事件上携带的 NPC 服务标识字段对齐。<br/>
-/// 服务端唯一算法：与请求体 `{ scene_id, npc_id }` **组合**（计划书 v1.5 **§4.6**；`docs/07` / `docs/09`）。<br/>
+/// 服务端唯一算法：与请求体 `{ scene_id, npc_id }` **组合**（`docs/07` / `docs/09`）。<br/>
 /// 若上游定义了运行时踏入 NPC 绑定距离（现有 `npc_dialog` 载体无独立字段），可经
 /// `content_runtime_hooks.npc_dialog_binding_distance_player_units` 转换为
 /// 世界单位并输出此处；否则以服务器实测距离、<c>SceneNpc.interaction_distance</c> 与 `content_definitions` 固定阈值参与执行判定。

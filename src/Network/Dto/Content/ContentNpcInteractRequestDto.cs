@@ -6,7 +6,7 @@ namespace Lordemex.SharedLogic.Network.Dto.Content;
 
 /// <summary>
 /// `POST /api/v1/game/interact` 请求体：与 legacy 世界态一致的 `request_id` 与 **显式 NPC 服务目标**（**唯一**对话标识；
-/// 暂未对玩家开放；设计/联调用；`docs/09` **NpcBindingTargetEnvelope** / **§4.6**）。
+/// 暂未对玩家开放；设计/联调用；`docs/09` **NpcBindingTargetEnvelope**）。
 /// </summary>
 public sealed class ContentNpcInteractRequestDto
 {

@@ -2,7 +2,7 @@ using System.Text.Json.Serialization;
 
 namespace Lordemex.SharedLogic.Network.Dto.Game;
 
-/// <summary>世界坐标（01-UPDATE C）。</summary>
+/// <summary>世界坐标。</summary>
 public sealed record WorldPointDto
 {
     [JsonPropertyName("x")]
@@ -12,7 +12,7 @@ public sealed record WorldPointDto
     public double Y { get; init; }
 }
 
-/// <summary>世界姿态（01-UPDATE C）。</summary>
+/// <summary>世界姿态。</summary>
 public sealed record WorldPoseDto
 {
     /// <summary>

@@ -23,7 +23,7 @@ public sealed class WorldMapTriggersQueryRequestDto
     public int MapId { get; set; }
 }
 
-/// <summary>接近热区探测请求（B-05 §5.3）。</summary>
+/// <summary>接近热区探测请求。</summary>
 public sealed class WorldMapProximityProbeRequestDto
 {
     /// <summary>
@@ -46,7 +46,7 @@ public sealed class WorldMapProximityProbeRequestDto
     public string? TriggerId { get; set; }
 }
 
-/// <summary>热区立即交互请求（B-05 §5.5）。</summary>
+/// <summary>热区立即交互请求。</summary>
 public sealed class WorldMapHotspotInteractRequestDto
 {
     /// <summary>
