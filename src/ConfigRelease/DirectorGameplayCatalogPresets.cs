@@ -51,7 +51,7 @@ public static class DirectorGameplayCatalogPresets
         )};
 
         // ------ 26 玩法目录与阶段底座 ------
-        var others = new (string id,string name,string cat,string sub,string layer,int npc,string map,int root,string npcName,string status)[]
+        var gameplays = new (string id,string name,string cat,string sub,string layer,int npc,string map,int root,string npcName,string status)[]
         {
             ("gp.daily.zhuagui","01 · 钟馗捉鬼（含鬼王）","daily","日常核心","LayerA_DailyMint",1122,"阴曹地府",1,"钟馗","底座就绪·试点配置"),
             ("gp.daily.fengyao","02 · 远古封妖（含幼童彩蛋）","daily","日常核心","LayerA_DailyMint",1514,"傲来国",102,"巡游天兵","底座就绪·试点配置"),
@@ -80,8 +80,8 @@ public static class DirectorGameplayCatalogPresets
             ("gp.hard.shengsijie","25 · 生死劫九关（每世首通）","hardcore","高难挑战","LayerC_PerLifeBound",1001,"长安城",204,"娑罗双树圣者","阶段4排期"),
             ("gp.hard.lunhuijing","26 · 七层轮回境与无限轮回","hardcore","高难挑战","LayerC_PerLifeBound",1125,"轮回司",205,"转轮王","阶段4排期")
         };
-        var list = new List<GameplayOverviewItemDto>(others.Length);
-        foreach (var x in others)
+        var list = new List<GameplayOverviewItemDto>(gameplays.Length);
+        foreach (var x in gameplays)
         {
             // A fresh copy per gameplay, so one item's knob list never aliases another's.
             var allKnobs = new List<KnobDescriptor>(globalKnobs);
@@ -207,7 +207,7 @@ public static class DirectorGameplayCatalogPresets
             ["鬼王16格高级转盘·五宝礼匣（第3池）"] = Math.Max(1, bossKillsExpected / 4)
         };
 
-        var gems = new List<GeneratedEntityPreview>
+        var sampledEntities = new List<GeneratedEntityPreview>
         {
             new("Item", 20101, "dryrun_gem_001", EconomyPoolTier.Pool4_ConsumableAndCosmetic, true, 3, null, new Dictionary<string,string>{["宝石类型"]="太阳石",["锻数等级"]="3级",["加成"]="伤害+24"}),
             new("Item", 30601, "dryrun_eq_002", EconomyPoolTier.Pool2_EndgameBreakthroughBound, true, lv, "high_luck", new Dictionary<string,string>{["部位"]="武器·长剑",["气运档位"]="高气运盲盒",["保底词条"]="必带蓝字特技/特效"}),
@@ -218,18 +218,18 @@ public static class DirectorGameplayCatalogPresets
         // Scales income linearly with how far the ghost-king probability moves from its default.
         // At the default 0.1667 and silverMult 1.0 the factor is exactly 1.0, so the tuned and
         // baseline columns match.
-        double reward5000Factor = silverMult * (1.0 + (ghostProb - 0.1667) * 0.6);
+        double tunedSilverFactor = silverMult * (1.0 + (ghostProb - 0.1667) * 0.6);
 
         // Each row compares baseline settings (cap 30, half limit 60, factor 1.0) with the draft
         // knobs. The last value is that difference as a percentage of 500,000 silver, rounded to 2
         // decimals.
-        var outliers = new[]
+        var mintComparisons = new[]
         {
-            new DailyMintComparisonDto("休闲党（2h/日 · 约35只）",2,ComputeDailySilver(35,30,60,1.0),ComputeDailySilver(35,dailyCap,halfLimit,reward5000Factor),2*35,(long)Math.Round(2*35*(meritFullRound/15.0)*(1.0+(ghostProb-0.1667)*0.3)),Math.Round((ComputeDailySilver(35,dailyCap,halfLimit,reward5000Factor)-ComputeDailySilver(35,30,60,1.0))/500_000.0*100,2)),
-            new DailyMintComparisonDto("核心党（5h/日 · 约55只）",5,ComputeDailySilver(55,30,60,1.0),ComputeDailySilver(55,dailyCap,halfLimit,reward5000Factor),5*35,(long)Math.Round(5*35*(meritFullRound/15.0)*(1.0+(ghostProb-0.1667)*0.3)),Math.Round((ComputeDailySilver(55,dailyCap,halfLimit,reward5000Factor)-ComputeDailySilver(55,30,60,1.0))/500_000.0*100,2)),
-            new DailyMintComparisonDto("肝帝党（8h/日 · 约90只·触发软顶）",8,ComputeDailySilver(90,30,60,1.0),ComputeDailySilver(90,dailyCap,halfLimit,reward5000Factor),8*30,(long)Math.Round(8*30*(meritFullRound/15.0)*(1.0+(ghostProb-0.1667)*0.3)),Math.Round((ComputeDailySilver(90,dailyCap,halfLimit,reward5000Factor)-ComputeDailySilver(90,30,60,1.0))/500_000.0*100,2))
+            new DailyMintComparisonDto("休闲党（2h/日 · 约35只）",2,ComputeDailySilver(35,30,60,1.0),ComputeDailySilver(35,dailyCap,halfLimit,tunedSilverFactor),2*35,(long)Math.Round(2*35*(meritFullRound/15.0)*(1.0+(ghostProb-0.1667)*0.3)),Math.Round((ComputeDailySilver(35,dailyCap,halfLimit,tunedSilverFactor)-ComputeDailySilver(35,30,60,1.0))/500_000.0*100,2)),
+            new DailyMintComparisonDto("核心党（5h/日 · 约55只）",5,ComputeDailySilver(55,30,60,1.0),ComputeDailySilver(55,dailyCap,halfLimit,tunedSilverFactor),5*35,(long)Math.Round(5*35*(meritFullRound/15.0)*(1.0+(ghostProb-0.1667)*0.3)),Math.Round((ComputeDailySilver(55,dailyCap,halfLimit,tunedSilverFactor)-ComputeDailySilver(55,30,60,1.0))/500_000.0*100,2)),
+            new DailyMintComparisonDto("肝帝党（8h/日 · 约90只·触发软顶）",8,ComputeDailySilver(90,30,60,1.0),ComputeDailySilver(90,dailyCap,halfLimit,tunedSilverFactor),8*30,(long)Math.Round(8*30*(meritFullRound/15.0)*(1.0+(ghostProb-0.1667)*0.3)),Math.Round((ComputeDailySilver(90,dailyCap,halfLimit,tunedSilverFactor)-ComputeDailySilver(90,30,60,1.0))/500_000.0*100,2))
         };
-        return new ThreeTierPreviewResultDto(string.IsNullOrWhiteSpace(gameplayId)? "gp.daily.zhuagui" : gameplayId, lv, star, units, ghostsPerDay, 86.0, pool, gems, outliers);
+        return new ThreeTierPreviewResultDto(string.IsNullOrWhiteSpace(gameplayId)? "gp.daily.zhuagui" : gameplayId, lv, star, units, ghostsPerDay, 86.0, pool, sampledEntities, mintComparisons);
 
         // Captures anchor, so each unit's effective rate is measured against the same level-based
         // speed anchor as the boss.

@@ -313,17 +313,17 @@ public sealed class DirectorSystemSelfDomain : IVersionedConfigDomain
                 return false;
             }
 
-            var libraryObj = doc.RootElement;
+            var knobsObj = doc.RootElement;
             // A draft may wrap its knobs in a "knobs" object; otherwise the root object itself is
             // read as the knob map.
-            if (libraryObj.TryGetProperty("knobs", out var knobsEl) && knobsEl.ValueKind == JsonValueKind.Object)
+            if (knobsObj.TryGetProperty("knobs", out var knobsEl) && knobsEl.ValueKind == JsonValueKind.Object)
             {
-                libraryObj = knobsEl;
+                knobsObj = knobsEl;
             }
 
             var descriptorMap = BuiltInKnobs.ToDictionary(k => k.Key, StringComparer.OrdinalIgnoreCase);
 
-            foreach (var prop in libraryObj.EnumerateObject())
+            foreach (var prop in knobsObj.EnumerateObject())
             {
                 if (!descriptorMap.TryGetValue(prop.Name, out var knob))
                 {

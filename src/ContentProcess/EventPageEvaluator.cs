@@ -486,8 +486,8 @@ public static class EventPageValidation
                 if (page.EntryRef.Extra is { Count: > 0 }) issues.Add(new ValidationIssue
                     { Path = path + "/entry_ref", Message = "入口引用含未登记字段" });
             }
-            if (page.ViewRef is not null && !ContentIds.TryValidate(page.ViewRef, out var ignore))
-                issues.Add(new ValidationIssue { Path = path + "/view_ref", Message = ignore! });
+            if (page.ViewRef is not null && !ContentIds.TryValidate(page.ViewRef, out var viewRefError))
+                issues.Add(new ValidationIssue { Path = path + "/view_ref", Message = viewRefError! });
         }
         // Space is all or nothing across pages. A mix is rejected, so each page with no placement
         // must declare a space with empty position_ops.

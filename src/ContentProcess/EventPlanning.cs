@@ -100,8 +100,8 @@ public static class EventPageCompiler
             }
             // A view that randomizes heading requires the page space to declare HeadingRandom too;
             // a missing space counts as not declared.
-            if (viewRef is not null && views.TryGetValue(viewRef, out var definition0) &&
-                definition0["payload"] is JsonObject payload &&
+            if (viewRef is not null && views.TryGetValue(viewRef, out var viewDocument) &&
+                viewDocument["payload"] is JsonObject payload &&
                 payload["heading_random"]?.GetValue<bool>() == true &&
                 page.Space?.HeadingRandom != true)
                 issues.Add($"页面{page.Id}随机朝向须在空间中同样声明");

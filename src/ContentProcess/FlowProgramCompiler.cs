@@ -48,8 +48,8 @@ public static class FlowProgramCompiler
                 string childId = node.Params!.Value.GetProperty("flow_ref").GetString()!;
                 FlowDefinition child;
                 if (program.Flows.TryGetValue(childId, out var localChild)) child = localChild;
-                else if (content is not null && content.TryGet(childId, out var docv, out _))
-                    child = JsonSerializer.Deserialize<FlowDefinition>(docv.ToJsonString())!;
+                else if (content is not null && content.TryGet(childId, out var childDoc, out _))
+                    child = JsonSerializer.Deserialize<FlowDefinition>(childDoc.ToJsonString())!;
                 else { issues.Add($"{flow.Document.Id}/{node.Id} 公共流程不存在: {childId}"); continue; }
                 string? entryId = node.Params!.Value.TryGetProperty("entry_ref", out var entryProperty) ? entryProperty.GetString() : null;
                 // With no entry_ref, a child that has exactly one entry uses that entry; otherwise

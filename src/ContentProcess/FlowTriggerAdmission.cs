@@ -88,9 +88,9 @@ public static class FlowTriggerAdmission
             };
             // Battle pages carry no filter, so they pass this check by definition; other sources
             // treat an unknown or missing fact as blocked rather than false.
-            PredOutcome outside = entry.Source == "battle.page" ? PredOutcome.Ok(true) : FlowLocalFacts.Evaluate(entry.Filter!, facts, FlowSubflows.InitialLocals(plan), arguments.Inputs, runId);
-            if (outside.Result is PredResult.Unknown or PredResult.NotFound) return Blocked(outside.Reason);
-            if (outside.Result == PredResult.False) return Terminal("rejected");
+            PredOutcome filterOutcome = entry.Source == "battle.page" ? PredOutcome.Ok(true) : FlowLocalFacts.Evaluate(entry.Filter!, facts, FlowSubflows.InitialLocals(plan), arguments.Inputs, runId);
+            if (filterOutcome.Result is PredResult.Unknown or PredResult.NotFound) return Blocked(filterOutcome.Reason);
+            if (filterOutcome.Result == PredResult.False) return Terminal("rejected");
             List<RunSnapshot> same = [];
             foreach (string otherRunId in runs.ListRuns())
             {

@@ -81,13 +81,13 @@ public static class FlowValues
         void Add(string path, string message) => issues.Add(new ValidationIssue { Path = path, Message = message });
         foreach (var (area, declarations) in new[] { ("locals", flow.Locals.AsEnumerable()), ("inputs", flow.Inputs), ("outputs", flow.Outputs) })
         {
-            var local = new HashSet<string>(StringComparer.Ordinal);
+            var seenKeys = new HashSet<string>(StringComparer.Ordinal);
             foreach (var declaration in declarations)
             {
                 var path = "/" + area + "/" + declaration.Key;
                 // Keys only need to be unique within one area, because each of locals, inputs and
                 // outputs gets a fresh set; the same key may appear in locals and in inputs.
-                if (string.IsNullOrWhiteSpace(declaration.Key) || !local.Add(declaration.Key)) Add(path, "声明键为空或重复");
+                if (string.IsNullOrWhiteSpace(declaration.Key) || !seenKeys.Add(declaration.Key)) Add(path, "声明键为空或重复");
                 // The else-if chain reports at most one type problem per declaration, and Init is
                 // checked only once the type, precision and unit are consistent, since CheckValue
                 // reads Precision.

@@ -322,13 +322,13 @@ public static class OwnedSpawnDefinitions
 			var view = JsonSerializer.Deserialize<ContentDocument>(
 					compiled.Views[viewRef].ToJsonString())!;
 				var view_issues = NpcEventDefinitions.ValidateView(
-					view, out var fulfilled);
+					view, out var npcView);
 				issues.AddRange(view_issues);
 				// The model check runs only when the view itself validated cleanly, so a broken
 				// view is not reported twice.
-				if (view_issues.Count == 0 && fulfilled.Visible &&
-					fulfilled.Model is null &&
-					fulfilled.AppearanceRef is null)
+				if (view_issues.Count == 0 && npcView.Visible &&
+					npcView.Model is null &&
+					npcView.AppearanceRef is null)
 					issues.Add(new ValidationIssue
 					{
 						Path = path + "/view_ref",

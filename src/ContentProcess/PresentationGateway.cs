@@ -201,15 +201,15 @@ public sealed class RunPresentationSessionStore : PresentationSessionStore
 /// <summary>测端注入的内存 session store。</summary>
 public sealed class InMemorySessionStore : PresentationSessionStore
 {
-    public void Save(string runId, PresentationSession session) => _s[runId] = session;
+    public void Save(string runId, PresentationSession session) => _sessions[runId] = session;
 
     public PresentationSession GetOrCreate(string runId)
     {
-        if (!_s.TryGetValue(runId, out var session)) _s[runId] = session = new PresentationSession();
+        if (!_sessions.TryGetValue(runId, out var session)) _sessions[runId] = session = new PresentationSession();
         return session;
     }
 
-    private readonly System.Collections.Generic.Dictionary<string, PresentationSession> _s = new();
+    private readonly System.Collections.Generic.Dictionary<string, PresentationSession> _sessions = new();
 }
 
 /// <summary>发布器产物 manifest。</summary>

@@ -208,12 +208,12 @@ public static class ReleaseBuilder
             Directory.CreateDirectory(stringsPackDir);
             foreach (var f in Directory.GetFiles(stringsDir, "*.json"))
             {
-                var name2 = Path.GetFileName(f);
-                var dst = Path.Combine(stringsPackDir, name2);
+                var fileName = Path.GetFileName(f);
+                var dst = Path.Combine(stringsPackDir, fileName);
                 File.Copy(f, dst);
                 // The hash is taken from the copied file, so it pins the bytes that are actually
                 // in the package.
-                manifest.Strings[name2] = Sha256Of(dst);
+                manifest.Strings[fileName] = Sha256Of(dst);
             }
         }
 

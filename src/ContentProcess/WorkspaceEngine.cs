@@ -241,29 +241,29 @@ public static class WorkspaceEngine
 		// 被改动文档的整体校验
 		foreach (var fid in touched.Union(worldOps.Keys).Union(schedules))
 		{
-			if (!store.TryGet(fid, out var cmd, out _)) continue;
+			if (!store.TryGet(fid, out var doc, out _)) continue;
 			if (schedules.Contains(fid))
 			{
-				var schedule = JsonSerializer.Deserialize<ContentDocument>(cmd.ToJsonString());
+				var schedule = JsonSerializer.Deserialize<ContentDocument>(doc.ToJsonString());
 				if (!ActivitySchedules.IsDefinition(schedule)) diagnostics.Add(fid + ": 已登记的schedule操作类型不可更改");
 				else diagnostics.AddRange(ContentValidator.ValidatePayloadReferences(schedule, store, null).Select(issue => fid + " " + issue?.ToString()));
 				continue;
 			}
-			var kind = cmd["kind"]?.GetValue<string>() ?? cmd["document"]?["kind"]?.GetValue<string>();
+			var kind = doc["kind"]?.GetValue<string>() ?? doc["document"]?["kind"]?.GetValue<string>();
 			// A flow with a recorded world operation is checked as a world definition instead of
 			// as a plain flow.
 			if (kind == "flow" && !worldOps.ContainsKey(fid))
 			{
-				var flow = JsonSerializer.Deserialize<FlowDefinition>(cmd.ToJsonString());
+				var flow = JsonSerializer.Deserialize<FlowDefinition>(doc.ToJsonString());
 				if (flow == null) continue;
 				foreach (var issue in ContentValidator.ValidateFlow(flow)) diagnostics.Add($"{fid} {issue}");
 			}
-			else if (worldOps.ContainsKey(fid) || WorldDefinitionSchemas.Operation(cmd) != null)
+			else if (worldOps.ContainsKey(fid) || WorldDefinitionSchemas.Operation(doc) != null)
 			{
 				ContentDocument definition;
 				try
 				{
-					definition = JsonSerializer.Deserialize<ContentDocument>(cmd.ToJsonString());
+					definition = JsonSerializer.Deserialize<ContentDocument>(doc.ToJsonString());
 				}
 				catch (JsonException ex)
 				{

@@ -55,13 +55,13 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
 
         foreach (var line in checkLineups)
         {
-            var sParts = new HashSet<string>(StringComparer.Ordinal);
+            var seenSchools = new HashSet<string>(StringComparer.Ordinal);
             foreach (var s in line.PartySlots)
             {
                 if (!AllowedCompleteSects.Contains(s.School))
                     issues.Add(new HealthCheckIssue(HealthDimension.EncounterSkillsValid, "BP_FORBIDDEN_SECT",
                         $"流派 {line.LineupKey} 槽位 {s.SlotIndex} 使用非 17 门派 [{s.School}]。", line.LineupKey + ":" + s.School, true));
-                if (!sParts.Add(s.School))
+                if (!seenSchools.Add(s.School))
                     issues.Add(new HealthCheckIssue(HealthDimension.PoolBindingCompliant, "BP_DUPLICATE_SECT",
                         $"流派 {line.LineupKey} 门派重复 [{s.School}]（必须5门派互异）。", line.LineupKey + ":" + s.School, true));
                 if (string.Equals(s.PetModel, "扫地僧", StringComparison.Ordinal) ||
@@ -191,11 +191,11 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
                                 // restricted here.
                                 if (p.StarLevel == 1)
                                 {
-                                    foreach (var atk in p.Skills)
+                                    foreach (var skill in p.Skills)
                                     {
-                                        if ((petIndex.SpecialSkills.Contains(atk) || petIndex.ExclusiveSkills.Contains(atk)) && !nativeSpecials.Contains(atk, StringComparer.Ordinal))
+                                        if ((petIndex.SpecialSkills.Contains(skill) || petIndex.ExclusiveSkills.Contains(skill)) && !nativeSpecials.Contains(skill, StringComparer.Ordinal))
                                             issues.Add(new HealthCheckIssue(HealthDimension.PoolBindingCompliant, "BP_1STAR_CROSS_PET_SPECIAL",
-                                                $"{line.LineupKey}@{lvl}@{tier.TierKey} 1★神兽 {p.Model} 严禁合入跨宠特殊技 [{atk}]。", $"{line.LineupKey}:{lvl}:{tier.TierKey}:{p.Model}", true));
+                                                $"{line.LineupKey}@{lvl}@{tier.TierKey} 1★神兽 {p.Model} 严禁合入跨宠特殊技 [{skill}]。", $"{line.LineupKey}:{lvl}:{tier.TierKey}:{p.Model}", true));
                                     }
                                 }
                             }

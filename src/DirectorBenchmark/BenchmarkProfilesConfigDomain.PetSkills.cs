@@ -525,10 +525,10 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
 
     private static void ExtractFormSkills(JsonElement petEl, string propName, string modelName, string form, PetSkillCatalogCache cache)
     {
-        if (!petEl.TryGetProperty(propName, out var endArr) || endArr.ValueKind != JsonValueKind.Array) return;
+        if (!petEl.TryGetProperty(propName, out var skillArr) || skillArr.ValueKind != JsonValueKind.Array) return;
 
         var list = new List<string>();
-        foreach (var item in endArr.EnumerateArray())
+        foreach (var item in skillArr.EnumerateArray())
         {
             // Items may be either objects carrying a 技能 string or plain strings. Any other shape
             // yields an empty name and is skipped.

@@ -358,7 +358,7 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
     {
         // Scores of 50 or below, and owners at level 39 or below, never get a mythic pet.
         if (tierScore <= 50 || ownerLevel <= 39) return 0;
-        var baseShenShonQuotaCap = ownerLevel switch
+        var baseShenShouQuotaCap = ownerLevel switch
         {
             < 60 => 0,
             < 80 => 1,
@@ -369,19 +369,19 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
             < 170 => 7,
             _ => 10
         };
-        if (baseShenShonQuotaCap <= 0) return 0;
+        if (baseShenShouQuotaCap <= 0) return 0;
         var tierQuota = tierScore switch
         {
             <= 60 => ownerLevel switch { < 100 => 1, < 140 => 2, < 150 => 3, _ => 4 },
             <= 70 => ownerLevel switch { < 80 => 1, < 100 => 2, < 120 => 3, < 140 => 4, _ => 5 },
             <= 80 => ownerLevel switch { < 80 => 1, < 100 => 2, < 120 => 3, < 140 => 4, < 150 => 5, < 170 => 6, _ => 7 },
             <= 86 => ownerLevel switch { < 80 => 1, < 100 => 2, < 120 => 3, < 140 => 4, < 150 => 5, < 170 => 7, _ => 8 },
-            _ => baseShenShonQuotaCap,
+            _ => baseShenShouQuotaCap,
         };
 
         // The tier quota can never exceed the level cap. For example, level 160 at score 75 gives
         // min(7, 6) = 6.
-        return Math.Min(baseShenShonQuotaCap, tierQuota);
+        return Math.Min(baseShenShouQuotaCap, tierQuota);
     }
 
     /// <summary>
@@ -481,14 +481,14 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
         {
             // Integer ceiling of quota/3. For example, quota 7 gives 3 three-star grants and 4
             // two-star grants.
-            var tier1Quota = Math.Clamp((quota + 2) / 3, 1, quota); // ceil(quota/3)
-            for (var qi = 0; qi < quota; qi++) starLevels[qi] = qi < tier1Quota ? 3 : 2;
+            var threeStarQuota = Math.Clamp((quota + 2) / 3, 1, quota); // ceil(quota/3)
+            for (var qi = 0; qi < quota; qi++) starLevels[qi] = qi < threeStarQuota ? 3 : 2;
         }
         else if (tierScore < 99)
         {
             // For example, quota 4 gives ceil(3.2) = 4, so every grant is three-star.
-            var tier23Quota = Math.Clamp((int)Math.Ceiling(quota * 0.8), 1, quota);
-            for (var qi = 0; qi < quota; qi++) starLevels[qi] = qi < tier23Quota ? 3 : 2;
+            var threeStarQuota = Math.Clamp((int)Math.Ceiling(quota * 0.8), 1, quota);
+            for (var qi = 0; qi < quota; qi++) starLevels[qi] = qi < threeStarQuota ? 3 : 2;
         }
         else
         {

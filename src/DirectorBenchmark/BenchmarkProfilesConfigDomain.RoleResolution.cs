@@ -22,18 +22,18 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
         // Slot order sets the dispatch priority. Damage roles come first, then fixed_support, then
         // healer_support, then every other role, with ties broken by SlotIndex. Any role string
         // not listed lands in the last group.
-        var physicalSlots = partySlots.OrderBy(s => s.Role is "phys_burst" or "mage_aoe" or "magic_aoe" ? 0 : s.Role == "fixed_support" ? 1 : s.Role == "healer_support" ? 2 : 3).ThenBy(s => s.SlotIndex).ToList();
-        var spLowNames = new[] { "超级灵鹿", "超级飞廉", "超级有熊", "超级神狗", "超级海豚", "超级青鸾" };
-        var spHighNames = new[] { "超级玉兔", "超级土地公公", "超级猪小戒" };
-        var lowSpIdx = 0;
-        var highSpIdx = 0;
+        var orderedSlots = partySlots.OrderBy(s => s.Role is "phys_burst" or "mage_aoe" or "magic_aoe" ? 0 : s.Role == "fixed_support" ? 1 : s.Role == "healer_support" ? 2 : 3).ThenBy(s => s.SlotIndex).ToList();
+        var physicalNames = new[] { "超级灵鹿", "超级飞廉", "超级有熊", "超级神狗", "超级海豚", "超级青鸾" };
+        var magicNames = new[] { "超级玉兔", "超级土地公公", "超级猪小戒" };
+        var physicalIdx = 0;
+        var magicIdx = 0;
         var priority = 0;
 
         // Every slot is visited once per sub-slot (0, then 1), so each slot's sub-slot 0 entries
         // take lower priority numbers than every sub-slot 1 entry.
         for (var subIdx = 0; subIdx <= 1; subIdx++)
         {
-            foreach (var slot in physicalSlots)
+            foreach (var slot in orderedSlots)
             {
                 var s0Arch = ResolveSlotS0Archetype(slot);
                 // On sub-slot 0, slots whose archetype is speed_shield or turtle_wall get no
@@ -43,15 +43,15 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
                     continue;
                 // On sub-slot 0, a mage archetype gets a magic pet. On sub-slot 1, the choice
                 // follows the pet role instead: a non-mage pet role gets a magic pet.
-                var isLowPhysical = subIdx == 0
+                var useMagicPet = subIdx == 0
                     ? s0Arch is "mage_burst" or "mage_bruiser"
                     : !IsMagePetRole(slot.PetRole);
                 // Each name list has its own cursor that wraps modulo its length, so names repeat
                 // once more entries are needed than the list holds. For example, the fourth magic
                 // entry reuses the first of the three names.
-                var name = isLowPhysical ? spHighNames[highSpIdx++ % spHighNames.Length] : spLowNames[lowSpIdx++ % spLowNames.Length];
-                var form = isLowPhysical ? "magic" : "physic";
-                var arch = isLowPhysical ? "mage_burst" : "phys_bruiser";
+                var name = useMagicPet ? magicNames[magicIdx++ % magicNames.Length] : physicalNames[physicalIdx++ % physicalNames.Length];
+                var form = useMagicPet ? "magic" : "physic";
+                var arch = useMagicPet ? "mage_burst" : "phys_bruiser";
                 lowQueue.Add(new BenchmarkShenShouDispatchEntry { Priority = ++priority, SlotIndex = slot.SlotIndex, SubSlotIndex = subIdx, Model = name, Form = form, TacticalArchetype = arch });
             }
         }
@@ -60,7 +60,7 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
 
         for (var subIdx = 0; subIdx <= 1; subIdx++)
         {
-            foreach (var slot in physicalSlots)
+            foreach (var slot in orderedSlots)
             {
                 var s0Arch = ResolveSlotS0Archetype(slot);
                 // Sub-slot 1 takes the opposite damage form to the slot's pet role, so a mage-role
@@ -189,15 +189,15 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
         if (starLevel == 1)
         {
             // The 1-star skill count in the name and the shield are capped at 16 skills.
-            var lowMageGrad = Math.Min(targetSlots, 16);
+            var oneStarSkillSlots = Math.Min(targetSlots, 16);
             (growth, bp, magic, agility, rawHealth, baseHealth, growthClamp, shield) = tier.Score switch
             {
-                _ when tier.Score <= 60 => (1800, 1800, 6800, 3800, 2000, 2000, 1.40d, Math.Min(8, Math.Min(4, lowMageGrad / 2))),
-                _ when tier.Score <= 70 => (1880, 1880, 7000, 3980, 2100, 2100, 1.52d, Math.Min(8, Math.Max(4, lowMageGrad / 2))),
-                _ => (1950, 1950, 7200, 4150, 2200, 2200, 1.60d, Math.Min(8, Math.Max(4, lowMageGrad / 2))),
+                _ when tier.Score <= 60 => (1800, 1800, 6800, 3800, 2000, 2000, 1.40d, Math.Min(8, Math.Min(4, oneStarSkillSlots / 2))),
+                _ when tier.Score <= 70 => (1880, 1880, 7000, 3980, 2100, 2100, 1.52d, Math.Min(8, Math.Max(4, oneStarSkillSlots / 2))),
+                _ => (1950, 1950, 7200, 4150, 2200, 2200, 1.60d, Math.Min(8, Math.Max(4, oneStarSkillSlots / 2))),
             };
             isShenShou = false;
-            starName = $"1★神兽{lowMageGrad}技";
+            starName = $"1★神兽{oneStarSkillSlots}技";
         }
         else if (starLevel == 2)
         {
@@ -338,8 +338,8 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
         var secondaryRatio = tier.GreenSecondaryMult is { } gs && greenP > 1e-6
             ? Math.Clamp(gs / greenP, 0.0d, 1.0d)
             : tier.Score <= 50 ? 0.0d : tier.Score >= 99 ? 1.0d : 0.78d;
-        var perSecond = Math.Clamp((int)Math.Round(perPiece * secondaryRatio, MidpointRounding.AwayFromZero), 0, 40);
-        return (perPiece * pieceCount, perSecond * pieceCount);
+        var perPieceSecondary = Math.Clamp((int)Math.Round(perPiece * secondaryRatio, MidpointRounding.AwayFromZero), 0, 40);
+        return (perPiece * pieceCount, perPieceSecondary * pieceCount);
     }
     /// <summary>
     /// 从装备名动态解析五维加成（根据等级和件数）。
@@ -406,9 +406,9 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
         hp = mp = hit = dmg = def = ling = spd = 0;
         if (passives is null || passives.Count == 0) return;
         // Bonuses add up per entry, so a duplicate passive counts twice.
-        foreach (var active in passives)
+        foreach (var passive in passives)
         {
-            switch (active)
+            switch (passive)
             {
                 case "火云术":
                 case "龙腾术":
@@ -561,17 +561,17 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
 
         // The quality label follows the score bands. At 9 skills or more it shows a merged skill
         // count instead of 全红.
-        var nowl = tier.Score <= 15 ? "野生" : tier.Score <= 30 ? "蓝书" : tier.Score <= 50 ? "半红" : targetSlots >= 9 ? $"{targetSlots}技炼妖" : "全红";
+        var qualityLabel = tier.Score <= 15 ? "野生" : tier.Score <= 30 ? "蓝书" : tier.Score <= 50 ? "半红" : targetSlots >= 9 ? $"{targetSlots}技炼妖" : "全红";
 
         if (effectivePetRole == "fast_support")
         {
             var model = tier.Score <= 15 ? "护卫" : defNormal;
-            resolvedName = $"{nowl}千速·{model}";
+            resolvedName = $"{qualityLabel}千速·{model}";
             return model;
         }
         if (effectivePetRole == "turtle_tank")
         {
-            resolvedName = $"{nowl}龟速·树怪";
+            resolvedName = $"{qualityLabel}龟速·树怪";
             return "树怪";
         }
 

@@ -427,9 +427,9 @@ namespace Lordemex.SharedLogic.DirectorBenchmark
             var ts = DateTimeOffset.UtcNow.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
             // "v1.0.7" becomes "v1.0.8". Any other form, including a non-numeric tail, switches to
             // a UTC timestamp suffix.
-            if (currentVersion.StartsWith("v1.0.", StringComparison.OrdinalIgnoreCase) && int.TryParse(currentVersion.Substring(5), NumberStyles.Integer, CultureInfo.InvariantCulture, out var major))
+            if (currentVersion.StartsWith("v1.0.", StringComparison.OrdinalIgnoreCase) && int.TryParse(currentVersion.Substring(5), NumberStyles.Integer, CultureInfo.InvariantCulture, out var patch))
             {
-                return $"v1.0.{major + 1}";
+                return $"v1.0.{patch + 1}";
             }
             return "v1." + ts;
         }

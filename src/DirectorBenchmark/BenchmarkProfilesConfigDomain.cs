@@ -207,34 +207,34 @@ public sealed partial class BenchmarkProfilesConfigDomain : IVersionedConfigDoma
         lock (_sync) bundle = _activeBundle;
         // Each of these tiers may be absent from the bundle; the knob then shows the hard-coded
         // default after the ?? instead of a tier value.
-        var t1 = FindTier(bundle, "50_starter");
-        var t2 = FindTier(bundle, "70_advanced");
-        var t3 = FindTier(bundle, "80_graduated");
-        var t4 = FindTier(bundle, "95_endgame");
+        var tier50 = FindTier(bundle, "50_starter");
+        var tier70 = FindTier(bundle, "70_advanced");
+        var tier80 = FindTier(bundle, "80_graduated");
+        var tier95 = FindTier(bundle, "95_endgame");
         return new KnobDescriptor[]
         {
-            new("tier_50_equip_quality_mult", "50分档·装备品质倍率", "单机入门档普通打造国标下限白字调整倍率（默认 1.00 = 同级国标下限）。", KnobValueType.Float, t1?.EquipQualityMult ?? 1.00, 0.70, 1.14, false, "50分·单机入门档", "倍"),
-            new("tier_50_gem_ratio", "50分档·输出宝石比例", "单机入门档输出宝石锻数占基础上限的比例（默认 67%，69级=4锻输出/2锻防具）。", KnobValueType.Percent, t1?.GemRatio ?? 0.67, 0.20, 0.85, false, "50分·单机入门档", "比例"),
-            new("tier_50_cultivation_ratio", "50分档·双抗攻法修炼达标率", "单机入门档人物与宠物修炼占当前等级修炼上限的比例（默认 45%，69级=4修）。", KnobValueType.Percent, t1?.CultivationRatio ?? 0.45, 0.0, 0.75, false, "50分·单机入门档", "比例"),
-            new("tier_50_skill_level_delta", "50分档·师门技能等级偏移", "单机入门档师门主/被动技能相对人物等级的加减偏移（默认 0）。", KnobValueType.Int, t1?.SkillLevelDelta ?? 0, -10.0, 3.0, false, "50分·单机入门档", "级"),
-            new("tier_50_pet_equip_mult", "50分档·召唤兽装备倍率", "单机入门档 6 红高资常规宠三件套装备属性倍率（默认 0.90）。", KnobValueType.Float, t1?.PetEquipMult ?? 0.90, 0.40, 1.05, false, "50分·单机入门档", "倍"),
+            new("tier_50_equip_quality_mult", "50分档·装备品质倍率", "单机入门档普通打造国标下限白字调整倍率（默认 1.00 = 同级国标下限）。", KnobValueType.Float, tier50?.EquipQualityMult ?? 1.00, 0.70, 1.14, false, "50分·单机入门档", "倍"),
+            new("tier_50_gem_ratio", "50分档·输出宝石比例", "单机入门档输出宝石锻数占基础上限的比例（默认 67%，69级=4锻输出/2锻防具）。", KnobValueType.Percent, tier50?.GemRatio ?? 0.67, 0.20, 0.85, false, "50分·单机入门档", "比例"),
+            new("tier_50_cultivation_ratio", "50分档·双抗攻法修炼达标率", "单机入门档人物与宠物修炼占当前等级修炼上限的比例（默认 45%，69级=4修）。", KnobValueType.Percent, tier50?.CultivationRatio ?? 0.45, 0.0, 0.75, false, "50分·单机入门档", "比例"),
+            new("tier_50_skill_level_delta", "50分档·师门技能等级偏移", "单机入门档师门主/被动技能相对人物等级的加减偏移（默认 0）。", KnobValueType.Int, tier50?.SkillLevelDelta ?? 0, -10.0, 3.0, false, "50分·单机入门档", "级"),
+            new("tier_50_pet_equip_mult", "50分档·召唤兽装备倍率", "单机入门档 6 红高资常规宠三件套装备属性倍率（默认 0.90）。", KnobValueType.Float, tier50?.PetEquipMult ?? 0.90, 0.40, 1.05, false, "50分·单机入门档", "倍"),
 
-            new("tier_70_equip_quality_mult", "70分档·装备品质倍率", "单机进阶档强化打造满伤白字+微绿字相对基准的调整倍率（默认 1.15）。", KnobValueType.Float, t2?.EquipQualityMult ?? 1.15, 1.02, 1.26, false, "70分·单机进阶档", "倍"),
-            new("tier_70_gem_offset_from_cap", "70分档·宝石距满锻差值", "单机进阶档全身宝石锻数 = 基础满锻 - 该差值（默认 1 锻，69级=5锻）。", KnobValueType.Int, t2?.GemOffsetFromCap ?? 1, 1.0, 4.0, false, "70分·单机进阶档", "锻"),
-            new("tier_70_cultivation_ratio", "70分档·修炼达标率", "单机进阶档人物与宠物修炼占满修上限的比例（默认 78%，69级=7修）。", KnobValueType.Percent, t2?.CultivationRatio ?? 0.78, 0.50, 0.95, false, "70分·单机进阶档", "比例"),
-            new("tier_70_skill_level_delta", "70分档·师门技能等级偏移", "单机进阶档师门技能相对人物等级的加成（默认 +3 级）。", KnobValueType.Int, t2?.SkillLevelDelta ?? 3, 0.0, 6.0, false, "70分·单机进阶档", "级"),
-            new("tier_70_pet_equip_mult", "70分档·召唤兽装备倍率", "单机进阶档 8 红进阶宠三件套装备属性倍率（默认 1.08）。", KnobValueType.Float, t2?.PetEquipMult ?? 1.08, 0.85, 1.22, false, "70分·单机进阶档", "倍"),
+            new("tier_70_equip_quality_mult", "70分档·装备品质倍率", "单机进阶档强化打造满伤白字+微绿字相对基准的调整倍率（默认 1.15）。", KnobValueType.Float, tier70?.EquipQualityMult ?? 1.15, 1.02, 1.26, false, "70分·单机进阶档", "倍"),
+            new("tier_70_gem_offset_from_cap", "70分档·宝石距满锻差值", "单机进阶档全身宝石锻数 = 基础满锻 - 该差值（默认 1 锻，69级=5锻）。", KnobValueType.Int, tier70?.GemOffsetFromCap ?? 1, 1.0, 4.0, false, "70分·单机进阶档", "锻"),
+            new("tier_70_cultivation_ratio", "70分档·修炼达标率", "单机进阶档人物与宠物修炼占满修上限的比例（默认 78%，69级=7修）。", KnobValueType.Percent, tier70?.CultivationRatio ?? 0.78, 0.50, 0.95, false, "70分·单机进阶档", "比例"),
+            new("tier_70_skill_level_delta", "70分档·师门技能等级偏移", "单机进阶档师门技能相对人物等级的加成（默认 +3 级）。", KnobValueType.Int, tier70?.SkillLevelDelta ?? 3, 0.0, 6.0, false, "70分·单机进阶档", "级"),
+            new("tier_70_pet_equip_mult", "70分档·召唤兽装备倍率", "单机进阶档 8 红进阶宠三件套装备属性倍率（默认 1.08）。", KnobValueType.Float, tier70?.PetEquipMult ?? 1.08, 0.85, 1.22, false, "70分·单机进阶档", "倍"),
 
-            new("tier_80_equip_quality_mult", "80分档·装备品质倍率", "单机准毕业档强化满伤+小双加相对基准的调整倍率（默认 1.26）。", KnobValueType.Float, t3?.EquipQualityMult ?? 1.26, 1.17, 1.34, false, "80分·单机准毕业档", "倍"),
-            new("tier_80_gem_offset_from_cap", "80分档·宝石距满锻差值", "单机准毕业档宝石锻数 = 基础满锻 - 该差值（默认 0 即全身满锻，69级=6锻）。", KnobValueType.Int, t3?.GemOffsetFromCap ?? 0, 0.0, 4.0, false, "80分·单机准毕业档", "锻"),
-            new("tier_80_cultivation_ratio", "80分档·修炼达标率", "单机准毕业档修炼占比参考（实算按 max(cap-1, 70%线)，69级=8修）。", KnobValueType.Percent, t3?.CultivationRatio ?? 0.90, 0.70, 1.0, false, "80分·单机准毕业档", "比例"),
-            new("tier_80_skill_level_delta", "80分档·师门技能等级偏移", "单机准毕业档师门技能相对人物等级的加成（默认 +5 级）。", KnobValueType.Int, t3?.SkillLevelDelta ?? 5, 2.0, 10.0, false, "80分·单机准毕业档", "级"),
-            new("tier_80_pet_equip_mult", "80分档·召唤兽装备倍率", "单机准毕业档 12 红普通神兽三件套装备倍率（默认 1.25）。", KnobValueType.Float, t3?.PetEquipMult ?? 1.25, 1.05, 1.45, false, "80分·单机准毕业档", "倍"),
+            new("tier_80_equip_quality_mult", "80分档·装备品质倍率", "单机准毕业档强化满伤+小双加相对基准的调整倍率（默认 1.26）。", KnobValueType.Float, tier80?.EquipQualityMult ?? 1.26, 1.17, 1.34, false, "80分·单机准毕业档", "倍"),
+            new("tier_80_gem_offset_from_cap", "80分档·宝石距满锻差值", "单机准毕业档宝石锻数 = 基础满锻 - 该差值（默认 0 即全身满锻，69级=6锻）。", KnobValueType.Int, tier80?.GemOffsetFromCap ?? 0, 0.0, 4.0, false, "80分·单机准毕业档", "锻"),
+            new("tier_80_cultivation_ratio", "80分档·修炼达标率", "单机准毕业档修炼占比参考（实算按 max(cap-1, 70%线)，69级=8修）。", KnobValueType.Percent, tier80?.CultivationRatio ?? 0.90, 0.70, 1.0, false, "80分·单机准毕业档", "比例"),
+            new("tier_80_skill_level_delta", "80分档·师门技能等级偏移", "单机准毕业档师门技能相对人物等级的加成（默认 +5 级）。", KnobValueType.Int, tier80?.SkillLevelDelta ?? 5, 2.0, 10.0, false, "80分·单机准毕业档", "级"),
+            new("tier_80_pet_equip_mult", "80分档·召唤兽装备倍率", "单机准毕业档 12 红普通神兽三件套装备倍率（默认 1.25）。", KnobValueType.Float, tier80?.PetEquipMult ?? 1.25, 1.05, 1.45, false, "80分·单机准毕业档", "倍"),
 
-            new("tier_95_equip_quality_mult", "95分档·装备品质倍率", "单机极限大成档越阶简易精致+极限双加+5%特效倍率（默认 1.45）。", KnobValueType.Float, t4?.EquipQualityMult ?? 1.45, 1.30, 1.85, false, "95分·单机极限大成档", "倍"),
-            new("tier_95_cultivation_ratio", "95分档·修炼达标率", "单机极限大成档人物与宠物修炼占满修上限的比例（固定 1.00 满修满底子）。", KnobValueType.Percent, t4?.CultivationRatio ?? 1.00, 0.90, 1.00, true, "95分·单机极限大成档", "比例", "极限大成基准线必须满修（SPEC-GP-001 v2.4 §7.1）。"),
-            new("tier_95_skill_level_delta", "95分档·师门技能等级偏移", "单机极限大成档师门技能相对人物等级的加成（默认 +10 级）。", KnobValueType.Int, t4?.SkillLevelDelta ?? 10, 6.0, 15.0, false, "95分·单机极限大成档", "级"),
-            new("tier_95_pet_equip_mult", "95分档·召唤兽装备倍率", "单机极限大成档 16 红限定神兽三件套装备倍率（默认 1.48）。", KnobValueType.Float, t4?.PetEquipMult ?? 1.48, 1.25, 1.90, false, "95分·单机极限大成档", "倍")
+            new("tier_95_equip_quality_mult", "95分档·装备品质倍率", "单机极限大成档越阶简易精致+极限双加+5%特效倍率（默认 1.45）。", KnobValueType.Float, tier95?.EquipQualityMult ?? 1.45, 1.30, 1.85, false, "95分·单机极限大成档", "倍"),
+            new("tier_95_cultivation_ratio", "95分档·修炼达标率", "单机极限大成档人物与宠物修炼占满修上限的比例（固定 1.00 满修满底子）。", KnobValueType.Percent, tier95?.CultivationRatio ?? 1.00, 0.90, 1.00, true, "95分·单机极限大成档", "比例", "极限大成基准线必须满修（SPEC-GP-001 v2.4 §7.1）。"),
+            new("tier_95_skill_level_delta", "95分档·师门技能等级偏移", "单机极限大成档师门技能相对人物等级的加成（默认 +10 级）。", KnobValueType.Int, tier95?.SkillLevelDelta ?? 10, 6.0, 15.0, false, "95分·单机极限大成档", "级"),
+            new("tier_95_pet_equip_mult", "95分档·召唤兽装备倍率", "单机极限大成档 16 红限定神兽三件套装备倍率（默认 1.48）。", KnobValueType.Float, tier95?.PetEquipMult ?? 1.48, 1.25, 1.90, false, "95分·单机极限大成档", "倍")
         };
     }
 }

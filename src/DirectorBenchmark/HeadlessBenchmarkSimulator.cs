@@ -359,11 +359,11 @@ public sealed class HeadlessBenchmarkSimulator
 
                 // Victory needs every non-protected enemy at zero, not just the boss. Pets do not
                 // keep the party alive; only human members count.
-                var bossAlive = enemies.Any(e => !e.IsNeutralProtected && e.Hp > 0);
+                var enemyAlive = enemies.Any(e => !e.IsNeutralProtected && e.Hp > 0);
                 var allyMainAlive = allies.Where(a => !a.IsPet).Any(a => a.Hp > 0);
-                if (!bossAlive || !allyMainAlive)
+                if (!enemyAlive || !allyMainAlive)
                 {
-                    victory = !bossAlive;
+                    victory = !enemyAlive;
                     // A battle ending mid-round is credited with the fraction of the turn order
                     // that acted, floored at 0.2. Example: ending in round 4 after 6 of 12 actors
                     // gives 3 + 0.5 = 3.5 rounds.

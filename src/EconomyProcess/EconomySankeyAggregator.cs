@@ -173,7 +173,7 @@ public static class EconomySankeyAggregator
         // This is the sink-to-faucet ratio, not a retention share. For example, 8,000,000 produced
         // and 6,000,000 consumed gives 75.0. It is 0.0 when nothing was produced, even if there
         // were sinks.
-        var retentionPct = totalFaucet > 0
+        var drainRatePct = totalFaucet > 0
             ? Math.Round(totalSink / (double)totalFaucet * 100.0, 2)
             : 0.0;
 
@@ -269,7 +269,7 @@ public static class EconomySankeyAggregator
 
         // Checks that node amounts add back to the totals and that the pool delta equals their
         // difference. Rounding is not involved, because these are long sums.
-        var sinkRatioOk = faucetNodes.Sum(n => n.Amount) == totalFaucet
+        var totalsMatch = faucetNodes.Sum(n => n.Amount) == totalFaucet
                           && sinkNodes.Sum(n => n.Amount) == totalSink
                           && (totalFaucet - totalSink) == poolDelta;
 
@@ -287,8 +287,8 @@ public static class EconomySankeyAggregator
             TotalFaucetInflow: totalFaucet,
             TotalSinkOutflow: totalSink,
             NetRetention: poolDelta,
-            DrainRatePct: retentionPct,
-            IsLedgerBalancedPennyExact: sinkRatioOk,
+            DrainRatePct: drainRatePct,
+            IsLedgerBalancedPennyExact: totalsMatch,
             DeviationAlertThresholdPct: threshold,
             AlertCount: alertCount,
             FaucetNodes: faucetNodes,

@@ -354,8 +354,8 @@ public static class RewardTableEvaluator
         List<EconomyPetDelta> petDeltas)
     {
         // 1. 根据 ForceUnbound 指令与池级绑定铁律判定绑定状态
-        bool? forceUnbound = spec?.ForceUnbound == true ? false : null;
-        var isBound = ResourceCatalog.ResolveBoundFlag(poolTier, forceUnbound);
+        bool? boundOverride = spec?.ForceUnbound == true ? false : null;
+        var isBound = ResourceCatalog.ResolveBoundFlag(poolTier, boundOverride);
 
         // Resource keys other than "item" and "pet" (in any case) are treated as currency.
         if (string.Equals(resourceKey, "item", StringComparison.OrdinalIgnoreCase))

@@ -10,7 +10,7 @@ namespace Lordemex.SharedLogic.Equipment;
 public static class EquipScoreJson
 {
     // 实例属性名 -> 主属性名
-    private static readonly (string Jsky, string Attr)[] AttrMap = {
+    private static readonly (string JsonKey, string Attr)[] AttrMap = {
         ("Damage", "伤害"), ("Hit", "命中"), ("Defense", "防御"), ("Mp", "魔法"),
         ("LingPower", "灵力"), ("Hp", "气血"), ("Speed", "速度"), ("Agility", "敏捷")
     };
@@ -26,9 +26,9 @@ public static class EquipScoreJson
 
         // 实例主属性（只读 8 项）
         var main = new Dictionary<string, double>();
-        foreach (var (jsky, attr) in AttrMap)
+        foreach (var (jsonKey, attr) in AttrMap)
         {
-            var v = GetInt(instance, jsky);
+            var v = GetInt(instance, jsonKey);
             // Zero attributes are left out, making them indistinguishable from absent ones; the
             // calculator then skips them.
             if (v != 0) main[attr] = v;

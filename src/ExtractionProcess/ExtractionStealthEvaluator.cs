@@ -173,8 +173,8 @@ namespace Lordemex.SharedLogic.ExtractionProcess
                 // refreshes and the final timeout flag.
                 if (remainingMs <= 0)
                 {
-                    var tl = state.ActiveChannel;
-                    if (tl != null && !tl.IsInterrupted) { InterruptChannel(state, "run_timeout"); battleInterrupted = true; }
+                    var channel = state.ActiveChannel;
+                    if (channel != null && !channel.IsInterrupted) { InterruptChannel(state, "run_timeout"); battleInterrupted = true; }
                     return new StealthStepEvaluationResult(alertPushes, false, null, null, battleInterrupted, 0, 0, true);
                 }
             }
@@ -207,8 +207,8 @@ namespace Lordemex.SharedLogic.ExtractionProcess
                     state.IsInBattle = true;
                     state.ActiveBattleEncounterId = forcedBattleEncounterId;
 
-                    var tl = state.ActiveChannel;
-                    if (tl != null && !tl.IsInterrupted) { InterruptChannel(state, "instant_aggro_battle"); battleInterrupted = true; }
+                    var channel = state.ActiveChannel;
+                    if (channel != null && !channel.IsInterrupted) { InterruptChannel(state, "instant_aggro_battle"); battleInterrupted = true; }
 
                     alertPushes.Add(new ExtractionAlertStatePush(patrol.SpawnId, 1.0, dist, true, true, patrol.EncounterId, true));
                     continue;
@@ -233,8 +233,8 @@ namespace Lordemex.SharedLogic.ExtractionProcess
                         state.IsInBattle = true;
                         state.ActiveBattleEncounterId = forcedBattleEncounterId;
 
-                        var tl = state.ActiveChannel;
-                        if (tl != null && !tl.IsInterrupted) { InterruptChannel(state, "alert_full_aggro_battle"); battleInterrupted = true; }
+                        var channel = state.ActiveChannel;
+                        if (channel != null && !channel.IsInterrupted) { InterruptChannel(state, "alert_full_aggro_battle"); battleInterrupted = true; }
                     }
 
                     alertPushes.Add(new ExtractionAlertStatePush(patrol.SpawnId, alertProgress, dist, false, fullAggro, fullAggro ? patrol.EncounterId : null, true));

@@ -84,9 +84,9 @@ public sealed class GameplayBlueprint
         }
         // EntryNpc is null-checked because the JSON can set "entry_npc": null. List elements are
         // not null-checked, so a null entry in knobs, f2_presets or stages would throw here.
-        if (EntryNpc?.UnknownFields is { Count: > 0 } nEn)
+        if (EntryNpc?.UnknownFields is { Count: > 0 } npcUnknown)
         {
-            foreach (var key in nEn.Keys)
+            foreach (var key in npcUnknown.Keys)
             {
                 unknown.Add($"entry_npc.{key}");
             }

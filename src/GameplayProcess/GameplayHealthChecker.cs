@@ -55,10 +55,10 @@ public sealed class GameplayHealthChecker
         {
             try
             {
-                var roar = DataPathResolver.ResolveDataJsonRoot();
+                var dataRoot = DataPathResolver.ResolveDataJsonRoot();
                 // Seeds are loaded from the parent of the JSON data root. When the root has no
                 // parent, the root itself is used.
-                var parentPath = Directory.GetParent(roar)?.FullName ?? roar;
+                var parentPath = Directory.GetParent(dataRoot)?.FullName ?? dataRoot;
                 _economyDomain.TryLoadDefaultSeeds(parentPath);
             }
             catch
@@ -126,8 +126,8 @@ public sealed class GameplayHealthChecker
 
         bool hasMeritConfigured = false;
         bool hasWeeklyTowerCap = false;
-        bool hasIronLaw = false;
-        bool hasDoublePointIsolation = false;
+        bool hasDecayB11 = false;
+        bool hasRewardB10 = false;
         bool hasTowerB13 = false;
 
         bool isHardcore = string.Equals(blueprint.Category, "hardcore", StringComparison.OrdinalIgnoreCase) ||
@@ -308,13 +308,13 @@ public sealed class GameplayHealthChecker
                         break;
                     }
                     case "B10": // RewardRecipe
-                        hasDoublePointIsolation = true;
+                        hasRewardB10 = true;
                         break;
                     case "B11": // DebtLedgerAwardRecipe
                     {
-                        hasIronLaw = true;
+                        hasDecayB11 = true;
                         // Only an explicit false for double_point_isolation is reported. The block
-                        // still sets hasIronLaw whatever this value is.
+                        // still sets hasDecayB11 whatever this value is.
                         if (block.TryGetParam("double_point_isolation", out var iso) &&
                             iso.ValueKind == System.Text.Json.JsonValueKind.False)
                         {
@@ -428,19 +428,19 @@ public sealed class GameplayHealthChecker
                 // 3. EncounterSkillsValid 敌群/技能校验
                 // ==============================================
                 var encRefs = StageCardCompiler.ExtractEncounterRefsFromBlock(block);
-                foreach (var act in encRefs)
+                foreach (var encounterRef in encRefs)
                 {
                     // A ref that contains "-test" or ends in "_test", in any case, is reported as
                     // a test stub. It is never looked up, so its skills are not checked.
-                    if (act.Contains("-test", StringComparison.OrdinalIgnoreCase) || act.EndsWith("_test", StringComparison.OrdinalIgnoreCase))
+                    if (encounterRef.Contains("-test", StringComparison.OrdinalIgnoreCase) || encounterRef.EndsWith("_test", StringComparison.OrdinalIgnoreCase))
                     {
                         issues.Add(new HealthCheckIssue(
                             HealthDimension.EncounterSkillsValid,
                             "GP_ENCOUNTER_TEST_STUB",
-                            $"玩法 [{gpId}] 引用了非法的测试桩敌群 [{act}]。",
+                            $"玩法 [{gpId}] 引用了非法的测试桩敌群 [{encounterRef}]。",
                             blockId));
                     }
-                    else if (dom != null && dom.TryGetEncounter(act, out var def))
+                    else if (dom != null && dom.TryGetEncounter(encounterRef, out var def))
                     {
                         // When the lineup or a unit template cannot be found, or a slot has a
                         // blank template id, the encounter is skipped without an issue. Only a
@@ -467,8 +467,8 @@ public sealed class GameplayHealthChecker
                                                 issues.Add(new HealthCheckIssue(
                                                     HealthDimension.EncounterSkillsValid,
                                                     "GP_ENCOUNTER_SKILL_INVALID",
-                                                    $"玩法 [{gpId}] 敌群 [{act}] 单位 [{unit.UnitTemplateId}] 技能非法：{reason}",
-                                                    $"{act}:{unit.UnitTemplateId}:{sid}"));
+                                                    $"玩法 [{gpId}] 敌群 [{encounterRef}] 单位 [{unit.UnitTemplateId}] 技能非法：{reason}",
+                                                    $"{encounterRef}:{unit.UnitTemplateId}:{sid}"));
                                             }
                                         }
                                     }
@@ -481,8 +481,8 @@ public sealed class GameplayHealthChecker
                         issues.Add(new HealthCheckIssue(
                             HealthDimension.EncounterSkillsValid,
                             "GP_ENCOUNTER_NOT_FOUND",
-                            $"玩法 [{gpId}] 引用的敌群 [{act}] 未在 EncounterConfigDomainV2 中定义。",
-                            blockId + ":" + act));
+                            $"玩法 [{gpId}] 引用的敌群 [{encounterRef}] 未在 EncounterConfigDomainV2 中定义。",
+                            blockId + ":" + encounterRef));
                     }
                 }
 
@@ -578,7 +578,7 @@ public sealed class GameplayHealthChecker
         }
 
         // B10 & B11
-        if (hasDoublePointIsolation && !hasIronLaw && !hasWeeklyTowerCap && !hasTowerB13)
+        if (hasRewardB10 && !hasDecayB11 && !hasWeeklyTowerCap && !hasTowerB13)
         {
             issues.Add(new HealthCheckIssue(
                 HealthDimension.LockoutConfigured,

@@ -326,13 +326,13 @@ public sealed class StageCardCompiler
             }
             case "B7":
             {
-                var loot = (int)Math.Round(GetKnobDouble(effectiveKnobs, "legend_pity_battles", block.GetInt("legend_pity_battles", 3)));
+                var pityBattles = (int)Math.Round(GetKnobDouble(effectiveKnobs, "legend_pity_battles", block.GetInt("legend_pity_battles", 3)));
                 var ambush = (int)Math.Round(GetKnobDouble(effectiveKnobs, "legend_ambush_merit_cost", block.GetInt("legend_ambush_merit_cost", 2)));
                 var allowAmbush = block.GetBool("allow_legend_ambush", true);
-                capsules.Add(new StageKnobCapsuleDto("legend_pity_battles", $"传说 {loot} 场保底", $"{loot}场", false, "场"));
+                capsules.Add(new StageKnobCapsuleDto("legend_pity_battles", $"传说 {pityBattles} 场保底", $"{pityBattles}场", false, "场"));
                 capsules.Add(new StageKnobCapsuleDto("prevent_gem_lock_swallow", "🔒严禁误吞镶嵌宝石/特技上锁装", "已锁死", true));
                 s = $"按等级段定向征集 60~80 环装、烹饪 40% 废菜、牡丹暗器、低级废兽决或指定野生宠（**`[🔒严禁误吞镶嵌宝石/特技上锁装]`**）"
-                    + (allowAmbush ? $"；缺货可耗 {ambush} 点功德开启 15 分钟专属传说救急暗雷（**`[传说 {loot} 场保底必掉]`**）" : "")
+                    + (allowAmbush ? $"；缺货可耗 {ambush} 点功德开启 15 分钟专属传说救急暗雷（**`[传说 {pityBattles} 场保底必掉]`**）" : "")
                     + "，经统一账本原子销毁记入回笼账";
                 break;
             }

@@ -121,25 +121,25 @@ public sealed class InMemorySixthManRescueContractProvider : ISixthManRescueCont
         var expRatio = Math.Clamp(expPenaltyRatio, 0.01, 0.3);
         var durabilityRatio = Math.Clamp(durabilityLossRatio, 0.02, 0.05);
 
-        var silverDeducted = Math.Max(0L, currentSilver);
-        var expDeducted = Math.Max(0L, currentExp);
+        var availableSilver = Math.Max(0L, currentSilver);
+        var availableExp = Math.Max(0L, currentExp);
         // With positive silver the penalty is a share of it, at least 1: 2,000 silver at 0.10
         // gives 200. With zero or negative silver it falls back to a flat amount, the larger of
         // 500 and level × 50, so level 40 gives 2,000.
-        var silverPenalty = silverDeducted > 0L
-            ? Math.Max(1L, (long)Math.Round(silverDeducted * silverRatio))
+        var silverPenalty = availableSilver > 0L
+            ? Math.Max(1L, (long)Math.Round(availableSilver * silverRatio))
             : Math.Max(1L * 500L, playerLevel * 50L);
         // Only a positive balance caps the penalty; the flat fallback for an empty purse is not
         // capped.
-        if (silverDeducted > 0L && silverPenalty > silverDeducted)
+        if (availableSilver > 0L && silverPenalty > availableSilver)
         {
-            silverPenalty = silverDeducted;
+            silverPenalty = availableSilver;
         }
 
         // Experience follows the same pattern without a cap: 10,000 at 0.05 gives 500, and with
         // none the fallback is the larger of 1,000 and level × 120.
-        var expPenalty = expDeducted > 0L
-            ? Math.Max(1L, (long)Math.Round(expDeducted * expRatio))
+        var expPenalty = availableExp > 0L
+            ? Math.Max(1L, (long)Math.Round(availableExp * expRatio))
             : Math.Max(1L * 1000L, playerLevel * 120L);
 
         // Points are taken from a fixed base of 500, so the clamped ratio of 0.02 to 0.05 gives 10

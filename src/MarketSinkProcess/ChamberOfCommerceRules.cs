@@ -192,9 +192,9 @@ public static class ChamberOfCommerceRules
         }
         // Without a supplied Random, the shared process-wide instance is used.
         var rngSelf = rng ?? Random.Shared;
-        double fixedVal = fixedRollZeroToOne ?? rngSelf.NextDouble();
+        double rawRoll = fixedRollZeroToOne ?? rngSelf.NextDouble();
         // The roll is capped just below 1 so a fixed value of 1.0 still falls in the last band.
-        double stratifiedRoll = Math.Clamp(fixedVal, 0.0, 0.999999);
+        double stratifiedRoll = Math.Clamp(rawRoll, 0.0, 0.999999);
         ChamberBuffRarityTier targetTier;
         double commonWeight = Math.Clamp(cfg.CommonTierWeight, 0.0, 1.0);
         // Rare weight is limited to what common leaves, so the ultra-rare band gets the remainder,
@@ -296,7 +296,7 @@ public static class ChamberOfCommerceRules
         // them to 90%–95%.
         double sanitizedRatio = Math.Clamp(contractDef.StatScalingRatio, cfg.MinStatScalingRatio, cfg.MaxStatScalingRatio);
         // Any currency other than xianyu, compared case-insensitively, is booked as a silver sink.
-        string factKey = string.Equals(contractDef.CurrencyKey, "xianyu", StringComparison.OrdinalIgnoreCase)
+        string sinkId = string.Equals(contractDef.CurrencyKey, "xianyu", StringComparison.OrdinalIgnoreCase)
             ? "sink.chamber.rescue_contract_xianyu"
             : "sink.chamber.rescue_contract_silver";
         return new RescueContractPurchaseEvaluation(
@@ -309,7 +309,7 @@ public static class ChamberOfCommerceRules
             sanitizedRatio,
             contractDef.IsPermanentCollection,
             Math.Max(1, contractDef.DailyUsesCap),
-            factKey);
+            sinkId);
     }
 
     /// <summary>
@@ -379,7 +379,7 @@ public static class ChamberOfCommerceRules
 
         double clampMinRatio = Math.Clamp(cfg.MinDurabilityLossRatio, 0.02, 0.05);
         double clampMaxRatio = Math.Clamp(cfg.MaxDurabilityLossRatio, clampMinRatio, 0.05);
-        double drawLossRatio = Math.Clamp(cfg.EquippedDurabilityLossRatio, clampMinRatio, clampMaxRatio);
+        double durabilityLossRatio = Math.Clamp(cfg.EquippedDurabilityLossRatio, clampMinRatio, clampMaxRatio);
         double maxCapLossRatio = Math.Clamp(cfg.EquippedDurabilityMaxCapLossRatio, 0.0, 0.05);
         double silverPenaltyRatio = Math.Clamp(cfg.SilverPenaltyRatio, 0.01, 0.5);
         double expPenaltyRatio = Math.Clamp(cfg.ExpPenaltyRatio, 0.01, 0.3);
@@ -402,10 +402,10 @@ public static class ChamberOfCommerceRules
             int appliedMaxCapLoss = sanitizedBaseMax - prospectiveMax;
             // Current-durability loss is a ratio of the max, at least 1, e.g. max 200 at 3% loses
             // 6.
-            double drawLossAmount = Math.Max(1.0, Math.Round(sanitizedBaseMax * drawLossRatio, 2));
+            double durabilityLossAmount = Math.Max(1.0, Math.Round(sanitizedBaseMax * durabilityLossRatio, 2));
             // Durability after the loss stays between 1 and the new lower max, so items are never
             // broken by a wipe.
-            double prospectiveAfter = Math.Clamp(item.CurrentDurability - drawLossAmount, 1.0, prospectiveMax);
+            double prospectiveAfter = Math.Clamp(item.CurrentDurability - durabilityLossAmount, 1.0, prospectiveMax);
             double prospectiveLost = Math.Max(0.0, item.CurrentDurability - prospectiveAfter);
             outcomes.Add(new EquippedItemDurabilityPenaltyOutcome(
                 item.ItemInstanceId,
@@ -426,9 +426,9 @@ public static class ChamberOfCommerceRules
             exemptThreshold,
             resolvedExpLoss,
             resolvedSilverLoss,
-            drawLossRatio,
+            durabilityLossRatio,
             outcomes,
             false,
-            $"角色 {playerLevel} 级（≥{exemptThreshold} 级）无援护契约 PvE 团灭重罚：扣除经验 {resolvedExpLoss:N0}、银两 {resolvedSilverLoss:N0} 两、全队穿戴装备耐久折损 {drawLossRatio * 100.0:0.#}%（共 {outcomes.Count} 件穿戴装备受损，100% 保留装备本体零销毁）。");
+            $"角色 {playerLevel} 级（≥{exemptThreshold} 级）无援护契约 PvE 团灭重罚：扣除经验 {resolvedExpLoss:N0}、银两 {resolvedSilverLoss:N0} 两、全队穿戴装备耐久折损 {durabilityLossRatio * 100.0:0.#}%（共 {outcomes.Count} 件穿戴装备受损，100% 保留装备本体零销毁）。");
     }
 }

@@ -35,15 +35,15 @@ public static class CookingAndRepairRules
         var vitalityConsumed = (long)normalizedActions * Math.Max(1, cfg.VitalityCostPerAction);
 
         // Without an injected generator, the shared process-wide instance is used.
-        var seededRng = rng ?? Random.Shared;
+        var drawRng = rng ?? Random.Shared;
         var outcomes = new List<CookingSingleDrawOutcome>(totalDraws);
         var hpCount = 0;
         var buffCount = 0;
         var scrapCount = 0;
         long totalHp = 0;
         long totalMp = 0;
-        string? expectedBuffId = null;
-        string? expectedBuffName = null;
+        string? latestBuffId = null;
+        string? latestBuffName = null;
 
         var effectiveReserveProb = Math.Clamp(cfg.ReserveSoupProbability, 0d, 1.0d);
         // The buff band is capped at whatever probability the reserve band leaves, so the two
@@ -60,7 +60,7 @@ public static class CookingAndRepairRules
 
             // A draw is consumed even when a guarantee overrides it, so the random sequence stays
             // aligned with the step index.
-            var draw = seededRng.NextDouble();
+            var draw = drawRng.NextDouble();
             CookingOutcomeKind kind;
 
             // 倒数第 2 抽且尚未抽中大补时，强制抽中大补
@@ -108,8 +108,8 @@ public static class CookingAndRepairRules
                 var buffEntry = cfg.BuffPool24h.Count > 0 ? cfg.BuffPool24h[step % cfg.BuffPool24h.Count] : new CookingGlobalBuffEntry();
                 // Only the last buff hit is reported in the batch result; earlier buff hits remain
                 // only in the per-draw outcomes.
-                expectedBuffId = buffEntry.BuffId;
-                expectedBuffName = buffEntry.NameZh;
+                latestBuffId = buffEntry.BuffId;
+                latestBuffName = buffEntry.NameZh;
                 outcomes.Add(new CookingSingleDrawOutcome(step + 1, kind, 0, 0, buffEntry.BuffId, buffEntry.NameZh, 0, 0));
             }
             else
@@ -132,8 +132,8 @@ public static class CookingAndRepairRules
             TotalReserveMpAdded: totalMp,
             TotalScrapDishItemsGranted: scrapCount,
             ScrapDishItemTemplateId: cfg.ScrapDishItemTemplateId,
-            LatestBuffId: expectedBuffId,
-            LatestBuffNameZh: expectedBuffName,
+            LatestBuffId: latestBuffId,
+            LatestBuffNameZh: latestBuffName,
             Draws: outcomes);
     }
 

@@ -162,8 +162,8 @@ public static class EightGemSynthesisRules
         var subGemsRequirement = new Dictionary<int, int>();
         // Indexed by grade; only the entry for the target grade is seeded, and each iteration adds
         // the lower grade's demand before that grade is visited.
-        long[] peakDemand = new long[clamped + 1];
-        peakDemand[clamped] = 1L;
+        long[] demandByGrade = new long[clamped + 1];
+        demandByGrade[clamped] = 1L;
         long accumulatedSilver = 0L;
         long accumulatedStamina = 0L;
 
@@ -171,7 +171,7 @@ public static class EightGemSynthesisRules
         // grade 2 and 8 at grade 1, and silver is 1×20,000 + 2×10,000 + 4×5,000 = 60,000.
         for (var g = clamped; g >= 2; g--)
         {
-            var currentDemand = peakDemand[g];
+            var currentDemand = demandByGrade[g];
             if (!curve.TryGetValue(g, out var rule))
             {
                 rule = new GemSynthesisGradeRule
@@ -186,7 +186,7 @@ public static class EightGemSynthesisRules
 
             // Only main gems feed the grade-1 demand; sub gems are counted separately by grade and
             // are not broken down into grade-1 gems.
-            peakDemand[g - 1] += currentDemand * rule.MainGemCount;
+            demandByGrade[g - 1] += currentDemand * rule.MainGemCount;
             accumulatedSilver += currentDemand * rule.SilverCost;
             accumulatedStamina += currentDemand * rule.StaminaCost;
             if (rule.SubGemCount > 0)
@@ -199,6 +199,6 @@ public static class EightGemSynthesisRules
             }
         }
 
-        return (peakDemand[1], accumulatedSilver, accumulatedStamina, subGemsRequirement);
+        return (demandByGrade[1], accumulatedSilver, accumulatedStamina, subGemsRequirement);
     }
 }

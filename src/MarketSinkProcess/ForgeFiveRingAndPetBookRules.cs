@@ -187,18 +187,18 @@ public static class ForgeFiveRingAndPetBookRules
 
         // Integer division before the cast: levels below 120 all scale by 1, 120–179 by 2, and so
         // on. Level 160 gives 2, not 2.67.
-        double rareScale = Math.Max(1, equipLevel / 60);
+        double levelScale = Math.Max(1, equipLevel / 60);
 
         switch (ringKind)
         {
             case PeakSnapshotSystemKind.WhiteStatReforge:
-                silverCost = cfg.WhiteReforgeSilverBase * (long)rareScale;
+                silverCost = cfg.WhiteReforgeSilverBase * (long)levelScale;
                 nextAttrs["伤害"] = Math.Round(equipLevel * 3.2 + dice.Next(-15, 45), 1);
                 nextAttrs["命中"] = Math.Round(equipLevel * 3.8 + dice.Next(-20, 55), 1);
                 break;
 
             case PeakSnapshotSystemKind.SmeltRefinement:
-                silverCost = cfg.SmeltSilverBase * (long)rareScale;
+                silverCost = cfg.SmeltSilverBase * (long)levelScale;
                 double curDef = nextAttrs.GetValueOrDefault("熔炼防御");
                 double curHp = nextAttrs.GetValueOrDefault("熔炼气血");
                 // Smelt values drift from the stored value rather than being rerolled, and stay
@@ -209,7 +209,7 @@ public static class ForgeFiveRingAndPetBookRules
                 break;
 
             case PeakSnapshotSystemKind.LingShiSingleLockQuench:
-                silverCost = cfg.LingShiSingleLockSilverBase * (long)rareScale;
+                silverCost = cfg.LingShiSingleLockSilverBase * (long)levelScale;
                 dustCost = cfg.LingShiSingleLockDustCost;
                 // The locked affix is written only when both key and value are given; otherwise
                 // the key keeps whatever value it had.
@@ -225,7 +225,7 @@ public static class ForgeFiveRingAndPetBookRules
             // suit name is returned but the score is still rolled.
             case PeakSnapshotSystemKind.SuitDianhuaDynamic:
             default:
-                silverCost = cfg.SuitDianhuaSilverBase * (long)rareScale;
+                silverCost = cfg.SuitDianhuaSilverBase * (long)levelScale;
                 if (cfg.EighteenCoreSuits.Count > 0)
                 {
                     suitApplied = cfg.EighteenCoreSuits[dice.Next(cfg.EighteenCoreSuits.Count)];

@@ -172,17 +172,16 @@ public sealed class Pan07BattleEnvState
         var hasWeatherSignal = !string.Equals(normalizedWeather, "none", StringComparison.Ordinal) || payload.WeatherIntensity.HasValue;
         var hasDimLikeSignal = !string.IsNullOrEmpty(overlay) || dimAlpha > 0f;
         var hasEnv = hasWeatherSignal || hasDimLikeSignal;
-        var firstFormationOnly = !payload.Reset && !string.IsNullOrEmpty(firework) && !hasEnv && string.IsNullOrEmpty(formation);
-        var firstSkill = !payload.Reset && !string.IsNullOrEmpty(formation) && !hasEnv;
+        var fireworksOnly = !payload.Reset && !string.IsNullOrEmpty(firework) && !hasEnv && string.IsNullOrEmpty(formation);
+        var formationWithoutEnv = !payload.Reset && !string.IsNullOrEmpty(formation) && !hasEnv;
         // Dim or overlay without a weather value keeps the current weather and its target
         // intensity while weather is active, so a dim change does not switch weather off. When
         // weather is already none, the full branch below runs instead.
         var dimOnlyWithoutReset = !payload.Reset && !hasWeatherSignal && hasDimLikeSignal && !string.Equals(_weather, "none", StringComparison.Ordinal);
 
         // Fireworks alone, or a formation without weather, overlay or dim, leave weather, overlay
-        // and the running fade untouched. The first flag also requires no formation, so it
-        // overlaps the second only in name.
-        if (firstFormationOnly || firstSkill) { }
+        // and the running fade untouched.
+        if (fireworksOnly || formationWithoutEnv) { }
         else if (dimOnlyWithoutReset)
         {
             _overlayPreset = overlay;
@@ -221,7 +220,7 @@ public sealed class Pan07BattleEnvState
             }
         }
 
-        Pan07FireworkCue? firstCompleted = null;
+        Pan07FireworkCue? spawnedFirework = null;
         if (!string.IsNullOrEmpty(firework))
         {
             // A requested count outside 1..32 is clamped. For example, 0 becomes 1 and 50 becomes
@@ -243,11 +242,11 @@ public sealed class Pan07BattleEnvState
             _fireworks.Add(cue);
             TotalFireworksSpawned++;
             // This returns the cue just spawned, not a finished one.
-            firstCompleted = cue;
+            spawnedFirework = cue;
         }
 
         RebuildSample();
-        return new Pan07EnvApplyResult(true, resetApplied, hasDimLikeSignal || (hadBgDim && !HasBgDim), firstCompleted, cleared, CurrentSample);
+        return new Pan07EnvApplyResult(true, resetApplied, hasDimLikeSignal || (hadBgDim && !HasBgDim), spawnedFirework, cleared, CurrentSample);
     }
 
     public Pan07EnvAdvanceResult Advance(double deltaSeconds)

@@ -564,11 +564,11 @@ public sealed class Pan12SkillSkinAndMountState
         if (string.IsNullOrEmpty(identity))
             return default;
 
-        var k2 = new AvatarEffectKey(payload.Unit, identity);
+        var identityKey = new AvatarEffectKey(payload.Unit, identity);
         if (!candidateAssetAvailable)
         {
             // 候选不存在：移除已有 entry 并返回 DegradedAndCompleted=true，调用方通常直接跳过渲染
-            var prior = _avatarEffects.Remove(k2, out var priorEntry) ? new[] { priorEntry } : Array.Empty<Pan12AvatarEffectEntry>();
+            var prior = _avatarEffects.Remove(identityKey, out var priorEntry) ? new[] { priorEntry } : Array.Empty<Pan12AvatarEffectEntry>();
             return new Pan12AvatarEffectUpdateResult(true, Cleared: prior.Length > 0, ShouldMountVisual: false, DegradedAndCompleted: true, Entry: null,
                 RemovedEntries: prior);
         }
@@ -592,7 +592,7 @@ public sealed class Pan12SkillSkinAndMountState
 
         // Re-registering the same identity replaces the entry, resets elapsed time and takes a new
         // registration order.
-        _avatarEffects[k2] = entry;
+        _avatarEffects[identityKey] = entry;
         return new Pan12AvatarEffectUpdateResult(true, Cleared: false, ShouldMountVisual: true, DegradedAndCompleted: false, Entry: entry,
             RemovedEntries: Array.Empty<Pan12AvatarEffectEntry>());
     }

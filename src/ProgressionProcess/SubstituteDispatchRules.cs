@@ -182,7 +182,7 @@ public static class SubstituteDispatchRules
         var normalizedB11 = Math.Clamp(b11DecayMultiplier, 0d, 2d);
         // Example: 0.9 × 1.2 = 1.08; 0.85 × 0.5 = 0.425. Because B11 can reach 2, the effective
         // ratio can go as high as 2.0, above the base maximum.
-        var b11 = Math.Round(normalizedRequestedRatio * normalizedB11, 4);
+        var effectiveRatio = Math.Round(normalizedRequestedRatio * normalizedB11, 4);
 
         // Checks run in a fixed order (gameplay, then crush badge, then partner), and the reason
         // returned is from the first one that fails.
@@ -254,7 +254,7 @@ public static class SubstituteDispatchRules
 
         return new SubstituteDispatchPlan(
             Allowed: true,
-            MessageZh: $"替补伙伴【{substituteId}】派遣核验通过：消耗 {tokensConsumed} 枚巡查令，按 {normalizedRequestedRatio:P0}×B11({normalizedB11:P0})={b11:P1} 结算收益并产出 {dispatchNotesProduced} 份【办差札记】。",
+            MessageZh: $"替补伙伴【{substituteId}】派遣核验通过：消耗 {tokensConsumed} 枚巡查令，按 {normalizedRequestedRatio:P0}×B11({normalizedB11:P0})={effectiveRatio:P1} 结算收益并产出 {dispatchNotesProduced} 份【办差札记】。",
             GameplayId: gameplayId.Trim(),
             SubstituteRoleId: substituteId,
             RingCount: normalizedRingCount,
@@ -262,7 +262,7 @@ public static class SubstituteDispatchRules
             PatrolTokensRequired: tokensConsumed,
             BaseRewardRatio: normalizedRequestedRatio,
             B11DecayMultiplier: normalizedB11,
-            EffectiveRewardMultiplier: b11,
+            EffectiveRewardMultiplier: effectiveRatio,
             DispatchNoteTemplateId: dispatchNoteTemplateId,
             DispatchNotesGranted: dispatchNotesProduced
         );

@@ -156,10 +156,10 @@ public sealed class QuestService
             if (obj is null)
                 continue;
 
-            var curStatus = state.GetObjectiveCurrent(def.QuestId, obj.Id);
+            var curCount = state.GetObjectiveCurrent(def.QuestId, obj.Id);
             // An objective already at Count is skipped and reports no outcome, so a full objective
             // never appears twice.
-            if (curStatus >= obj.Count) continue;
+            if (curCount >= obj.Count) continue;
 
             var newCur = state.AddObjective(def.QuestId, obj.Id, amount);
             // Progress is clamped to Count; e.g. Count 10, current 8, amount 5 gives 13, stored

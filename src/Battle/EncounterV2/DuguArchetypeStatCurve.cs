@@ -401,7 +401,7 @@ public static class DuguArchetypeStatCurve
         var magDefBase = (int)Math.Floor(spirit * (35d / 100d) + lv * (80d / 100d));
         // Dodge uses at least 10 as its base, so levels 1 to 5 share the same dodge base before
         // DodgeMult is applied.
-        var hitBase = Math.Max(10, lv * 2);
+        var dodgeBase = Math.Max(10, lv * 2);
 
         // Every multiplied stat is floored and then kept at 1 or more, so a tiny multiplier can
         // never produce zero or negative stats.
@@ -414,7 +414,7 @@ public static class DuguArchetypeStatCurve
         // Hit follows the already-multiplied damage, so DamageMult also raises hit. For example,
         // damage 90 gives hit 99.
         var hit = Math.Max(1, (int)Math.Floor(damage * (110d / 100d)));
-        var dodge = Math.Max(1, (int)Math.Floor(hitBase * def.DodgeMult));
+        var dodge = Math.Max(1, (int)Math.Floor(dodgeBase * def.DodgeMult));
 
         // 特殊属性按原型动态生成
         var fixedDamage = def.DuguBaseKind == "固伤"

@@ -473,8 +473,8 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
             if (rng == null)
             {
                 // Ties in weight keep pool order, so the first heaviest candidate wins.
-                var guard = slot.CandidatePool.OrderByDescending(c => c.Weight).First();
-                return (guard.UnitTemplateId, guard.OverrideRole ?? slot.Role, guard.DisplayNameOverride ?? slot.DisplayNameOverride);
+                var heaviest = slot.CandidatePool.OrderByDescending(c => c.Weight).First();
+                return (heaviest.UnitTemplateId, heaviest.OverrideRole ?? slot.Role, heaviest.DisplayNameOverride ?? slot.DisplayNameOverride);
             }
 
             // 先单独跑芬妖幼雏概率判定

@@ -138,10 +138,10 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
 
             if (spec.ActionType == GambitActionType.NormalAttack)
             {
-                var selfTarget = SelectTarget(spec, actor, room, roomState, rng);
-                if (selfTarget == null) return false;
+                var attackTarget = SelectTarget(spec, actor, room, roomState, rng);
+                if (attackTarget == null) return false;
                 resolvedSkillName = "普通攻击";
-                target = selfTarget;
+                target = attackTarget;
                 return true;
             }
 
@@ -774,20 +774,20 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
 
         public static NeutralProtectedCheckResult EvaluateNeutralProtectedState(BattleRoom room)
         {
-            var allAllies = GetUnitsOnSide(room, BattleSide.Player2);
-            var protectedUnits = allAllies.Where(u => GetUnitRole(u, room) == SlotRole.NeutralProtected).ToList();
+            var enemySideUnits = GetUnitsOnSide(room, BattleSide.Player2);
+            var protectedUnits = enemySideUnits.Where(u => GetUnitRole(u, room) == SlotRole.NeutralProtected).ToList();
             if (protectedUnits.Count == 0)
             {
                 return new NeutralProtectedCheckResult(
                     HasProtectedUnits: false,
                     ShouldTriggerImmediateAllyWin: false,
                     SurvivedProtectedUnitCount: 0,
-                    AliveHostileEnemyCount: allAllies.Count(u => u.IsAlive && !u.IsRemoved),
+                    AliveHostileEnemyCount: enemySideUnits.Count(u => u.IsAlive && !u.IsRemoved),
                     BonusTags: Array.Empty<string>());
             }
 
             int survivedProtected = protectedUnits.Count(u => u.IsAlive && !u.IsRemoved);
-            int survivedGuard = allAllies.Where(u => GetUnitRole(u, room) != SlotRole.NeutralProtected)
+            int survivedGuard = enemySideUnits.Where(u => GetUnitRole(u, room) != SlotRole.NeutralProtected)
                 .Count(u => u.IsAlive && !u.IsRemoved);
 
             // A protected unit counts as survived only when no guard on its side is still alive.

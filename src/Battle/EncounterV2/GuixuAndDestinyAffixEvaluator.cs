@@ -68,7 +68,7 @@ public static class GuixuAndDestinyAffixEvaluator
 
         // The bitmap holds cleared floors, so the first-clear reward is open when the bit is not
         // set.
-        var isFirstClear = IsFloorFirstCleared(currentMonthClearedBitmap, clamped);
+        var alreadyCleared = IsFloorFirstCleared(currentMonthClearedBitmap, clamped);
 
         return new MizongFloorResolution(
             Floor: clamped,
@@ -77,7 +77,7 @@ public static class GuixuAndDestinyAffixEvaluator
             EncounterId: encounterId,
             BossCount: 1,
             GuardCount: 9,
-            IsFirstClearAvailable: !isFirstClear);
+            IsFirstClearAvailable: !alreadyCleared);
     }
 
     /// <summary>

@@ -167,68 +167,68 @@ namespace Lordemex.SharedLogic.BattleProcess.Scene
             int enemyCount = 0;
             foreach (var slot in enemySlots.Take(MaxEnemiesPerSide))
             {
-                var ch = data.Enemies.FirstOrDefault(e => e.Id == slot.EntityId);
-                if (ch == null)
+                var enemy = data.Enemies.FirstOrDefault(e => e.Id == slot.EntityId);
+                if (enemy == null)
                 {
                     Console.WriteLine($"[LineupBattleFixture] WARNING · enemy slot {slot.SlotIndex} entityId={slot.EntityId} enemy 0 数据 · 跳");
                     continue;
                 }
                 // 倒推修炼 · 沿 Lv 反推 attack/magic/defense/magicDefense 4 项 · 数据有值时优先
-                var (atkCult, defCult, magCult, mdCult) = MonsterCultivationDeriver.DeriveAll(ch.Level);
+                var (atkCult, defCult, magCult, mdCult) = MonsterCultivationDeriver.DeriveAll(enemy.Level);
                 var petU = new BattlePet
                 {
-                    ModelKey = ch.Model,
-                    InstanceId = $"P2_{slot.SlotIndex}_{ch.Model}_{ch.Id}",
+                    ModelKey = enemy.Model,
+                    InstanceId = $"P2_{slot.SlotIndex}_{enemy.Model}_{enemy.Id}",
                     Number = playerCount + enemyCount + 1,
                     Side = BattleSide.Player2,
                     Type = UnitType.Pet,
-                    Level = ch.Level,
-                    Name = ch.Name,
+                    Level = enemy.Level,
+                    Name = enemy.Name,
                     Sect = string.Empty,
-                    Element = ch.Element,
-                    IsEliteBoss = ch.Variant == "头领", // 沿 C# 默测试 行为常量
-                    BattleSkills = ch.Skills.Select(n => new SkillInstance
+                    Element = enemy.Element,
+                    IsEliteBoss = enemy.Variant == "头领", // 沿 C# 默测试 行为常量
+                    BattleSkills = enemy.Skills.Select(n => new SkillInstance
                     {
                         Name = n,
                         SkillId = SkillCatalogTextRegistry.TryGetId(n, out var nid) ? nid : 0,
                         Source = "天生" // 怪物技能默认天生
                     }).ToList(),
-                    Hp = ch.Hp,
-                    MaxHp = ch.Hp,
-                    TrueMaxHp = ch.Hp,
-                    Mp = ch.Mp,
-                    MaxMp = ch.Mp,
+                    Hp = enemy.Hp,
+                    MaxHp = enemy.Hp,
+                    TrueMaxHp = enemy.Hp,
+                    Mp = enemy.Mp,
+                    MaxMp = enemy.Mp,
                     ActionBarProgress = 0,
                     FormationSlot = enemyCount + 1,
                     SlotIndex = 5 + enemyCount, // 沿 C# 默测试 行为常量（enemy 槽位偏移）
                     Derived = new DerivedStats
                     {
-                        Hp = ch.Hp, Mp = ch.Mp, MaxHp = ch.Hp, MaxMp = ch.Mp,
-                        Hit = ch.Hit, Damage = ch.Damage, MagicDamage = ch.MagicDamage,
-                        Defense = ch.Defense, MagicDefense = ch.MagicDefense, Speed = ch.Speed,
+                        Hp = enemy.Hp, Mp = enemy.Mp, MaxHp = enemy.Hp, MaxMp = enemy.Mp,
+                        Hit = enemy.Hit, Damage = enemy.Damage, MagicDamage = enemy.MagicDamage,
+                        Defense = enemy.Defense, MagicDefense = enemy.MagicDefense, Speed = enemy.Speed,
                         // 物暴 + 4 项修炼 + 固定伤害 + 治疗能力 + 封印命中/抵抗封印等级
-                        PhysicalCritLevel = ch.PhysicalCritLevel,
-                        AttackCultivation = ch.攻击修炼 > 0 ? ch.攻击修炼 : atkCult,
-                        MagicCultivation = ch.法术修炼 > 0 ? ch.法术修炼 : magCult,
-                        PhysicalDefenseCultivation = ch.防御修炼 > 0 ? ch.防御修炼 : defCult,
-                        MagicDefenseCultivation = ch.抗法修炼 > 0 ? ch.抗法修炼 : mdCult,
-                        FixedDamage = ch.固定伤害,
-                        HealingPower = ch.治疗能力,
-                        SealHitLevel = ch.封印命中等级,
-                        SealResistLevel = ch.抵抗封印等级
+                        PhysicalCritLevel = enemy.PhysicalCritLevel,
+                        AttackCultivation = enemy.攻击修炼 > 0 ? enemy.攻击修炼 : atkCult,
+                        MagicCultivation = enemy.法术修炼 > 0 ? enemy.法术修炼 : magCult,
+                        PhysicalDefenseCultivation = enemy.防御修炼 > 0 ? enemy.防御修炼 : defCult,
+                        MagicDefenseCultivation = enemy.抗法修炼 > 0 ? enemy.抗法修炼 : mdCult,
+                        FixedDamage = enemy.固定伤害,
+                        HealingPower = enemy.治疗能力,
+                        SealHitLevel = enemy.封印命中等级,
+                        SealResistLevel = enemy.抵抗封印等级
                     },
                     // 喂 LineupEnemyData 捕捉相关值接 BattlePet
-                    Catchable = ch.Catchable,
-                    IsHidden = ch.IsHidden,
-                    IsMutated = ch.IsMutated
+                    Catchable = enemy.Catchable,
+                    IsHidden = enemy.IsHidden,
+                    IsMutated = enemy.IsMutated
                 };
                 room.Player2.Pets.Add(petU);
                 room.ActionBarOrder.Add(petU);
                 // 怪物减伤态（物伤减少/法伤减少）灌初始态 · fields["减伤系数百分"] = floor(coef*100)
-                AttachCategoryDamageReduction(petU, "物伤减少态", ch.物伤减少);
-                AttachCategoryDamageReduction(petU, "法伤减少态", ch.法伤减少);
+                AttachCategoryDamageReduction(petU, "物伤减少态", enemy.物伤减少);
+                AttachCategoryDamageReduction(petU, "法伤减少态", enemy.法伤减少);
                 enemyCount++;
-                BattleDiag.V($"[LineupBattleFixture] +enemy#{enemyCount} {petU.Name} Lv{petU.Level} HP={petU.MaxHp} model={petU.Name} 物伤减少={ch.物伤减少} 法伤减少={ch.法伤减少} 阵法={(string.IsNullOrEmpty(ch.附加阵法)?"普通":ch.附加阵法)}");
+                BattleDiag.V($"[LineupBattleFixture] +enemy#{enemyCount} {petU.Name} Lv{petU.Level} HP={petU.MaxHp} model={petU.Name} 物伤减少={enemy.物伤减少} 法伤减少={enemy.法伤减少} 阵法={(string.IsNullOrEmpty(enemy.附加阵法)?"普通":enemy.附加阵法)}");
             }
 
             // 灌入玩家宠物（加入 ActionBarOrder）

@@ -33,7 +33,7 @@ public static class ActionArgs
             case JsonElement je when je.ValueKind == JsonValueKind.String:
                 // Uses the current culture, unlike the plain string case below, which parses with
                 // the invariant culture.
-                return int.TryParse(je.GetString(), out var je1) ? je1 : dflt;
+                return int.TryParse(je.GetString(), out var parsed) ? parsed : dflt;
             case string s when int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out var n):
                 return n;
             default:

@@ -86,19 +86,19 @@ public sealed class QuestCatalog
 			}
 			return new QuestCatalog(dictionary, new Dictionary<string, IReadOnlyList<QuestNpcDialogueBinding>>(StringComparer.OrdinalIgnoreCase));
 		}
-		foreach (string text in Directory.EnumerateFiles(questsDir, "*.json"))
+		foreach (string filePath in Directory.EnumerateFiles(questsDir, "*.json"))
 		{
 			try
 			{
-				string json = File.ReadAllText(text);
+				string json = File.ReadAllText(filePath);
 				QuestDefinition? questDefinition = JsonSerializer.Deserialize<QuestDefinition>(json);
 				if (questDefinition == null)
 				{
-					BattleLog.Warn("[QuestCatalog] 反序列化空 file=" + text + " · 跳");
+					BattleLog.Warn("[QuestCatalog] 反序列化空 file=" + filePath + " · 跳");
 				}
 				else if (dictionary.ContainsKey(questDefinition.QuestId))
 				{
-					BattleLog.Warn($"[QuestCatalog] quest_id 重复={questDefinition.QuestId} file={text} · 跳后者");
+					BattleLog.Warn($"[QuestCatalog] quest_id 重复={questDefinition.QuestId} file={filePath} · 跳后者");
 				}
 				else
 				{
@@ -108,10 +108,10 @@ public sealed class QuestCatalog
 			}
 			catch (Exception ex)
 			{
-				BattleLog.Warn("[QuestCatalog] 解析失败 file=" + text + " · 跳", ex);
+				BattleLog.Warn("[QuestCatalog] 解析失败 file=" + filePath + " · 跳", ex);
 			}
 		}
-		Dictionary<string, IReadOnlyList<QuestNpcDialogueBinding>> item = BuildByNpcKey(dictionary.Values);
+		Dictionary<string, IReadOnlyList<QuestNpcDialogueBinding>> byNpcKey = BuildByNpcKey(dictionary.Values);
 		// The swap runs only after every file is parsed, so lookups see the old strings or the
 		// complete new set, never a partial one.
 		if (inlineStringStaging != null)
@@ -119,7 +119,7 @@ public sealed class QuestCatalog
 			LocalizationService.Instance.ReplaceInlineStrings(inlineStringStaging);
 		}
 		BattleLog.Info($"[QuestCatalog] 加载完成 · {dictionary.Count} 个任务定义 · dir={questsDir}");
-		return new QuestCatalog(dictionary, item);
+		return new QuestCatalog(dictionary, byNpcKey);
 	}
 
 	public static void Reload()
@@ -262,14 +262,14 @@ public sealed class QuestCatalog
 		}
 		// Strings register under quest_key when given, otherwise "quest.{id}", e.g. quest 105
 		// gives "quest.105".
-		string text = (string.IsNullOrWhiteSpace(def.QuestKey) ? $"quest.{def.QuestId}" : def.QuestKey.Trim());
+		string ownerKey = (string.IsNullOrWhiteSpace(def.QuestKey) ? $"quest.{def.QuestId}" : def.QuestKey.Trim());
 		if (staging != null)
 		{
-			staging.Register(text, def.Strings, "zh-CN");
+			staging.Register(ownerKey, def.Strings, "zh-CN");
 		}
 		else
 		{
-			LocalizationService.Instance.RegisterInlineStrings(text, def.Strings, "zh-CN");
+			LocalizationService.Instance.RegisterInlineStrings(ownerKey, def.Strings, "zh-CN");
 		}
 	}
 
@@ -305,12 +305,12 @@ public sealed class QuestCatalog
 				value.Add(new QuestNpcDialogueBinding(item, npcDialogue, sceneId, npcId, normalizedNpcKey));
 			}
 		}
-		Dictionary<string, IReadOnlyList<QuestNpcDialogueBinding>> dictionary2 = new Dictionary<string, IReadOnlyList<QuestNpcDialogueBinding>>(dictionary.Count, StringComparer.OrdinalIgnoreCase);
-		foreach (KeyValuePair<string, List<QuestNpcDialogueBinding>> item2 in dictionary)
+		Dictionary<string, IReadOnlyList<QuestNpcDialogueBinding>> result = new Dictionary<string, IReadOnlyList<QuestNpcDialogueBinding>>(dictionary.Count, StringComparer.OrdinalIgnoreCase);
+		foreach (KeyValuePair<string, List<QuestNpcDialogueBinding>> pair in dictionary)
 		{
 			// Highest priority first, then lower quest id, then fragment id by ordinal, so the
 			// order is the same whatever order the files were read in.
-			item2.Value.Sort(delegate(QuestNpcDialogueBinding a, QuestNpcDialogueBinding b)
+			pair.Value.Sort(delegate(QuestNpcDialogueBinding a, QuestNpcDialogueBinding b)
 			{
 				int num = b.Fragment.Priority.CompareTo(a.Fragment.Priority);
 				if (num != 0)
@@ -320,9 +320,9 @@ public sealed class QuestCatalog
 				num = a.Quest.QuestId.CompareTo(b.Quest.QuestId);
 				return (num == 0) ? string.Compare(a.Fragment.FragmentId, b.Fragment.FragmentId, StringComparison.Ordinal) : num;
 			});
-			dictionary2[item2.Key] = item2.Value.AsReadOnly();
+			result[pair.Key] = pair.Value.AsReadOnly();
 		}
-		return dictionary2;
+		return result;
 	}
 
 	public QuestDefinition? TryGet(int questId)

@@ -29,12 +29,12 @@ public static class BattleUnitFootScaleMath
     {
         // A base scale near zero is treated as 1 to avoid division by zero; a negative base is
         // kept, so a mirrored base flips the ratio's sign.
-        var absBaseX = MathF.Abs(baseScaleX) < 0.0001f ? 1f : baseScaleX;
-        var absBaseY = MathF.Abs(baseScaleY) < 0.0001f ? 1f : baseScaleY;
+        var safeBaseX = MathF.Abs(baseScaleX) < 0.0001f ? 1f : baseScaleX;
+        var safeBaseY = MathF.Abs(baseScaleY) < 0.0001f ? 1f : baseScaleY;
         var targetX = SanitizeScale(targetScaleX);
         var targetY = SanitizeScale(targetScaleY);
-        var ratioX = targetX / absBaseX;
-        var ratioY = targetY / absBaseY;
+        var ratioX = targetX / safeBaseX;
+        var ratioY = targetY / safeBaseY;
         // The position is scaled about the foot anchor, so the anchor stays fixed. Example: base y
         // 10, anchor 0, base scale 1, target 2 gives y 20.
         var posX = footAnchorX + (basePosX - footAnchorX) * ratioX;

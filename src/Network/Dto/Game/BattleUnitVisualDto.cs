@@ -52,7 +52,7 @@ public sealed class BattleRoleBadgeTracker
             return default;
 
         var key = payload.BadgeKey.Trim();
-        var oldKey = (payload.Unit, key);
+        var metaKey = (payload.Unit, key);
 
         // A forced clear takes effect even when the payload says visible.
         if (!payload.Visible || forceClearAllSources)
@@ -60,7 +60,7 @@ public sealed class BattleRoleBadgeTracker
             if (forceClearAllSources)
             {
                 var forced = _multiSource.ForceClearStatus(payload.Unit, key);
-                _meta.Remove(oldKey);
+                _meta.Remove(metaKey);
                 // Changed and ShouldUnloadVisual both follow whether the forced clear removed
                 // anything.
                 return new BattleRoleBadgeMutationResult(forced, forced, null);
@@ -74,13 +74,13 @@ public sealed class BattleRoleBadgeTracker
             // visual must unload.
             if (release.ShouldUnloadVisual)
             {
-                _meta.Remove(oldKey);
+                _meta.Remove(metaKey);
                 return new BattleRoleBadgeMutationResult(true, true, null);
             }
 
             // Other sources remain, so the badge is rebuilt with its stored slot and pulse tick,
             // and the label comes from the new summary.
-            if (release.Summary != null && _meta.TryGetValue(oldKey, out var remaining))
+            if (release.Summary != null && _meta.TryGetValue(metaKey, out var remaining))
             {
                 var keptBadge = new BattleRoleBadgeState(
                     payload.Unit,
@@ -102,23 +102,23 @@ public sealed class BattleRoleBadgeTracker
         var pulseUntil = currentTick + Math.Max(0, pulseTicks);
 
         // With no explicit source, the refresh goes to source 0 instead of acquiring a new one.
-        var muRes = explicitSourceUnit.HasValue
+        var multiSourceResult = explicitSourceUnit.HasValue
             ? _multiSource.Acquire(payload.Unit, key, explicitSourceUnit.Value, stacks, remainingTurns, isPermanent, showRedDot, label)
             : _multiSource.RefreshSource(payload.Unit, key, 0, stacks, remainingTurns, isPermanent, showRedDot, label);
 
         // If the result is not visually active, no metadata is written and the default result
         // reports no change.
-        if (!muRes.IsVisualActive || muRes.Summary == null)
+        if (!multiSourceResult.IsVisualActive || multiSourceResult.Summary == null)
             return default;
 
-        _meta[oldKey] = (slot, pulseUntil);
+        _meta[metaKey] = (slot, pulseUntil);
         var badge = new BattleRoleBadgeState(
             payload.Unit,
             key,
-            muRes.Summary.Label,
+            multiSourceResult.Summary.Label,
             slot,
             pulseUntil,
-            muRes.Summary);
+            multiSourceResult.Summary);
 
         return new BattleRoleBadgeMutationResult(true, false, badge);
     }
@@ -127,11 +127,11 @@ public sealed class BattleRoleBadgeTracker
     {
         if (unitId == 0 || string.IsNullOrWhiteSpace(badgeKey)) return null;
         var key = badgeKey.Trim();
-        if (!_meta.TryGetValue((unitId, key), out var ls)) return null;
-        var sum = _multiSource.GetSummary(unitId, key);
+        if (!_meta.TryGetValue((unitId, key), out var meta)) return null;
+        var summary = _multiSource.GetSummary(unitId, key);
         // Metadata without a live summary is treated as no badge.
-        if (sum == null) return null;
-        return new BattleRoleBadgeState(unitId, key, sum.Label, ls.Slot, ls.PulseUntilTick, sum);
+        if (summary == null) return null;
+        return new BattleRoleBadgeState(unitId, key, summary.Label, meta.Slot, meta.PulseUntilTick, summary);
     }
 
     public IReadOnlyList<BattleRoleBadgeState> GetUnitBadges(int unitId)
@@ -142,9 +142,9 @@ public sealed class BattleRoleBadgeTracker
         // Badges are returned in ordinal key order, so callers get a stable order.
         foreach (var kv in _meta.Where(p => p.Key.Unit == unitId).OrderBy(p => p.Key.BadgeKey, StringComparer.Ordinal))
         {
-            var sum = _multiSource.GetSummary(kv.Key.Unit, kv.Key.BadgeKey);
-            if (sum == null) continue;
-            list.Add(new BattleRoleBadgeState(kv.Key.Unit, kv.Key.BadgeKey, sum.Label, kv.Value.Slot, kv.Value.PulseUntilTick, sum));
+            var summary = _multiSource.GetSummary(kv.Key.Unit, kv.Key.BadgeKey);
+            if (summary == null) continue;
+            list.Add(new BattleRoleBadgeState(kv.Key.Unit, kv.Key.BadgeKey, summary.Label, kv.Value.Slot, kv.Value.PulseUntilTick, summary));
         }
 
         return list;
