@@ -176,10 +176,10 @@ public static class DirectorGameplayCatalogPresets
         var units = new[]
         {
             P(1,"Boss 主怪","血煞鬼王·主","吸血鬼",lv+3,(int)(bossHp*2.4),(int)(bossStrikeAtk*1.35),(int)(bossStrikeAtk*1.25),bossRampageAtk,bossRampageAtk,(int)Math.Round(bossSpd*1.08),new[]{"横扫千军","高级必杀","高级神佑复生"},"Gambit: 气血>50%点杀最高伤，否则群秒"),
-            P(2,"护法精锐","幽冥牛头","牛头",lv+1,(int)(bossHp*1.3),(int)(bossStrikeAtk*1.15),(int)(bossStrikeAtk),(int)(bossRampageAtk*1.2),(int)(bossRampageAtk*0.9),(int)Math.Round(bossSpd*0.98),new[]{"破血狂攻","高级反震"},"Gambit: 集火残血单位"),
-            P(3,"法系护法","勾魂马面","马面",lv+1,(int)(bossHp*1.2),(int)(bossStrikeAtk),(int)(bossStrikeAtk*1.25),(int)(bossRampageAtk*0.9),(int)(bossRampageAtk*1.2),(int)Math.Round(bossSpd*0.84),new[]{"龙卷雨击","高级法术连击"},"Gambit: 首回合群秒压血线"),
+            P(2,"护法精锐","幽冥牛头","牛头",lv+1,(int)(bossHp*1.3),(int)(bossStrikeAtk*1.15),bossStrikeAtk,(int)(bossRampageAtk*1.2),(int)(bossRampageAtk*0.9),(int)Math.Round(bossSpd*0.98),new[]{"破血狂攻","高级反震"},"Gambit: 集火残血单位"),
+            P(3,"法系护法","勾魂马面","马面",lv+1,(int)(bossHp*1.2),bossStrikeAtk,(int)(bossStrikeAtk*1.25),(int)(bossRampageAtk*0.9),(int)(bossRampageAtk*1.2),(int)Math.Round(bossSpd*0.84),new[]{"龙卷雨击","高级法术连击"},"Gambit: 首回合群秒压血线"),
             P(4,"封印干扰","夜游幽灵","野鬼",lv,bossHp,(int)(bossStrikeAtk*0.9),(int)(bossStrikeAtk*0.9),bossRampageAtk,bossRampageAtk,(int)Math.Round(bossSpd*1.18),new[]{"催眠符","笑里藏刀"},"Gambit: 优先封印愤怒≥100目标"),
-            P(5,"辅助恢复","孟婆侍女","画魂",lv,(int)(bossHp*1.15),(int)(bossStrikeAtk*0.85),(int)(bossStrikeAtk),bossRampageAtk,(int)(bossRampageAtk*1.1),(int)Math.Round(bossSpd*1.02),new[]{"推气过宫","水清诀"},"Gambit: 主怪被封优先水清，否则群疗")
+            P(5,"辅助恢复","孟婆侍女","画魂",lv,(int)(bossHp*1.15),(int)(bossStrikeAtk*0.85),bossStrikeAtk,bossRampageAtk,(int)(bossRampageAtk*1.1),(int)Math.Round(bossSpd*1.02),new[]{"推气过宫","水清诀"},"Gambit: 主怪被封优先水清，否则群疗")
         };
 
         const int ghostsPerDay = 100;

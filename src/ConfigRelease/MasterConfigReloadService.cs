@@ -437,9 +437,7 @@ public sealed class MasterConfigReloadService
             ? "1.0.0"
             : string.Join("+", domains.Select(d => $"{d.DomainKey}:{d.CurrentVersion}"));
 
-        var globalReport = HealthCheckReport.Aggregate("global", globalVersion, children);
-
-        return globalReport;
+        return HealthCheckReport.Aggregate("global", globalVersion, children);
     }
 
     // ---- 内部组件：查找领域 & 铁律校验 ----

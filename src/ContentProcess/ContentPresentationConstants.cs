@@ -125,7 +125,7 @@ namespace Lordemex.SharedLogic.ContentProcess
             // A non-positive total skips the division and returns the end alpha, either 0 or 255,
             // immediately.
             if (total <= 0) return targetIsZero ? 0 : FaceOpaque;
-            return targetIsZero ? (double)d / total * 255 : (1 - (double)d / total) * 255;
+            return targetIsZero ? (double)d / total * FaceOpaque : (1 - (double)d / total) * FaceOpaque;
         }
     }
 }

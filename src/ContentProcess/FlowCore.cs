@@ -30,7 +30,7 @@ public static class FlowCore
                 snap.ActiveFlowId = plan.Document.Id;
                 // Locals are reset before the entry filter runs, so the filter sees default values
                 // and never leftovers from an earlier run.
-                snap.Locals = FlowSubflows.InitialLocals(plan);   // /40 横切：新运行永远从默认值开始，绝不继承旧局部值
+                snap.Locals = FlowSubflows.InitialLocals(plan);   // 横切：新运行永远从默认值开始，绝不继承旧局部值
                 // A non-null Admission skips the filter, so an already admitted run is not
                 // re-checked on restart.
                 if (entry.Filter is not null && snap.Admission is null)
@@ -78,9 +78,8 @@ public static class FlowCore
                     if (input.Port is not ("cancel" or "timeout"))   // cancel/timeout 是引擎出口，不需 options 校验
                     {
                         var optNode = plan.Nodes.Find(n => n.Id == snap.CurrentNode);
-                        var opts = optNode?.Params is { } np && np.ValueKind == System.Text.Json.JsonValueKind.Object && np.TryGetProperty("options", out var o) && o.ValueKind == System.Text.Json.JsonValueKind.Array
+                        var options = optNode?.Params is { } np && np.ValueKind == System.Text.Json.JsonValueKind.Object && np.TryGetProperty("options", out var o) && o.ValueKind == System.Text.Json.JsonValueKind.Array
                             ? o : default;
-                        var options = opts;
                         var found = false;
                         if (options.ValueKind == System.Text.Json.JsonValueKind.Array)
                             foreach (var opt in options.EnumerateArray())
@@ -91,7 +90,7 @@ public static class FlowCore
                         if (cp.TryGetProperty("result_key", out var rk))
                         {
                             var opt = options.EnumerateArray().Single(item => item.GetProperty("id").GetString() == input.Port);
-                            snap.Locals[rk.GetString()!] = opt.GetProperty("value");   // /40：本次流程内局部值
+                            snap.Locals[rk.GetString()!] = opt.GetProperty("value");   // 本次流程内局部值
                         }
                     }
                 }
@@ -103,7 +102,7 @@ public static class FlowCore
                 // Returned values are copied only on the completed port; other subflow outcomes
                 // leave parent locals untouched.
                 if (snap.WaitingCapability == "subflow" && input.Port == "completed")
-                    foreach (var kv in input.ReturnedValues) snap.Locals[kv.Key] = kv.Value; // /40 被调子流程显式暴露的结果回写父局部
+                    foreach (var kv in input.ReturnedValues) snap.Locals[kv.Key] = kv.Value; // 被调子流程显式暴露的结果回写父局部
                 var outs = plan.Edges.Where(e => e.From.NodeId == snap.CurrentNode && e.From.Port == input.Port).ToList();
                 if (outs.Count == 0)
                 {

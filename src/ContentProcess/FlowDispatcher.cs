@@ -156,9 +156,8 @@ public static class FlowDispatcher
                 {
                     // A child flow takes over the whole dispatch, so any remaining intents in this
                     // batch are not handled here.
-                    var call = FlowChildCalls.Drive(intent, snapshot0!, runs, content, sessions, rewardSink,
+                    return FlowChildCalls.Drive(intent, snapshot0!, runs, content, sessions, rewardSink,
                         facts, t, accountId, push);
-                    return call;
                 }
                 var ctx = new DispatchContext { ActivationId = intent.ActivationId, Snapshot = snapshot0!,
                     Content = FlowProgramContentStore.ForRun(snapshot0!.Program, content),

@@ -334,8 +334,7 @@ public static class FlowHost
         snapshot.Trace.Add($"{snapshot.Status}: {issue.Reason}");
         runs.Save(snapshot);
         // Accepted stays false here, so callers can tell a stop from a normal result.
-        var result = new HostResult { Status = snapshot.Status, BlockReason = issue.Reason, Diagnostics = { issue.Reason } };
-        return result;
+        return new HostResult { Status = snapshot.Status, BlockReason = issue.Reason, Diagnostics = { issue.Reason } };
     }
 
     /// <summary>

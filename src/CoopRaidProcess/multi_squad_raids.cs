@@ -167,7 +167,7 @@ namespace Lordemex.SharedLogic.CoopRaidProcess
         long GrantedReserveSilver,
         long GrantedExpCharacter,
         long GrantedExpPet,
-        int GrantedLowTaxMutualAidSlots, // (Check 10)
+        int GrantedLowTaxMutualAidSlots,
         IReadOnlyDictionary<int, int> GrantedItems, // ItemId -> Qty
         IReadOnlyList<string> EconomyLedgerTxIds,
         bool WasIdempotentReplay

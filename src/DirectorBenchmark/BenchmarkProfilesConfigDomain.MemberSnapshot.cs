@@ -158,13 +158,13 @@ namespace Lordemex.SharedLogic.DirectorBenchmark
             int equipMagicDefense = (int)Math.Round(equipLingPowerBase * 0.35 * bracketNorm);
 
             // 宝石
-            int gemDamage = CalcGemValue(8.0, outputGemGrade);
+            int gemDamage = CalcGemValue(GemCoefSun, outputGemGrade);
             int gemHit = CalcGemValue(GemCoefAgate, outputGemGrade);
-            int gemLingPower = CalcGemValue(6.0, outputGemGrade);
-            int gemDefense = CalcGemValue(12.0, armorGemGrade);
+            int gemLingPower = CalcGemValue(GemCoefSheli, outputGemGrade);
+            int gemDefense = CalcGemValue(GemCoefMoon, armorGemGrade);
             int gemMaxHp = CalcGemValue(GemCoefRay, armorGemGrade);
-            int gemSpeed = CalcGemValue(8.0, armorGemGrade);
-            int gemMagicDefense = CalcGemValue(12.0, armorGemGrade);
+            int gemSpeed = CalcGemValue(GemCoefBlack, armorGemGrade);
+            int gemMagicDefense = CalcGemValue(GemCoefJade, armorGemGrade);
 
             // Each role doubles a different armor-gem line: physical and support roles double
             // speed, while the other roles double defense. Only mages get the ling-power gem and

@@ -277,7 +277,7 @@ public static class EconomySankeyAggregator
         // triggered.
         var alertCount = radarItems.Count(r => r.IsAlertTriggered);
 
-        var report = new EconomySankeyReportDto(
+        return new EconomySankeyReportDto(
             AssetKey: descriptor.AssetKey,
             AssetNameZh: descriptor.DisplayNameZh,
             AssetCategory: descriptor.Category,
@@ -296,8 +296,6 @@ public static class EconomySankeyAggregator
             Links: links,
             DeviationRadar: radarItems,
             GeneratedAtUtc: DateTimeOffset.UtcNow);
-
-        return report;
     }
 
     /// <summary>

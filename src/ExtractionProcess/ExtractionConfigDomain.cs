@@ -49,7 +49,7 @@ namespace Lordemex.SharedLogic.ExtractionProcess
             lock (_sync)
             {
                 var c = Config.Rules;
-                var list = new List<KnobDescriptor>
+                return new List<KnobDescriptor>
                 {
                     new KnobDescriptor(
                         Key: "run_duration_seconds",
@@ -204,7 +204,6 @@ namespace Lordemex.SharedLogic.ExtractionProcess
                         LockedReasonZh: "安全铁律：搜打撤战败或超时只碎临时摸金囊，绝不损毁玩家自身已穿戴装备与主背包财产。"
                     )
                 };
-                return list;
             }
         }
 
@@ -533,7 +532,7 @@ namespace Lordemex.SharedLogic.ExtractionProcess
         /// </summary>
         public static SoudacheConfigDocument BuildDefaultConfig()
         {
-            var doc = new SoudacheConfigDocument
+            return new SoudacheConfigDocument
             {
                 SchemaVersion = "1.0.0",
                 SystemDomain = "gp.hardcore.soudache",
@@ -593,7 +592,6 @@ namespace Lordemex.SharedLogic.ExtractionProcess
                     }
                 }
             };
-            return doc;
         }
     }
 }

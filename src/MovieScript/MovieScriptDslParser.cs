@@ -264,11 +264,11 @@ public static partial class MovieScriptDslParser
         // These defaults apply when SCRIPT_START omits the field: scene 1001, and start position
         // 400,300.
         var initialSceneId = TryGetSceneId(first.Args, out var s) ? s : 1001;
-        var initialX = TryGetInt(first.Args, "X", 400);
-        var initialY = TryGetInt(first.Args, "Y", 300);
+        var initialX = TryGetInt(first.Args, "X", MovieScriptConstants.DefaultScriptStartX);
+        var initialY = TryGetInt(first.Args, "Y", MovieScriptConstants.DefaultScriptStartY);
         var scriptType = TryGetInt(first.Args, "ScriptType", 0);
         // Scene ID 9999 on SCRIPT_START is used as the signal to skip the first scene jump.
-        var skipInitialSceneJump = initialSceneId == 9999;
+        var skipInitialSceneJump = initialSceneId == MovieScriptConstants.SkipInitialSceneJumpId;
         var hideMapAnimation = TryGetInt(first.Args, "HideAnimation", 0) != 0;
         var useSceneMusic = TryGetInt(first.Args, "SceneMusic", 0) != 0;
         // The total length is the latest end among all events. A WORD with a negative HideTime is
@@ -303,7 +303,7 @@ public static partial class MovieScriptDslParser
             SourceFormat = sourceFormat,
             // v1 像素坐标未能全部换算时保留 official_v1_pixel，其余为 official_tile。
             CoordinateSpace = isV1 && !coordsRemapped ? "official_v1_pixel" : "official_tile",
-            TargetFps = 60,
+            TargetFps = MovieScriptConstants.TargetRenderFps,
             InitialSceneId = initialSceneId,
             InitialX = initialX,
             InitialY = initialY,
@@ -626,7 +626,7 @@ public static partial class MovieScriptDslParser
         // WORD 省略 HideTime 时给 30 帧的默认显示时长。
         if (kind == MovieScriptCommandKind.Word && !args.ContainsKey("HideTime"))
         {
-            return MovieScriptConstants.OfficialFrameToMs(30);
+            return MovieScriptConstants.OfficialFrameToMs(MovieScriptConstants.DefaultWordHideTimeFrames);
         }
 
         return null;
@@ -650,7 +650,7 @@ public static partial class MovieScriptDslParser
             if (!double.TryParse(token[..^2], NumberStyles.Float, CultureInfo.InvariantCulture, out var ms) || ms < 0)
                 return false;
             atMs = (int)Math.Round(ms, MidpointRounding.AwayFromZero);
-            sourceFrame = (int)Math.Round(ms * 30 / 1000.0, MidpointRounding.AwayFromZero);
+            sourceFrame = (int)Math.Round(ms * MovieScriptConstants.OfficialSourceFps / 1000.0, MidpointRounding.AwayFromZero);
             return true;
         }
 

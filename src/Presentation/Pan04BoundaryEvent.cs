@@ -2,7 +2,7 @@ namespace Lordemex.SharedLogic.Presentation
 {
     // Pan-04 纯表现层边界动作事件容器（不进入正式 ResultEvent）
     public sealed record Pan04BoundaryEvent(
-        int Unit,                         // 所属 Unit（THCAT_11 扫码单位）
+        int Unit,                         // 所属 Unit（扫码单位）
         long TrackId,                     // 所属 Pan-04 轨道唯一ID
         double EventTick,                 // 事件发生锚点帧（tick）— 强制double精度
         int Order,                        // 同帧事件排序序号

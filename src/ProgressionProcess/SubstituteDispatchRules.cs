@@ -29,7 +29,7 @@ public static class SubstituteDispatchRules
     /// <param name="isWipe">队伍是否团灭。</param>
     /// <param name="turnCount">通关回合数，用于判定是否在上限回合内速通。</param>
     /// <param name="crushMaxTurns">碾压徽章回合上限，默认 3（含 3 回合），最小按 1 计。</param>
-    public static CrushBadgeEvaluationResult EvaluateCrushBadge(bool isVictory, bool isWipe, int turnCount, int crushMaxTurns = 3)
+    public static CrushBadgeEvaluationResult EvaluateCrushBadge(bool isVictory, bool isWipe, int turnCount, int crushMaxTurns = DefaultCrushMaxTurns)
     {
         // Values below 1 are treated as 1, so a zero or negative limit can never make every result
         // fail the turn check.

@@ -265,7 +265,7 @@ public sealed class ResolvedNpcInteractionView
     public double? YOverride { get; init; }
     public int? DirectionOverride { get; init; }
     public int? HeadingOverride { get; init; }
-    public float InteractionDistance { get; init; } = 400f;
+    public float InteractionDistance { get; init; } = TriStateNpcEvaluator.DefaultInteractionDistance;
 
     // 问候语与合并后的菜单列表
     public string GreetingText { get; init; } = string.Empty;

@@ -856,8 +856,7 @@ public sealed class EncounterConfigDomainV2 : IVersionedConfigDomain
         }
 
         // 压成排序后的不可变安全集合
-        IReadOnlyList<string> result = suggestions.OrderBy(x => x, StringComparer.Ordinal).ToArray();
-        return result;
+        return suggestions.OrderBy(x => x, StringComparer.Ordinal).ToArray();
     }
 
     /// <summary>

@@ -765,9 +765,8 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
             if (state.FocusTargetRound != currentRound && state.FocusTargetRound != 0)
                 return null;
 
-            var def = GetUnitsOnSide(room, targetSide)
+            return GetUnitsOnSide(room, targetSide)
                 .FirstOrDefault(u => u.IsAlive && !u.IsRemoved && u.InstanceId == state.FocusTargetInstanceId);
-            return def;
         }
 
         // === 中立保护单位判定 ===
@@ -937,7 +936,7 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
 
             var bonusTags = MechanismGhostAffixEvaluator.BuildBattleEndBonusTags(room, state, isAllyWin, isRoomWipe, neutralResult.BonusTags);
 
-            var battleEvent = new BattleEndedEvent(
+            return new BattleEndedEvent(
                 BattleId: string.IsNullOrWhiteSpace(battleId) ? room.RoomId : battleId,
                 AccountId: accountId,
                 EncounterId: encounterId,
@@ -955,8 +954,6 @@ namespace Lordemex.SharedLogic.Battle.EncounterV2
                 ParticipantAccountIds: participantIds,
                 IsEscaped: isEscaped,
                 ParticipantMetrics: metricsMap);
-
-            return battleEvent;
         }
         // === EncounterV2 AI 规则评估 ===
 

@@ -31,10 +31,10 @@ public sealed class BattleAtbConfig
     /// <summary>
     /// base_floor 5~500（默认 30d） · 面板速度为 0 时的折算地板。
     /// </summary>
-    [JsonPropertyName("base_floor")] public double BaseFloor { get; set; } = 30d;
+    [JsonPropertyName("base_floor")] public double BaseFloor { get; set; } = DefaultBaseFloor;
 
     /// <summary>
     /// curve_span 0~1000(默认 140d) · 折算曲线跨度 : rate = base_floor + curve_span·n/(n+A)。
     /// </summary>
-    [JsonPropertyName("curve_span")] public double CurveSpan { get; set; } = 140d;
+    [JsonPropertyName("curve_span")] public double CurveSpan { get; set; } = DefaultCurveSpan;
 }

@@ -10,10 +10,10 @@ public static class EventTypes
     public const string UnitPresence = "unit_presence"; // 召唤/刷新单位在场
     public const string ActionStart = "action_start";
     public const string ActionEnd = "action_end";
-    public const string ActionAborted = "action_aborted";      // Phase 16·UI 抢占截杀
-    public const string ActionPaused = "action_paused";       // Phase 17·PAUSED 标记
-    public const string ActionResumed = "action_resumed";     // Phase 17·RESUMED 标记
-    public const string ActionCanceled = "action_canceled";    // Phase 17·CANCELED 标记
+    public const string ActionAborted = "action_aborted";      // UI 抢占截杀
+    public const string ActionPaused = "action_paused";       // PAUSED 标记
+    public const string ActionResumed = "action_resumed";     // RESUMED 标记
+    public const string ActionCanceled = "action_canceled";    // CANCELED 标记
     public const string SegmentStart = "segment_start";
     public const string SegmentEnd = "segment_end";
     public const string SegmentSkipped = "segment_skipped";
@@ -46,8 +46,8 @@ public static class EventTypes
     public const string MpChanged = "mp_changed";        // 规则五·播放层触发 → EventType.MpChanged
     public const string RageChanged = "rage_changed";      // 规则五·播放层触发 → EventType.RageChanged
     public const string MaxHpChanged = "max_hp_changed";    // 规则五·播放层触发 → EventType.MaxHpChanged（KybUnit.SetMaxHp 路径）
-    public const string WillChanged = "will_changed";      // 第十层交互域：行动意志值（WP）独立槽位·对齐 DD12
-    public const string ComboChanged = "combo_changed";     // 第十层交互域：技能资源（AP）独立槽位·对齐 DD13
+    public const string WillChanged = "will_changed";      // 第十层交互域：行动意志值（WP）独立槽位
+    public const string ComboChanged = "combo_changed";     // 第十层交互域：技能资源（AP）独立槽位
     public const string ResourceChanged = "resource_changed";  // 第十层交互域：统一资源事件（兼容兜底·payload.ResourceType 区分 WP/AP/EP）
     /// <summary>
     /// Carries aggregated signed shield totals, not per-type breakdowns.
@@ -57,11 +57,11 @@ public static class EventTypes
     /// <summary>
     /// Folding treats it as a no-op, so it does not change reconciled state.
     /// </summary>
-    public const string DeathPrevented = "death_prevented";         // 第十层交互域：致死防护层具体防护行为（O4 对账附录 §1.4.14 缺口·fold 视为 no-op·对账走 O5 P0）
+    public const string DeathPrevented = "death_prevented";         // 第十层交互域：致死防护层具体防护行为（对账附录 §1.4.14 缺口·fold 视为 no-op）
     /// <summary>
     /// Also a no-op when folded, like DeathPrevented.
     /// </summary>
-    public const string Revive = "revive";              // 第十层交互域：单体复活/恢复战斗（rawstr.txt id=65·对账附录 §1.4.15 缺口·fold 视为 no-op·对账走 O5 P0）
+    public const string Revive = "revive";              // 第十层交互域：单体复活/恢复战斗（rawstr.txt id=65·对账附录 §1.4.15 缺口·fold 视为 no-op）
 
     // ─── 状态层 + 触发层
     public const string StatusAdded = "status_added";
@@ -76,7 +76,7 @@ public static class EventTypes
     /// <summary>
     /// Currently not consumed.
     /// </summary>
-    public const string AtbReady = "atb_ready";             // 进度达 MaxAp·行动就绪（阶段2 未消费·接线预留）
+    public const string AtbReady = "atb_ready";             // 进度达 MaxAp·行动就绪（未消费·接线预留）
     public const string AtbSnapshot = "atb_snapshot";         // 全量行动条快照（协议组1 整前改造 1.4·BattleReport.AtbSnapshot 字段）·9/18/20 兼容（缺字段=undefined）
     /// <summary>
     /// Produced only by the playback engine, never by the calculation layer.

@@ -45,7 +45,7 @@ public sealed class BattleRoleBadgeTracker
         int remainingTurns = 0,
         bool isPermanent = true,
         bool showRedDot = false,
-        int pulseTicks = 18,
+        int pulseTicks = DefaultPulseTicks,
         bool forceClearAllSources = false)
     {
         if (payload == null || payload.Unit == 0 || string.IsNullOrWhiteSpace(payload.BadgeKey))
