@@ -1,4 +1,5 @@
-// Copy that stays out of the build (listed in the project file): moved unchanged from SharedLogic.cs;
+// Copy that stays out of the build (listed in the project file): moved unchanged from SharedLogic.cs (now
+// BattleUiQueryHelpers.cs);
 // the built copies are in src/BattleProcess/Scene/SkillPanelData.cs.
 using System.Collections.Generic;
 
