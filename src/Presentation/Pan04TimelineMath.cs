@@ -419,7 +419,7 @@ namespace Lordemex.SharedLogic.Presentation
             if (IsLingBaoShortAbortOutcome(outcome))
             {
                 return new LingBaoStageBoundaries(startTick, preEnd, preEnd, preEnd, preEnd, preEnd,
-                    ShortAborted: true, ShowPre: false, ShowMain: false, ShowPost: false,
+                    ShortAborted: true, ShowPre: true, ShowMain: false, ShowPost: false,
                     TotalDurationTicks: pre);
             }
 

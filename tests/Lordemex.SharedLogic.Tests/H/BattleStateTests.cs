@@ -81,7 +81,7 @@ public class BattleStateTests
         Assert.Contains("short-aborted", err);
 
         var b = Pan04TimelineMath.ComputeLingBaoBoundaries(100, 10, 30, 5, "not_triggered");
-        Assert.True(b.ShortAborted && !b.ShowMain);
+        Assert.True(b.ShortAborted && b.ShowPre && !b.ShowMain);
         Assert.Equal(10, b.TotalDurationTicks);
     }
 
